@@ -1,0 +1,10 @@
+using System;
+
+namespace CrossPromoSDK.API.Advertisement {
+    [Flags]
+    public enum AdvertisementType {
+        Interstitial = 1 << 0,
+        RewardedVideo = 1 << 1,
+        Banner = 1 << 2
+    }
+}

@@ -1,0 +1,6 @@
+namespace CrossPromoSDK.Unity {
+    public struct AdvertisingIdentifier {
+        public byte[] AdvertisingId;
+        public bool LimitAdTracking;
+    }
+}

@@ -1,0 +1,10 @@
+using Core;
+using Core.Meta;
+using UnityEngine;
+#if UNITY_IOS
+#endif
+
+public class AdvSettings : ScriptableObject
+{
+    
+}

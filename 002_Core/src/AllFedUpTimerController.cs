@@ -1,0 +1,31 @@
+using Core.Gameplay;
+using UnityEngine;
+using UnityEngine.Purchasing;
+
+public class AllFedUpTimerController : MonoBehaviour,ITimerListener
+{
+    [SerializeField] private TimerController _time;
+
+    private string _smallestTimerId;
+
+    private void Start()
+    {
+        _smallestTimerId = GameplaySettings.Instance.feedGameplaySettings.animals[0].AnimalId;
+
+        foreach (AnimalSettings animals in GameplaySettings.Instance.feedGameplaySettings.animals)
+        {
+            if(Timer.TimeRemains(animals.AnimalId).TotalSeconds>0)
+            {
+                if(Timer.TimeRemains(animals.AnimalId).TotalSeconds<= Timer.TimeRemains(_smallestTimerId).TotalSeconds)
+                {
+                    _smallestTimerId = animals.AnimalId;
+                }
+            }
+        }
+        _time.Activate(_smallestTimerId, this);
+    }
+
+    public void OnTimerFinished()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+    public class EmptyClass
+    {
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Popup show-info that carries a device name to the bonus popup.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+
+public class BonusPopupInfo : PopupController.ShowInfo
+{
+    public string DeviceName;
+
+    public BonusPopupInfo(string deviceName)
+    {
+        DeviceName = deviceName;
+    }
+}

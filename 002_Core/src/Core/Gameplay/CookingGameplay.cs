@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace Core.Gameplay
+{
+    public class CookingGameplay : GameplayBase
+    {
+        private CookingGameplay _instance;
+
+        public CookingGameplay Instance { get { return _instance; } }
+
+        protected override void ProcessTutorial()
+        {
+            
+
+        }
+
+        public override bool FinishObject(InteractableObjectController interactableObjectController)
+        {
+            return false;
+        }
+
+        public override bool CheckObject(InteractableObjectController interactableObjectController) {
+            return false;
+        }
+
+        public override bool CheckObjectAndProcess(InteractableObjectController interactableObjectController)
+        {
+            return false;
+        }
+
+
+        protected override void ProcessShake()
+        {
+            
+
+        }        
+    }
+
+
+
+    public class GameContext
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Gameplay {
+    public enum GameplayState {
+        Paused,
+        Finished,
+        InProgress
+    }
+}

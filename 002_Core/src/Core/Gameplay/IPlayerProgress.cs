@@ -1,0 +1,5 @@
+namespace Core.Gameplay {
+    public interface IPlayerProgress {
+        void Sync();
+    }
+}

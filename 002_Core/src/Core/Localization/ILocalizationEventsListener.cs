@@ -1,0 +1,5 @@
+namespace Core.Localization {
+    public interface ILocalizationEventsListener {
+        void OnLanguageChanged();
+    }
+}

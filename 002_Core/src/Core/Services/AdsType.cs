@@ -1,0 +1,10 @@
+namespace Core.Services {
+    public enum AdsType {
+        BannerBottom,
+        BannerTop,
+        Intersitial,
+        Reward,
+        Banner,
+        None
+    }
+}

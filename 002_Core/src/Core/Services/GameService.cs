@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Core.Services
+{
+    public class GameService
+    {
+    }
+}

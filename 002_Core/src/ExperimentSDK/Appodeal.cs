@@ -1,0 +1,4 @@
+namespace ExperimentSDK {
+	public delegate void Callback();
+	public delegate void Callback<in TRes>(TRes result);
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+[System.Serializable]
+public class IAPEvent : UnityEvent<string> {}

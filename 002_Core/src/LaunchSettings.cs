@@ -1,0 +1,13 @@
+using UnityEngine;
+using Core.PersistentProgress;
+
+public class LaunchSettings : MonoBehaviour
+{
+    [SerializeField]
+    private bool _resetSave;
+
+    // Use this for initialization
+    void Start()
+    {
+    }
+}

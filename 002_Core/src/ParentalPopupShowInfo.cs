@@ -1,0 +1,7 @@
+using System;
+
+public class ParentalPopupShowInfo : PopupController.ShowInfo
+{
+    public Action SuccesCallback;
+    public Action CancelCallback;
+}

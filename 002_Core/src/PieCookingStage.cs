@@ -1,0 +1,9 @@
+public enum PieCookingStage {
+	Select,
+	Prepare,
+	Filling,
+	CapSelect,
+	Decorate,
+	Complete,
+	Feeding,
+}

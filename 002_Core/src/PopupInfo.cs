@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PopupInfo : ScriptableObject
+{
+    public Transform Popup;
+}

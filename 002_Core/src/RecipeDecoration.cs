@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class RecipeDecoration
+{
+    public RecipeBase Recipe;
+    public GameObject DecorPrefab;
+}

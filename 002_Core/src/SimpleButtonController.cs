@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SimpleButtonController : ButtonBase
+{
+    public override void OnClick()
+	{
+	}
+
+	
+}

@@ -1,0 +1,9 @@
+/// The position of the toolbar.
+public enum UniWebViewToolbarPosition
+{
+    /// Top
+    Top,
+
+    /// Bottom
+    Bottom
+}
