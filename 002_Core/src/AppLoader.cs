@@ -3,8 +3,6 @@
  * AppInitializer enables this component after the splash.
  */
 using UnityEngine;
-using DG.Tweening;
-using BestHTTP;
 
 public class AppLoader : MonoBehaviour
 {

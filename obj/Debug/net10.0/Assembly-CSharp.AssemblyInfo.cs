@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+4828b3e40558abee33ea056a613702ae9be91b1b")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+afc90849c76376f5e8e6867f9401a1b00d3d3ed5")]
 [assembly: System.Reflection.AssemblyProductAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
