@@ -48,7 +48,7 @@ public class AdsManager : MonoBehaviour
         _timer += Time.deltaTime;
     }
 
-    public bool ShowAds(AdsType adsType, IAdsListener listener, string placement = null)
+    public bool ShowAds(AdsType adsType, IAdsListener listener = null, string placement = null)
     {
 	    Debug.LogFormat(">>>>> Show ads {0}", adsType);
 	    
@@ -65,7 +65,7 @@ public class AdsManager : MonoBehaviour
             if (adsService.IsAdsAvailable(adsType))
             {
 	            if (adsType == AdsType.Banner
-	                || adsType == AdsType.BannerVertical
+	                || adsType == AdsType.BannerBottom
 	                || adsType == AdsType.BannerTop)
 	            {
 		            adsService.OnBannerShow += BannerShow;
@@ -87,7 +87,7 @@ public class AdsManager : MonoBehaviour
 	    {
 		    adsService.HideAds(adsType);
 		    if (adsType == AdsType.Banner
-		        || adsType == AdsType.BannerVertical
+		        || adsType == AdsType.BannerBottom
 		        || adsType == AdsType.BannerTop)
 	        {
 			    adsService.OnBannerShow -= BannerShow;

@@ -1,5 +1,4 @@
 using Core;
-using Core.Meta;
 using UnityEngine;
 #if UNITY_IOS
 #endif

@@ -177,7 +177,7 @@ public class AnimalButton : MonoBehaviour, ITimerListener, IPointerClickHandler
 
     		if(anim != null)
     		{
-    			if(anim.dishType == DishType.Porrige)
+    			if(anim.dishType == DishType.Porridge)
     			{
     				_porridgeBubble.gameObject.SetActive(true);
     				_pieBubble.gameObject.SetActive(false);

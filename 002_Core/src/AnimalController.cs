@@ -10,7 +10,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.Gameplay;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 public class AnimalController : MonoBehaviour
 {

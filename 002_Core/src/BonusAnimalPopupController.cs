@@ -3,7 +3,6 @@
  * template with the device name from a BonusPopupInfo.
  */
 using System.Collections.Generic;
-using Project.Modules.Store;
 using UnityEngine;
 using UnityEngine.UI;
 

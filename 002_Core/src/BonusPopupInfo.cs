@@ -3,7 +3,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class BonusPopupInfo : PopupController.ShowInfo
 {

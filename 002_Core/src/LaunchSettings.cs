@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core.PersistentProgress;
 
 public class LaunchSettings : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Core.PersistentProgress;
 using Project.Dialogs;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Core.Gameplay;
-using DG.Tweening;
-using Core.PersistentProgress;
 using UnityEngine.UI;
 
 [System.Serializable]

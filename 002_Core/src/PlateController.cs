@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using Core.PersistentProgress;
 
 public class PlateController : InteractableObjectController
 {

@@ -139,7 +139,7 @@ public class PlayButton : MonoBehaviour, IPointerClickHandler {
 		var anim = FeedPlayerProgress.Instance.GetAnimal(_selectedAnimalButton.AnimalId);
 		
 		// Porridge and any unmatched dish type load Feeding; pie loads FeedingPie.
-		if(anim.dishType == DishType.Porrige)
+		if(anim.dishType == DishType.Porridge)
 		{
 			sceneName = "Feeding";
 		}

@@ -1,4 +1,3 @@
-using Core.Meta;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,7 +58,7 @@ public class PopupManager : MonoBehaviour {
         }
     }
 
-    public void AddPopupToQueue(TPopupType type, PopupController.ShowInfo info, bool showInstantly = false)
+    public void AddPopupToQueue(TPopupType type, PopupController.ShowInfo info = null, bool showInstantly = false)
     {        
         var popupQueueInfo = new PopupQueueInfo
         {

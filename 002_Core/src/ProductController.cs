@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Core.EventSystem;
 using Core.Gameplay;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Core.PersistentProgress;
 using UnityEngine;
 
 /// <summary>

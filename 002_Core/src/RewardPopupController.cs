@@ -1,4 +1,3 @@
-using Core.PersistentProgress;
 using Core.Services;
 using Project.Dialogs;
 using System;

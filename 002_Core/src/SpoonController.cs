@@ -7,7 +7,6 @@
  * spoon. The filled property keeps the porridge sprite, the pan and the analytics in step with
  * whether the spoon holds porridge.
  */
-using Project.Abstractions;
 using UnityEngine;
 using System.Collections;
 

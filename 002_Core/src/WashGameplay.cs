@@ -140,6 +140,11 @@ public class WashGameplay : GameplayBase
         return false;
     }
 
+    public override bool CheckObjectAndProcess(InteractableObjectController interactableObjectController)
+    {
+        return false;
+    }
+
     /// <summary>
     /// For a plate whose receipt holds phases A and B, the first call activates A and removes it,
     /// and the second does the same for B. The third call removes the plate. The next plate then

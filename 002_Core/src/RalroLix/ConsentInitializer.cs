@@ -142,7 +142,7 @@ namespace RalroLix
                     Consent.Agree(_playerInUSA);
                 else if (_consentState == ConsentState.REJECTED)
                     Consent.Decline(_playerInUSA);
-                else if (_consentState == ConsentState.UNKNOW)
+                else if (_consentState == ConsentState.UNKNOWN)
                     Consent.Agree(_playerInUSA);
             }
             Destroy(this.gameObject);
@@ -206,7 +206,7 @@ namespace RalroLix
         /// </summary>
         public IEnumerator WaitUntilAllConsentsGiven()
         {
-            if (Consent.GetConsentState() == ConsentState.UNKNOW)
+            if (Consent.GetConsentState() == ConsentState.UNKNOWN)
             {
                 Debug.LogFormat("No consent - wait");
                 yield return null;
@@ -238,7 +238,7 @@ namespace RalroLix
                 if (_launchCounter == 1)
                 {
                     // Если состояние согласия UNKNOW - значит игрок не отвечал на согласие
-                    if (_consentState == ConsentState.UNKNOW)
+                    if (_consentState == ConsentState.UNKNOWN)
                     {
                         //Интернет отсутствует
                         if (_internetAvaliable == false)
@@ -293,7 +293,7 @@ namespace RalroLix
                         //Подгружаем дизайн панельки согласия и активируем ее
                         _consentPanel.gameObject.SetActive(true);
 
-                        if (_consentState == ConsentState.UNKNOW)
+                        if (_consentState == ConsentState.UNKNOWN)
                         {
                             // При открытии уже открытой панели она обновит контент и, дополнительно, сделает кнопки переключения согласия недоступными.
                             _consentPanel.Init(_consentConfig, false, _playerInEU, _playerInUSA);

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+afc90849c76376f5e8e6867f9401a1b00d3d3ed5")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+8bdf8eb011c17371a478c73223d82b18db1b2057")]
 [assembly: System.Reflection.AssemblyProductAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Assembly-CSharp")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

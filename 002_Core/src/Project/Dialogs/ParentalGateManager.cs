@@ -14,7 +14,7 @@ namespace Project.Dialogs
             DontDestroyOnLoad(this);
         }
 
-        public static void Show(Action successCallbak, Action cancelCallback)
+        public static void Show(Action successCallbak, Action cancelCallback = null)
         {
             if (_instance == null) {                
                 if (successCallbak != null) {

@@ -4,7 +4,6 @@
  * then hooks the Load and Show buttons to load or show all ad types. The SDK callbacks log each
  * event, toggle the Show button, and block scene input while a promotion is on screen.
  */
-using System.Runtime.Remoting.Messaging;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,0 +1,5 @@
+public enum CutStageType
+{
+    Vertical,
+    Horizontal
+}

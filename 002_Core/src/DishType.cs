@@ -1,0 +1,5 @@
+public enum DishType
+{
+    Porridge,
+    Pie
+}

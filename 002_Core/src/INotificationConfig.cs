@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface INotificationConfig
+{
+    IEnumerable<NotificationDesc> GetNotifications();
+}

@@ -1,0 +1,4 @@
+public interface ITimerListener
+{
+    void OnTimerFinished();
+}

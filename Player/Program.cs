@@ -1,0 +1,33 @@
+// The start: does what Unity does when the game is launched and no more. It runs the
+// [RuntimeInitializeOnLoadMethod] methods, starts the stand-in servers and points the code's
+// server addresses at them, loads the first scene and runs the player loop until the scene list
+// that AppLoader asked for has loaded.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			using var servers = Servers.StubServer.Start();
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("STUB_URL_MAP")))
+				Environment.SetEnvironmentVariable("STUB_URL_MAP", servers.UrlMap);
+
+			var game = typeof(AppInitializer).Assembly;
+			Scenes.Register();
+			Host.RunInitializers(game, beforeSceneLoad: true);
+			SceneManager.LoadScene(Scenes.Splash);
+			Host.Step();
+			Host.RunInitializers(game, beforeSceneLoad: false);
+
+			var loaded = Host.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.MainMenu
+				&& Project.SceneLoader.CurrentRequest.IsDone, 120f);
+			Host.Quit();
+			Console.WriteLine($"Loaded scene: {SceneManager.GetActiveScene().name}");
+			return loaded ? 0 : 1;
+		}
+	}
+}
