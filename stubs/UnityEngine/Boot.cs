@@ -67,6 +67,8 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
 		public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
 		public Color[] GetPixels() => (Color[])_pixels.Clone();
+		public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = c; }
 		public void Apply() { }
 	}
 }

@@ -141,7 +141,7 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { English = 10, Russian = 30, German = 15, French = 14, Spanish = 34, Unknown = 42 }
 
