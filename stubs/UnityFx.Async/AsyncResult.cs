@@ -1,13 +1,13 @@
 // Stand-in for UnityFx.Async (a promise library, not rebuilt): operations that complete once with
 // success, an error or cancellation, and completion sources to settle them. Written from the
-// project's callers. Completion callbacks run on the thread that completes the operation; when the
-// callback was added under a SynchronizationContext other than the completing thread's, it is posted
-// to that context instead (so a System.Threading.Timer completion gets back to the main loop when the
-// host installs one). A callback added after completion runs at once.
+// project's callers. Completion callbacks run synchronously on the thread that completes the
+// operation (the game completes its operations on the main loop); a callback added after completion
+// runs at once. If callbacks throw, the rest still run and the first error is rethrown to the
+// completing caller, except on a thread-pool thread (a System.Threading.Timer completion), where it
+// is written to the error output, as an unhandled exception there would end the process.
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
-using System.Threading;
 
 namespace UnityFx.Async
 {
@@ -57,7 +57,7 @@ namespace UnityFx.Async
 	public class AsyncResult : IAsyncOperation, IDisposable
 	{
 		private readonly object _lock = new object();
-		private List<KeyValuePair<Action<IAsyncOperation>, SynchronizationContext>> _callbacks = new List<KeyValuePair<Action<IAsyncOperation>, SynchronizationContext>>();
+		private List<Action<IAsyncOperation>> _callbacks = new List<Action<IAsyncOperation>>();
 		private volatile AsyncOperationStatus _status;
 		private Exception _exception;
 
@@ -105,7 +105,7 @@ namespace UnityFx.Async
 				if (IsCompleted)
 					return false;
 
-				_callbacks.Add(new KeyValuePair<Action<IAsyncOperation>, SynchronizationContext>(action, SynchronizationContext.Current));
+				_callbacks.Add(action);
 				return true;
 			}
 		}
@@ -141,7 +141,7 @@ namespace UnityFx.Async
 		/// <summary>Settles the operation once; setResult stores a result before the status is published.</summary>
 		internal bool TryComplete(AsyncOperationStatus status, Exception exception, Action setResult)
 		{
-			List<KeyValuePair<Action<IAsyncOperation>, SynchronizationContext>> callbacks;
+			List<Action<IAsyncOperation>> callbacks;
 
 			lock (_lock)
 			{
@@ -157,20 +157,10 @@ namespace UnityFx.Async
 
 			OnCompleted();
 
-			// Every callback runs even if one throws; the first error is rethrown afterwards.
 			ExceptionDispatchInfo error = null;
 
-			foreach (var callback in callbacks)
+			foreach (var action in callbacks)
 			{
-				var action = callback.Key;
-				var context = callback.Value;
-
-				if (context != null && context != SynchronizationContext.Current)
-				{
-					context.Post(_ => action(this), null);
-					continue;
-				}
-
 				try
 				{
 					action(this);
@@ -181,7 +171,11 @@ namespace UnityFx.Async
 				}
 			}
 
-			error?.Throw();
+			if (error != null && System.Threading.Thread.CurrentThread.IsThreadPoolThread)
+				Console.Error.WriteLine(error.SourceException);
+			else
+				error?.Throw();
+
 			return true;
 		}
 
