@@ -105,7 +105,14 @@ namespace UnityFx.Async
 				if (IsCompleted)
 					return false;
 
-				_callbacks.Add(action);
+				var context = System.Threading.SynchronizationContext.Current;
+				_callbacks.Add(context == null ? action : op =>
+				{
+					// As in Unity, a callback registered on the main loop runs there, even when the
+					// operation completes on another thread (a timer, a socket).
+					if (System.Threading.SynchronizationContext.Current == context) action(op);
+					else context.Post(_ => action(op), null);
+				});
 				return true;
 			}
 		}
