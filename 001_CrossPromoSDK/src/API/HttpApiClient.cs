@@ -15,6 +15,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityFx.Async;
 using UnityEngine.Analytics;
+using ExperimentSDK.Scripts;
 
 namespace CrossPromoSDK.API
 {

@@ -12,6 +12,7 @@ using CrossPromoSDK.Unity;
 using CrossPromoSDK.Util;
 using CrossPromoSDK.Advertisement.Cache;
 using CrossPromoSDK.API.Advertisement;
+using ExperimentSDK.Scripts;
 
 namespace CrossPromoSDK.Advertisement
 {

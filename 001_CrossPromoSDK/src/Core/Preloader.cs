@@ -1,6 +1,7 @@
 using System;
 using CrossPromoSDK.Unity;
 using UnityEngine;
+using ExperimentSDK.Scripts;
 
 namespace CrossPromoSDK.Core {
 	sealed class Preloader : IDisposable {

@@ -15,6 +15,7 @@ using CrossPromoSDK.Util;
 using UnityEngine;
 using UnityFx.Async;
 using UnityFx.Async.Promises;
+using ExperimentSDK.Util;
 using Log = CrossPromoSDK.Util.Log;
 using Object = UnityEngine.Object;
 
@@ -46,7 +47,7 @@ namespace CrossPromoSDK.Manager {
 			Object.DontDestroyOnLoad(_autoLoad);
 
 			_advertisementCache = CrossPromoSingleton<AdvertisementCache>.GetInstance();
-			CrossPromoSingletonBehaviour<MainThread>.GetInstance();
+			ExperimentSDK.Scripts.SingletonBehaviour<ExperimentSDK.Scripts.MainThread>.GetInstance();
 		}
 
 		public IAsyncOperation Init(string appId) {

@@ -1,0 +1,5 @@
+public enum AdsResult
+{
+    SHOWN,
+    FAILED
+}
