@@ -67,7 +67,7 @@ namespace ExperimentSDK
             // that queue has run.
             MainThread.Post(() =>
             {
-                _preloader = new Preloader();
+                _preloader = _preloader ?? new Preloader();
             });
             
             // An existing authorization skips the request and completes at once.
@@ -168,10 +168,12 @@ namespace ExperimentSDK
                     if (err.Message.Contains("INVALID_TOKEN"))
                     {
                         AuthorizationManager.ClearStoredToken();
+                        _isInitialized = false;
                         // Retries the display only after Initialize's operation completes. The
-                        // retry's result is not chained into op, and its errors reject op.
+                        // retry's result settles op.
                         Initialize(_applicationIdentifier)
                             .Then(() => InternalDisplay(onDisplay))
+                            .Then(() => { op.TrySetCompleted(); })
                             .Catch(error => op.TrySetException(error));
                     }
                     else
