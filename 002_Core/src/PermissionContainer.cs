@@ -3,7 +3,6 @@
  */
 using System;
 using UnityEngine;
-using UnityEngine.Android;
 
 	[Serializable]
 	public class PermissionContainer

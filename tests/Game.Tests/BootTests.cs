@@ -1,32 +1,47 @@
 using System.Collections.Generic;
 using Player;
 using UnityEngine;
-using UnityEngine.Android;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class BootTests : HostTest
 	{
-		private static void LoadSplash()
+		private static bool MenuLoaded() => SceneManager.GetActiveScene().name == Scenes.MainMenu && Project.SceneLoader.CurrentRequest.IsDone;
+
+		[Fact]
+		public void SplashLoadsTheMenuAndTheRequestCompletes()
 		{
 			Scenes.Register();
 			SceneManager.LoadScene(Scenes.Splash);
-			Host.Step();
-		}
 
-		[Fact]
-		public void SplashLoadsTheMenuAndTheBarReachesTheEnd()
-		{
-			LoadSplash();
-			var slider = Object.FindObjectOfType<AppInitializer>() != null ? null : (Slider)null;
-
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.MainMenu && Project.SceneLoader.CurrentRequest.IsDone, 30f));
+			Assert.True(Host.RunUntil(MenuLoaded, 30f));
 			Assert.Equal(Scenes.SplashRequest, Project.SceneLoader.CurrentRequest.Title);
 			Assert.Equal(1f, Project.SceneLoader.CurrentRequest.Progress);
 			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MissingPermissionShowsItsExplanationAndLoadingGoesOnOnceAnswered()
+		{
+			UniAndroidPermission.Granted.Clear();
+			MobileNativeMessage.Last = null;
+			UniAndroidPermission.Requested.Clear();
+			var storage = new PermissionContainer { Permission = AndroidPermission.WRITE_EXTERNAL_STORAGE, Explanation = "PERMISSION_STORAGE_EXPLANATION", Instruction = "PERMISSION_STORAGE_INSTRUCTION" };
+			Host.RegisterScene(Scenes.Splash, () => Scenes.BuildSplash(new List<PermissionContainer> { storage }));
+			Host.RegisterScene(Scenes.MainMenu);
+			SceneManager.LoadScene(Scenes.Splash);
+
+			Host.RunFor(5f);
+			Assert.False(MenuLoaded());
+			var popup = MobileNativeMessage.Last;
+			Assert.Equal("The game needs storage access to save your progress.", popup.Message);
+
+			popup.Close();
+			Assert.Contains(AndroidPermission.WRITE_EXTERNAL_STORAGE, UniAndroidPermission.Requested);
+			MobileNativeDialog.Last.Answer(MNDialogResult.NO);
+			Assert.True(Host.RunUntil(MenuLoaded, 30f));
 		}
 	}
 }
