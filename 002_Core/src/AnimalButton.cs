@@ -273,7 +273,7 @@ public class AnimalButton : MonoBehaviour, ITimerListener, IPointerClickHandler
 				{
 					ParentalGateManager.Show(() =>
 					{
-						PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.FullVersion);
+						PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.FullVersion, null, true);
 						AnalyticsManager.Instance.LogEvent("main_menu", "goto_shop", AnimalId);
 					}, null);
 

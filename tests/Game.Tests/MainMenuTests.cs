@@ -45,5 +45,33 @@ namespace Game.Tests
 			Assert.Equal(Hungry, FeedGameplayContext.Instance.AnimalId);
 			Assert.Empty(Host.Exceptions);
 		}
+
+		/// <summary>Answers the gate's sum as a grown-up would: taps the button with that number.</summary>
+		private static void Answer(ParentalDialogController gate, int add)
+		{
+			var sum = gate.GetComponentInChildren<UnityEngine.UI.Text>().text.TrimEnd('=', '?').Split('+').Sum(int.Parse);
+			Host.Call(gate.transform.Find("Answer" + (sum + add)).GetComponent<ParentalDialogButton>(), "OnClick");
+		}
+
+		[Fact]
+		public void LockedAnimalTapPassesTheParentalGateToTheFullVersionPopup()
+		{
+			Launch(Settings());
+			Tap(Tile(Locked));
+			Host.RunFor(0.5f);
+			var gate = Top<ParentalDialogController>();
+			Assert.NotNull(gate);
+
+			Answer(gate, gate.GetComponentInChildren<UnityEngine.UI.Text>().text == "1+1=?" ? 1 : -1);
+			Host.RunFor(0.5f);
+			Assert.True(gate);
+			Assert.Null(Top<FullVersionPopupController>());
+
+			Answer(gate, 0);
+			Host.RunFor(0.5f);
+			Assert.False(gate);
+			Assert.NotNull(Top<FullVersionPopupController>());
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
