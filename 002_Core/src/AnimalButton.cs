@@ -257,11 +257,11 @@ public class AnimalButton : MonoBehaviour, ITimerListener, IPointerClickHandler
 
 		if(_locker.activeSelf)
 		{
-			// A locked full-version animal queues the premium popup and then falls through, so the
+			// A locked full-version animal opens the premium popup and then falls through, so the
 			// code below also plays the closed sound and logs a closed tap.
 			if(GameplaySettings.Instance.feedGameplaySettings.IsAnimalInFullVersion(AnimalId))
 			{
-				PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = _animalInfo.AnimalId });
+				PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = _animalInfo.AnimalId }, true);
 				AnalyticsManager.Instance.LogEvent("main_menu", "tap_to_premium_animal", AnimalId);
 			}
 			else
@@ -290,7 +290,7 @@ public class AnimalButton : MonoBehaviour, ITimerListener, IPointerClickHandler
 
         	if (!IAPController.Instance.IsProductPurchased("FullVersion"))
         	{
-        		PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = _animalInfo.AnimalId });
+        		PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = _animalInfo.AnimalId }, true);
 				return;
 			}
 			else

@@ -73,5 +73,24 @@ namespace Game.Tests
 			Assert.NotNull(Top<FullVersionPopupController>());
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Theory]
+		[InlineData(Premium)] // locked, in the full version
+		[InlineData(Resting)] // resting, no full version: an ad feeds it now
+		public void TapOnAPremiumOrRestingAnimalOpensThePremiumPopupForIt(string id)
+		{
+			Timer.AddTimerFromNow(Resting, 300);
+			Launch(Settings(withPremium: true));
+			Assert.Same(PremiumLocker, Part(Tile(Premium), "Locker").GetComponent<UnityEngine.UI.Image>().sprite);
+
+			Tap(Tile(id));
+			Host.RunFor(0.5f);
+			var popup = Top<RewardPopupController>();
+			Assert.NotNull(popup);
+			Assert.Equal(id, Host.GetField<string>(popup, "_animalId"));
+			Assert.Null(Top<ParentalDialogController>());
+			Assert.False(Object.FindObjectOfType<PlayButton>());
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
