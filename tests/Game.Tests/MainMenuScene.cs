@@ -16,6 +16,7 @@ namespace Game.Tests
 	public static class MainMenuScene
 	{
 		public const string Hungry = "bunny", Resting = "bear", Locked = "fox", Premium = "lion";
+		private static Component FullVersionPrefab;
 		public static readonly Sprite SimpleLocker = MakeSprite(), PremiumLocker = MakeSprite();
 
 		private static Sprite MakeSprite() => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
@@ -89,6 +90,7 @@ namespace Game.Tests
 			var iap = new GameObject("IAPController").AddComponent<IAPController>();
 			iap.PurchasePass = new IAPEvent(); iap.Restore = new IAPEvent(); iap.PurchaseFail = new IAPEvent();
 			new GameObject("ParentalGateManager").AddComponent<ParentalGateManager>();
+			new GameObject("RemoteConfig").AddComponent<RemoteConfig>();
 
 			var sounds = new GameObject("SoundManager");
 			var sm = sounds.AddComponent<SoundManager>();
@@ -104,9 +106,18 @@ namespace Game.Tests
 			{
 				Data(PopupManager.TPopupType.Level, LevelPopup()),
 				Data(PopupManager.TPopupType.Fedup, FedUpPopup()),
-				Data(PopupManager.TPopupType.FullVersion, FullVersionPopup()),
+				Data(PopupManager.TPopupType.FullVersion, FullVersionPrefab = FullVersionPopup()),
 				Data(PopupManager.TPopupType.PremiumAnimal, Popup<RewardPopupController>("PremiumAnimalPopup")),
 				Data(PopupManager.TPopupType.ParentalGate, ParentalGatePopup()),
+				Data(PopupManager.TPopupType.Noads, Popup<PopupController>("NoAdsPopup")),
+				Data(PopupManager.TPopupType.Vote, Popup<VotingController>("VotePopup", (go, c) =>
+				{
+					c.EnabledStarSprite = MakeSprite(); c.DisabledStarSprite = MakeSprite();
+					c.LikeGameUrlAndroid = "https://store.example/app";
+					c.Stars = Enumerable.Range(0, 5).Select(i => UI("Star" + i, go.transform).AddComponent<RawImage>()).ToArray();
+					c.VotePanel = UI("Vote", go.transform); c.SendPanel = UI("Send", go.transform, false);
+					c.OkEnabled = UI("OkEnabled", go.transform, false); c.OkDisabled = UI("OkDisabled", go.transform);
+				})),
 			};
 			new GameObject("PopupManager").AddComponent<PopupManager>().PopupInfos = infos;
 		}
@@ -188,8 +199,28 @@ namespace Game.Tests
 			for (var i = 0; i < animals.Count; i++) Tile(animals[i], content.transform, i * 400f);
 			Set(carousel.AddComponent<ScrollSnap>(), ("springTime", 1f));
 
-			Set(UI("Next", canvas.transform).AddComponent<SwapAnimal>(), ("dirrection", SwapAnimal.SwapDirrection.Next), ("speed", 20f));
-			Set(UI("Prev", canvas.transform).AddComponent<SwapAnimal>(), ("dirrection", SwapAnimal.SwapDirrection.Prev), ("speed", 20f));
+			var swap = UI("Swap", canvas.transform);
+			Set(UI("Next", swap.transform).AddComponent<SwapAnimal>(), ("dirrection", SwapAnimal.SwapDirrection.Next), ("speed", 20f));
+			Set(UI("Prev", swap.transform).AddComponent<SwapAnimal>(), ("dirrection", SwapAnimal.SwapDirrection.Prev), ("speed", 20f));
+
+			var shop = UI("FullVersion", canvas.transform);
+			shop.AddComponent<Button>();
+			shop.AddComponent<FullVersionButtonController>();
+			var info = ScriptableObject.CreateInstance<PopupInfo>();
+			info.Popup = FullVersionPrefab.transform;
+			Set(shop.AddComponent<PopupNavigationButton>(), ("_popupInfo", info), ("_useParentalGate", true));
+			Set(UI("YouTube", canvas.transform).AddComponent<YouTubeButton>(), ("_urlRu", "https://video.example/ru"), ("_urlEn", "https://video.example/en"));
+
+			var settings = UI("Settings", canvas.transform);
+			var sound = settings.AddComponent<MusicSoundSwitch>();
+			sound.SettingsPopup = UI("SettingsPopup", settings.transform, false);
+			sound.SwapButtons = swap;
+			sound.MusicOn = MakeSprite(); sound.MusicOff = MakeSprite(); sound.SoundOn = MakeSprite(); sound.SoundOff = MakeSprite();
+			sound.MusicButton = UI("Music", sound.SettingsPopup.transform).AddComponent<Button>();
+			sound.MusicImage = sound.MusicButton.gameObject.AddComponent<Image>();
+			sound.SoundButton = UI("Sound", sound.SettingsPopup.transform).AddComponent<Button>();
+			sound.SoundImage = sound.SoundButton.gameObject.AddComponent<Image>();
+			UI("Rate", sound.SettingsPopup.transform).AddComponent<AppRateButton>().LikeGameUrlAndroid = "https://store.example/app";
 		}
 
 		private static void Tile(AnimalSettings animal, Transform content, float x)

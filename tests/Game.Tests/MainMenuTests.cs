@@ -10,6 +10,8 @@ namespace Game.Tests
 {
 	public class MainMenuTests : HostTest
 	{
+		public override void Dispose() { base.Dispose(); ForgetStatics(); }
+
 		private static void Tap(AnimalButton tile) => tile.OnPointerClick(new PointerEventData(EventSystem.current));
 		private static bool Active(AnimalButton tile, string part) => Part(tile, part).activeInHierarchy;
 
@@ -90,6 +92,91 @@ namespace Game.Tests
 			Assert.Equal(id, Host.GetField<string>(popup, "_animalId"));
 			Assert.Null(Top<ParentalDialogController>());
 			Assert.False(Object.FindObjectOfType<PlayButton>());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WithEveryAnimalRestingTheFedUpPopupShowsTheSoonestCountdown()
+		{
+			Timer.AddTimerFromNow(Hungry, 600);
+			Timer.AddTimerFromNow(Resting, 300);
+			Launch(Settings());
+			Host.RunFor(0.5f);
+
+			var popup = Top<PopupController>();
+			Assert.NotNull(popup.GetComponentInChildren<AllFedUpTimerController>());
+			Assert.StartsWith("04:", popup.GetComponentInChildren<UnityEngine.UI.Text>().text);
+			Assert.True(PopupContainer.Instance.Shadow.gameObject.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void EscapeClosesOnlyTheTopPopup()
+		{
+			Timer.AddTimerFromNow(Hungry, 600);
+			Timer.AddTimerFromNow(Resting, 300);
+			Launch(Settings());
+			Host.RunFor(0.5f);
+			var fedUp = Top<PopupController>();
+			Tap(Tile(Locked));
+			Host.RunFor(0.5f);
+			var gate = Top<ParentalDialogController>();
+			Assert.NotNull(gate);
+
+			Input.PressKey(KeyCode.Escape);
+			Host.RunFor(0.5f);
+			Assert.False(gate);
+			Assert.Null(Top<FullVersionPopupController>());
+			Assert.True(fedUp);
+			Assert.True(PopupContainer.Instance.Shadow.gameObject.activeSelf);
+
+			Input.PressKey(KeyCode.Escape);
+			Host.Step(2);
+			Assert.False(fedUp);
+			Assert.False(PopupContainer.Instance.Shadow.gameObject.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void AfterAFeedingTheNewLevelPopupShowsTheAnimalItOpened()
+		{
+			Timer.AddTimerFromNow(Resting, 300);
+			Launch(Settings());
+			Object.FindObjectOfType<PlayButton>().OnPointerClick(null);
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name.StartsWith("Feeding"), 10f));
+
+			FeedGameplayContext.Instance.CompleteFeeding(120); // as the feeding scene does at its end
+			Project.SceneLoader.LoadScene("MainMenu", "LevelLoader", "ScreenLoader");
+			Assert.True(Host.RunUntil(() => Top<LevelPopupController>() != null, 10f));
+
+			var popup = Top<LevelPopupController>();
+			Assert.Equal("3", popup.transform.Find("Level").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(popup.transform.Find("Products2").gameObject.activeSelf);
+			Assert.Equal("berry", popup.transform.Find("Products2/Name0").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.False(FeedPlayerProgress.Instance.IsAnimalJustOpened(Locked));
+			Assert.True(Tile(Locked).IsReady);
+			Assert.True(Active(Tile(Hungry), "Timer"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void SettingsOpenBehindTheGateAndEscapeClosesThem()
+		{
+			Launch(Settings());
+			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
+			settings.OpenSettings();
+			Host.RunFor(0.5f);
+			Assert.False(settings.SettingsPopup.activeSelf);
+			Answer(Top<ParentalDialogController>(), 0);
+			Assert.True(settings.SettingsPopup.activeSelf);
+			Assert.False(settings.SwapButtons.activeSelf);
+
+			settings.MusicButton.onClick.Invoke();
+			Assert.Equal(1, PlayerPrefs.GetInt("music_mute"));
+			Input.PressKey(KeyCode.Escape);
+			Host.Step(2);
+			Assert.False(settings.SettingsPopup.activeSelf);
+			Assert.True(settings.SwapButtons.activeSelf);
 			Assert.Empty(Host.Exceptions);
 		}
 	}
