@@ -1,9 +1,12 @@
 // Stand-in for the Appodeal ads plug-in (AppodealAds.Unity.Api.Appodeal): there are no ad networks; once
-// initialized every ad type counts as loaded and an ad "plays" at once: show() raises the listener callbacks
-// in order (rewarded: shown, finished, closed; interstitial: shown, closed; banner: shown). Test hooks:
-// Initialized, ChildDirected, Shown (every ad shown: type and placement), BannerVisible.
+// initialized every ad type counts as loaded and an ad "plays" at once: show() posts the listener callbacks
+// to the player loop, which raises them in order on its next frame, after show() has returned as the
+// plug-in does (rewarded: shown, finished, closed; interstitial: shown, closed; banner: shown).
+// Test hooks: Initialized, ChildDirected, Shown (every ad shown: type and placement), BannerVisible;
+// all cleared by Host.Reset().
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
+using static UnityEngine.PluginCallback;
 
 namespace AppodealAds.Unity.Api
 {
@@ -24,6 +27,19 @@ namespace AppodealAds.Unity.Api
 		private static IInterstitialAdListener _interstitial;
 		private static IRewardedVideoAdListener _rewarded;
 		private static IBannerAdListener _banner;
+
+		static Appodeal()
+		{
+			UnityEngine.Host.ResetHooks += () =>
+			{
+				Initialized = ChildDirected = BannerVisible = false;
+				InitializedTypes = 0;
+				Shown.Clear();
+				_interstitial = null;
+				_rewarded = null;
+				_banner = null;
+			};
+		}
 
 		public static void setSmartBanners(bool value) { }
 		public static void disableNetwork(string network) { }
@@ -59,21 +75,14 @@ namespace AppodealAds.Unity.Api
 				return false;
 			Shown.Add((adType, placement));
 			UnityEngine.Debug.Log("Appodeal: show " + adType + " " + placement);
-			switch (adType)
+			if (adType == INTERSTITIAL)
+				Later(() => { _interstitial?.onInterstitialShown(); _interstitial?.onInterstitialClosed(); });
+			else if (adType == REWARDED_VIDEO)
+				Later(() => { _rewarded?.onRewardedVideoShown(); _rewarded?.onRewardedVideoFinished(1, "reward"); _rewarded?.onRewardedVideoClosed(true); });
+			else
 			{
-				case INTERSTITIAL:
-					_interstitial?.onInterstitialShown();
-					_interstitial?.onInterstitialClosed();
-					break;
-				case REWARDED_VIDEO:
-					_rewarded?.onRewardedVideoShown();
-					_rewarded?.onRewardedVideoFinished(1, "reward");
-					_rewarded?.onRewardedVideoClosed(true);
-					break;
-				default:
-					BannerVisible = true;
-					_banner?.onBannerShown();
-					break;
+				BannerVisible = true;
+				Later(() => _banner?.onBannerShown());
 			}
 			return true;
 		}

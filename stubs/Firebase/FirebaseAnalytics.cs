@@ -1,5 +1,6 @@
 // Stand-in for Firebase Analytics (Firebase.Analytics): events are written with UnityEngine.Debug.Log
 // and kept in FirebaseAnalytics.Logged (test hook) while collection is enabled; nothing is sent anywhere.
+// Host.Reset() (a new launch) clears it.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,6 +27,11 @@ namespace Firebase.Analytics
 		public static readonly List<LoggedEvent> Logged = new List<LoggedEvent>();
 		public static bool CollectionEnabled { get; private set; } = true;
 		public static string CurrentScreen { get; private set; }
+
+		static FirebaseAnalytics()
+		{
+			UnityEngine.Host.ResetHooks += () => { Logged.Clear(); CollectionEnabled = true; CurrentScreen = null; };
+		}
 
 		public sealed class LoggedEvent
 		{

@@ -1,5 +1,6 @@
 // Stand-in for Firebase Remote Config (Firebase.RemoteConfig): there is no server, so a fetch completes
 // at once with success and fetches the defaults the code set; activation makes them the values answered.
+// Host.Reset() (a new launch) forgets them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,7 +37,12 @@ namespace Firebase.RemoteConfig
 		private static Dictionary<string, object> _fetched;
 		private static Dictionary<string, object> _active = new Dictionary<string, object>();
 
-		public static ConfigInfo Info { get; } = new ConfigInfo();
+		public static ConfigInfo Info { get; private set; } = new ConfigInfo();
+
+		static FirebaseRemoteConfig()
+		{
+			UnityEngine.Host.ResetHooks += () => { _defaults.Clear(); _fetched = null; _active = new Dictionary<string, object>(); Info = new ConfigInfo(); };
+		}
 
 		public static void SetDefaults(IDictionary<string, object> defaults)
 		{

@@ -1,6 +1,7 @@
 // Stand-in for the local-notification plug-in (LocalNotification): nothing reaches the system; scheduled
 // notifications are logged and kept in Scheduled until cancelled or cleared, and Cancelled records the ids
-// cancelled one by one.
+// cancelled one by one. These are the device's state: they outlive Host.Reset() (a relaunch); a test
+// clears them itself.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

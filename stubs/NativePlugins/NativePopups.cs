@@ -1,6 +1,6 @@
 // Stand-in for the native popup plug-in (MobileNativeMessage, MobileNativeDialog, MNDialogResult): there is
 // no native UI; a popup is logged and kept as Last, and whoever plays the user answers it with Close() or
-// Answer(result), which raises OnComplete.
+// Answer(result), which raises OnComplete. Host.Reset() forgets Last.
 using System;
 
 public enum MNDialogResult { YES, NO }
@@ -10,6 +10,8 @@ public class MobileNativeMessage
 	public static MobileNativeMessage Last;
 	public readonly string Title, Message;
 	public event Action OnComplete;
+
+	static MobileNativeMessage() { UnityEngine.Host.ResetHooks += () => Last = null; }
 
 	public MobileNativeMessage(string title, string message)
 	{
@@ -30,6 +32,8 @@ public class MobileNativeDialog
 	public static MobileNativeDialog Last;
 	public readonly string Title, Message, Yes, No;
 	public event Action<MNDialogResult> OnComplete;
+
+	static MobileNativeDialog() { UnityEngine.Host.ResetHooks += () => Last = null; }
 
 	public MobileNativeDialog(string title, string message, string yes, string no)
 	{

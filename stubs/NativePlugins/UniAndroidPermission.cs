@@ -1,6 +1,7 @@
 // Stand-in for the UniAndroidPermission plug-in (UniAndroidPermission, AndroidPermission): there is no
 // Android permission system; the host or a test fills Granted (and NeverAsk for permissions the user
 // denied for good), and a request answers from those sets at once. Requested records every request.
+// These are the device's state: they outlive Host.Reset() (a relaunch); a test clears them itself.
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing). Billing is ALWAYS unpaid: initialization succeeds at
 // once, a purchase fails (OnPurchaseFailed), a restore finds nothing, no product has a receipt.
 // Only tests set it to paid: StoreBilling.PaidProductIds (empty by default) is a plain static set that
-// test code fills; no key, file, setting or environment variable reaches it.
+// test code fills; no key, file, setting or environment variable reaches it. Like a store account it
+// outlives Host.Reset() (a relaunch): the test that fills it clears it.
 using System;
 using System.Collections;
 using System.Collections.Generic;

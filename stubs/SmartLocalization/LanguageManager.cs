@@ -1,6 +1,7 @@
 // Stand-in for the SmartLocalization plug-in (LanguageManager, SmartCultureInfo): languages are the game's
 // own files in 002_Core/Resources/Localization: Languages.json lists the codes (the first is the default),
-// Language.<code>.json holds key -> text; both are read with Resources.Load<TextAsset>.
+// Language.<code>.json holds key -> text; both are read with Resources.Load<TextAsset>. Host.Reset()
+// (a new launch) drops the manager, so the next one starts on the default language.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Json;
@@ -17,6 +18,8 @@ namespace SmartLocalization
 	{
 		private static LanguageManager _instance;
 		public static LanguageManager Instance => _instance ?? (_instance = new LanguageManager());
+
+		static LanguageManager() { Host.ResetHooks += () => _instance = null; }
 
 		private readonly List<SmartCultureInfo> _languages = new List<SmartCultureInfo>();
 		private Dictionary<string, string> _texts = new Dictionary<string, string>();

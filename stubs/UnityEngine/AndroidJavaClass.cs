@@ -1,5 +1,6 @@
 // Stand-in for Unity's Java bridge (UnityEngine.AndroidJavaClass): this host is not Android, so there is no
-// Java class behind it; calls are logged and kept in Calls, and answer nothing (default value).
+// Java class behind it; calls are logged and kept in Calls (cleared by Host.Reset()), and answer nothing
+// (default value).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +9,8 @@ namespace UnityEngine
 	{
 		public static readonly List<string> Calls = new List<string>();
 		private readonly string _className;
+
+		static AndroidJavaClass() { Host.ResetHooks += () => Calls.Clear(); }
 
 		public AndroidJavaClass(string className)
 		{
