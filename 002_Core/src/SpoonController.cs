@@ -3,7 +3,7 @@
  * over the plate to drop the porridge there. OnTouchStarted reserves the spoon, and SetUnderPot
  * and SetAbovePlate record when the spoon is over the pan or the plate. OnTouchFinished either
  * sends the spoon back to its start or runs MoveToPlatePosition. That coroutine fills the plate,
- * empties the spoon, reports both spoon and plate as finished to the gameplay, and then hides the
+ * empties the spoon, reports the spoon as finished to the gameplay, and then hides the
  * spoon. The filled property keeps the porridge sprite, the pan and the analytics in step with
  * whether the spoon holds porridge.
  */
@@ -184,10 +184,8 @@ public class SpoonController : InteractableObjectController
         yield return StartCoroutine(MoveToPosition(startPosition, true));
         spriteRenderer.sortingLayerName = "InteractableObjects";
         MoveSpritesToLayer("InteractableObjects");
-        // Both the spoon and the plate are reported as finished; the gameplay advances only for
-        // the one whose Id matches its current object.
+        // Only the spoon is finished here; the plate finishes when it reaches the animal.
         Core.Gameplay.GameplayBase.Instance.FinishObject(this);
-        Core.Gameplay.GameplayBase.Instance.FinishObject(_plate);
         IsReserved = false;
         IsLocked = false;
         gameObject.SetActive(false);

@@ -235,6 +235,13 @@ namespace UnityEngine
 						.Where(f => !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
 				return list;
 			}
+			// Unity's serializer calls no constructor with parameters: a class without a parameterless one is made bare.
+			protected override JsonObjectContract CreateObjectContract(Type t)
+			{
+				var c = base.CreateObjectContract(t);
+				if (c.DefaultCreator == null && !t.IsAbstract) c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+				return c;
+			}
 			protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization s)
 			{
 				var p = base.CreateProperty(m, s);

@@ -1,0 +1,155 @@
+using AppodealAds.Unity.Api;
+using Core.Gameplay;
+using Project;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PorridgeTests : HostTest
+	{
+		private PorridgeScene.Objects S;
+		private Vector3 PanPos => S.Pan.transform.position;
+
+		/// <summary>The menu's play button for the Cow: the feeding context, then the scene through the loader.</summary>
+		private void Open()
+		{
+			PorridgeScene.BuildServices();
+			Host.Step();
+			PorridgeScene.Register();
+			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
+			SceneLoader.LoadScene(PorridgeScene.Scene, "LevelLoader", "ScreenLoader");
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == PorridgeScene.Scene && SceneLoader.CurrentRequest.IsDone, 10));
+			S = PorridgeScene.Last;
+		}
+
+		private static void Touch(Vector3 world, TouchPhase phase)
+		{
+			Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(world), phase = phase });
+			Host.Step();
+		}
+
+		/// <summary>A finger put down at the first point, moved through the others (resting at each), then lifted.</summary>
+		private static void Drag(params Vector3[] points)
+		{
+			Touch(points[0], TouchPhase.Began);
+			for (var p = 1; p < points.Length; p++)
+			{
+				for (var i = 1; i <= 10; i++) Touch(Vector3.Lerp(points[p - 1], points[p], i / 10f), TouchPhase.Moved);
+				Host.Step(30);
+			}
+			Touch(points[points.Length - 1], TouchPhase.Ended);
+		}
+
+		private static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 0.2f;
+
+		/// <summary>Both products into the pan; the pan's clips call their events (steam, porridge ready).</summary>
+		private void Cook()
+		{
+			foreach (var product in new[] { S.Milk, S.Oats })
+			{
+				Drag(product.transform.position, PanPos);
+				Assert.True(Host.RunUntil(() => !product.gameObject.activeSelf, 5));
+			}
+			var pan = S.Pan.GetComponent<Animator>();
+			Assert.Contains("Boil", pan.TriggersSet);
+			Host.Call(S.Steam, "StartSteam");
+			Assert.True(Host.RunUntil(() => pan.TriggersSet.Contains("Show"), 5));
+			Host.Call(S.Pan, "PorridgeReady");
+		}
+
+		/// <summary>The spoon into the pan, then over the plate; it fills the plate and goes away.</summary>
+		private void Scoop()
+		{
+			Drag(S.Spoon.transform.position, PanPos + new Vector3(0, 0.5f, 0), S.Plate.transform.position);
+			Assert.True(Host.RunUntil(() => !S.Spoon.gameObject.activeSelf, 5));
+		}
+
+		[Fact]
+		public void RightOrderFeedsTheAnimalSavesProgressAndAsksForWashing()
+		{
+			Open();
+			Cook();
+			Assert.True(S.SteamParticles.gameObject.activeSelf);
+			Scoop();
+			Assert.True(S.Plate.transform.Find("Porridge").gameObject.activeSelf);
+			// Nothing is finished until the plate reaches the animal.
+			Assert.False(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
+			Assert.True(S.Plate.gameObject.activeSelf);
+
+			Drag(S.Plate.transform.position, S.Animal.transform.position);
+			Assert.False(S.Plate.gameObject.activeSelf);
+			Assert.Equal(new[] { "Feed" }, S.Animal.GetComponent<Animator>().TriggersSet);
+			Assert.True(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
+			Assert.Equal(PorridgeScene.NextAnimal, FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
+
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Washing" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(S.Fireworks.EmittedCount > 0);
+			Assert.Equal(new[] { (Appodeal.INTERSTITIAL, (string)null) }, Appodeal.Shown);
+			Assert.Equal("ScreenLoader", SceneLoader.CurrentRequest.Title);
+
+			// What the next launch reads back.
+			PorridgeScene.ResetStatics();
+			var progress = FeedPlayerProgress.Instance;
+			Assert.Equal(new[] { PorridgeScene.Animal }, progress.animalsToFeed);
+			Assert.True(progress.IsAnimalOpened(PorridgeScene.NextAnimal));
+			Assert.True(progress.IsAnimalJustOpened(PorridgeScene.NextAnimal));
+			Assert.True(progress.IsProductJustOpened(PorridgeScene.NextProduct));
+			var rest = Timer.TimeRemains(PorridgeScene.Animal).TotalSeconds;
+			Assert.InRange(rest, 140, 160); // 160 s for one opened animal, less the seconds played since
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WrongProductFliesBackAndTheStepStays()
+		{
+			Open();
+			var milkBubble = S.Bubble.sprite;
+			var start = S.Oats.transform.position;
+			Drag(start, PanPos);
+			Assert.True(Host.RunUntil(() => !S.Oats.IsLocked && Near(S.Oats.transform.position, start), 5));
+			Assert.True(S.Oats.gameObject.activeSelf);
+			Assert.Same(milkBubble, S.Bubble.sprite);
+
+			Drag(S.Milk.transform.position, PanPos);
+			Assert.True(Host.RunUntil(() => !S.Milk.gameObject.activeSelf, 5));
+			Assert.NotSame(milkBubble, S.Bubble.sprite);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void IdleTimeShakesTheWantedObjectThenShowsTheHint()
+		{
+			Open();
+			Assert.True(Host.RunUntil(() => S.Milk.IsLocked, 10));
+			Assert.InRange(Time.timeSinceLevelLoad, 3f, 3.2f);
+			Assert.False(S.Oats.IsLocked);
+			Assert.Null(TutorialController.CurrentTutorial);
+
+			Assert.True(Host.RunUntil(() => TutorialController.CurrentTutorial != null, 10));
+			Assert.InRange(Time.timeSinceLevelLoad, 5f, 5.2f);
+			var hint = Assert.IsType<ProductTutorial>(TutorialController.CurrentTutorial);
+			Assert.Same(S.Milk.spriteRenderer.sprite, hint.GetComponent<SpriteRenderer>().sprite);
+			Assert.True(Host.RunUntil(() => Near(hint.transform.position, PanPos), 5));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PlateReleasedAwayFromTheAnimalGoesBackAndFeedsNothing()
+		{
+			Open();
+			Cook();
+			Scoop();
+			var start = S.Plate.transform.position;
+			Drag(start, new Vector3(2, -3, 0));
+			Assert.True(Host.RunUntil(() => !S.Plate.IsLocked && Near(S.Plate.transform.position, start), 5));
+			Host.RunFor(3f);
+			Assert.True(S.Plate.gameObject.activeSelf);
+			Assert.Empty(S.Animal.GetComponent<Animator>().TriggersSet);
+			Assert.False(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
+			Assert.Equal(PorridgeScene.Scene, SceneManager.GetActiveScene().name);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
