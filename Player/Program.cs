@@ -1,7 +1,7 @@
 // The start: does what Unity does when the game is launched and no more. It runs the
 // [RuntimeInitializeOnLoadMethod] methods, starts the stand-in servers and points the code's
-// server addresses at them, loads the first scene and runs the player loop until the scene list
-// that AppLoader asked for has loaded.
+// server addresses at them, loads the first scene (the consent scene, which goes on to the splash)
+// and runs the player loop until the scene list that AppLoader asked for has loaded.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,7 +19,7 @@ namespace Player
 			var game = typeof(AppInitializer).Assembly;
 			Scenes.Register();
 			Host.RunInitializers(game, beforeSceneLoad: true);
-			SceneManager.LoadScene(Scenes.Splash);
+			SceneManager.LoadScene(Scenes.Consent);
 			Host.Step();
 			Host.RunInitializers(game, beforeSceneLoad: false);
 

@@ -9,16 +9,80 @@ namespace Player
 {
 	public static class Scenes
 	{
+		public const string Consent = "Consent";
 		public const string Splash = "Splash";
 		public const string MainMenu = "MainMenu";
 		public const string SplashRequest = "Splash";
 
 		public static void Register()
 		{
+			Host.RegisterScene(Consent, () => BuildConsent());
 			Host.RegisterScene(Splash, () => BuildSplash());
 			foreach (var name in new[] { MainMenu, "Feeding", "FeedingPie", "Washing" })
 				Host.RegisterScene(name);
 		}
+
+		/// <summary>The consent scene: the services that start from the consent answer (the analytics
+		/// manager with Firebase, Remote Config, the Unity Analytics switch, the screen log) and
+		/// RalroLix.ConsentInitializer with its panel as a child: texts, agree and decline, the final
+		/// text with its close button, the Unity Analytics stage and the year picker (a scroll list
+		/// whose content the year generator fills and a vertical layout stacks).</summary>
+		public static RalroLix.ConsentInitializer BuildConsent()
+		{
+			var analytics = new GameObject("AnalyticsManager");
+			var firebase = analytics.AddComponent<FirebaseAnalyticsService>();
+			Host.SetField(analytics.AddComponent<AnalyticsManager>(), "_services", new List<AnalyticsService> { firebase });
+			new GameObject("RemoteConfig").AddComponent<RemoteConfig>();
+			new GameObject("UnityAnalyticsDisabler").AddComponent<UnityAnalyticsDisabler>();
+			var screen = new GameObject("ScreenAnalytics").AddComponent<ScreenAnalytics>();
+			Host.SetField(screen, "_screenName", "consent");
+			Host.SetField(screen, "_category", "consent");
+
+			var consent = new GameObject("ConsentInitializer").AddComponent<RalroLix.ConsentInitializer>();
+			var ui = Child(consent.gameObject, "ConsentUI");
+			var panel = ui.AddComponent<RalroLix.ConsentPanel>();
+			Host.SetField(panel, "_headerText", Label(ui, "Header"));
+			Host.SetField(panel, "_top", Child(ui, "Top").AddComponent<RectTransform>());
+			Host.SetField(panel, "_ageSceneTitle", "What year were you born?");
+			var stage1 = Child(ui, "Stage1");
+			Host.SetField(panel, "_stage1", stage1);
+			Host.SetField(panel, "_agreementText", Label(Child(stage1, "AgreementContent"), "Agreement"));
+			Host.SetField(panel, "_hintText", Label(stage1, "Hint"));
+			Host.SetField(panel, "_agreeButton", Press(stage1, "Agree"));
+			Host.SetField(panel, "_disagreeButton", Press(stage1, "Disagree"));
+			var privacy = Press(stage1, "PrivacyLink");
+			Host.SetField(panel, "_privacyLinkButton", privacy);
+			Host.SetField(panel, "_privacyLinkText", Label(privacy.gameObject, "Text"));
+			var stage2 = Child(ui, "Stage2");
+			Host.SetField(panel, "_stage2", stage2);
+			Host.SetField(panel, "_finalText", Label(stage2, "Final"));
+			Host.SetField(panel, "_closeButton", Press(stage2, "Close"));
+			var stageUnity = Child(ui, "StageUnity");
+			Host.SetField(panel, "_stageUnity", stageUnity);
+			Host.SetField(panel, "_unityText", Label(stageUnity, "Text"));
+			Host.SetField(panel, "_unityPrivacyButton", Press(stageUnity, "UnityPrivacy"));
+			Host.SetField(panel, "_unityNextButton", Press(stageUnity, "Next"));
+			Host.SetField(panel, "_alreadyDisabledUnitySDKText", Label(stageUnity, "AlreadyDisabled"));
+			var stageAge = Child(ui, "StageAge");
+			Host.SetField(panel, "_stageAge", stageAge);
+			var years = Child(stageAge, "Years");
+			years.AddComponent<RectTransform>().sizeDelta = new Vector2(600, 900);
+			var content = Child(years, "Content");
+			years.AddComponent<ScrollRect>().content = content.AddComponent<RectTransform>();
+			Host.SetField(content.AddComponent<RalroLix.ConsentYearGenerator>(), "_textObject", Label(content, "Year"));
+			content.AddComponent<VerticalLayoutGroup>();
+			years.AddComponent<RalroLix.ConsentScrollSnap>();
+			return consent;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+		private static Text Label(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
+		private static Button Press(GameObject parent, string name) => Child(parent, name).AddComponent<Button>();
 
 		/// <summary>The splash scene: AppInitializer, a disabled AppLoader that asks for the menu, the
 		/// progress bar, the background and the sound manager.</summary>

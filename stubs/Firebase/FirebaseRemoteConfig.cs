@@ -1,5 +1,6 @@
 // Stand-in for Firebase Remote Config (Firebase.RemoteConfig): there is no server, so a fetch completes
-// at once with success and fetches the defaults the code set; activation makes them the values answered.
+// at once with success and fetches the defaults the code set, overlaid by ServerValues (what the
+// console holds; set by the host or a test); activation makes them the values answered.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,6 +38,7 @@ namespace Firebase.RemoteConfig
 		private static Dictionary<string, object> _active = new Dictionary<string, object>();
 
 		public static ConfigInfo Info { get; } = new ConfigInfo();
+		public static readonly Dictionary<string, object> ServerValues = new Dictionary<string, object>();
 
 		public static void SetDefaults(IDictionary<string, object> defaults)
 		{
@@ -48,6 +50,8 @@ namespace Firebase.RemoteConfig
 		public static Task FetchAsync()
 		{
 			_fetched = new Dictionary<string, object>(_defaults);
+			foreach (var pair in ServerValues)
+				_fetched[pair.Key] = pair.Value;
 			Info.LastFetchStatus = LastFetchStatus.Success;
 			Info.FetchTime = DateTime.Now;
 			return Task.CompletedTask;

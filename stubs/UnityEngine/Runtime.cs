@@ -283,7 +283,7 @@ namespace UnityEngine
 
 	/// <summary>Assets are looked up first among those the host registered, then as files under the
 	/// folder Resources beside the program: a TextAsset from any file of that name, a ScriptableObject
-	/// from a .json file of its serialized fields.</summary>
+	/// from a .json file of its serialized fields (one that refers to another asset holds its path).</summary>
 	public static class Resources
 	{
 		public static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -305,6 +305,9 @@ namespace UnityEngine
 				if (actual.IsAbstract) return null;
 				var so = ScriptableObject.CreateInstance(actual);
 				JsonUtility.FromJsonOverwrite(json, so);
+				foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(json).Properties())
+					if (p.Value.Type == Newtonsoft.Json.Linq.JTokenType.String && actual.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f && typeof(Object).IsAssignableFrom(f.FieldType))
+						f.SetValue(so, Load((string)p.Value, f.FieldType));
 				so.name = Path.GetFileNameWithoutExtension(file);
 				return so;
 			}

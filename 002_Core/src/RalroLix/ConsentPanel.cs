@@ -63,7 +63,7 @@ namespace RalroLix
 			bool playerInEU=false, 
 			bool playerInUSA=false)
 		{
-			_scroll = this.gameObject.GetComponentInChildren<ConsentScrollSnap>();
+			_scroll = this.gameObject.GetComponentInChildren<ConsentScrollSnap>(true);
 			_config = config;
 			_playerInUSA = playerInUSA;
 

@@ -1,0 +1,193 @@
+using System;
+using Firebase.Analytics;
+using Player;
+using Project.Dialogs;
+using RalroLix;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.ConsentScene;
+
+namespace Game.Tests
+{
+	public class ConsentTests : HostTest
+	{
+		private const string Open = "/consent/open?project=animal-feeding", Yes = "/consent/consent?project=animal-feeding&answer=YES";
+		private readonly Servers.StubServer _server = Servers.StubServer.Start();
+
+		public ConsentTests()
+		{
+			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
+			NewProcess();
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			NewProcess();
+			_server.Dispose();
+		}
+
+		private static string Scene => SceneManager.GetActiveScene().name;
+		private bool Reported(int count) => Host.RunUntil(() => _server.Geo.ConsentReports.Count >= count, 5f);
+
+		private static bool PanelShownUntil(ConsentPanel panel, string scene)
+		{
+			var shown = false;
+			Assert.True(Host.RunUntil(() => { shown |= panel && panel.gameObject.activeSelf; return Scene == scene; }, 5f));
+			return shown;
+		}
+
+		[Fact]
+		public void EuPlayerPicksAnAdultYearAndAgrees()
+		{
+			_server.Geo.Country = "DE";
+			FirebaseAnalytics.SetAnalyticsCollectionEnabled(false); // so the answer is seen to turn it on
+			var panel = Launch();
+
+			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
+			Assert.True(Part<GameObject>(panel, "_stageAge").activeSelf);
+			Assert.Equal("What year were you born?", Part<Text>(panel, "_headerText").text);
+			PickYear(panel, 1990);
+			Assert.True(Part<GameObject>(panel, "_stage1").activeSelf);
+			Assert.Equal("Before you play", Part<Text>(panel, "_headerText").text);
+			Assert.StartsWith("This game is made for young children.", Part<Text>(panel, "_agreementText").text);
+
+			Click(panel, "_agreeButton");
+			Assert.Equal("Thank you! You can change your answer at any time in the settings of the game or of Android.", Part<Text>(panel, "_finalText").text);
+			Click(panel, "_closeButton");
+			Host.Step();
+
+			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
+			Assert.Equal(1990, Consent.GetPlayerYear());
+			Assert.True(FirebaseAnalytics.CollectionEnabled);
+			Assert.Equal(Scenes.Splash, Scene);
+			Assert.True(Reported(2));
+			Assert.Equal(new[] { Open, Yes }, _server.Geo.ConsentReports);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void EuPlayerAgedThirteenIsDeclinedWithoutBeingAsked()
+		{
+			_server.Geo.Country = "FR";
+			var panel = Launch();
+			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
+
+			PickYear(panel, DateTime.Now.Year - 13);
+			Host.Step();
+
+			Assert.Equal(ConsentState.REJECTED, Consent.GetConsentState());
+			Assert.Equal(Scenes.Splash, Scene);
+			Assert.True(Reported(2));
+			Assert.Equal("/consent/consent?project=animal-feeding&answer=NO", _server.Geo.ConsentReports[1]);
+		}
+
+		[Fact]
+		public void PlayerOutsideEuAgreesWithoutThePanelAndTheMenuReadsRemoteConfig()
+		{
+			_server.Geo.Country = "US";
+			Firebase.RemoteConfig.FirebaseRemoteConfig.ServerValues["parent_control"] = false;
+			Firebase.RemoteConfig.FirebaseRemoteConfig.ServerValues["YoutubeButton"] = false;
+			var panel = Launch();
+
+			Assert.False(PanelShownUntil(panel, Scenes.Splash));
+			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
+			Assert.True(ConsentInitializer.PlayerInUSA);
+			Assert.False(FirebaseAnalytics.CollectionEnabled);
+			Assert.True(Reported(1));
+			Assert.Equal(new[] { Yes }, _server.Geo.ConsentReports);
+
+			var youTube = BuildYouTubeButton();
+			Host.Step();
+			Assert.False(youTube.gameObject.activeSelf);
+			var passed = false;
+			ParentalGateManager.Show(() => passed = true);
+			Assert.True(passed);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void LaterLaunchReusesTheKeptAnswerWithoutThePanel()
+		{
+			_server.Geo.Country = "DE";
+			AgreeAsAdult(Launch());
+			Assert.True(Reported(2));
+
+			Relaunch();
+			NewProcess();
+			var panel = Launch();
+
+			Assert.False(PanelShownUntil(panel, Scenes.Splash));
+			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
+			Assert.True(Reported(3));
+			Assert.Equal(new[] { Open, Yes, Yes }, _server.Geo.ConsentReports);
+		}
+
+		[Fact]
+		public void SecondLaunchInTheSameRunLoadsTheSubsequentScene()
+		{
+			_server.Geo.Country = "DE";
+			AgreeAsAdult(Launch());
+			Assert.True(Reported(2));
+
+			Relaunch();
+			Assert.False(PanelShownUntil(Launch(), Scenes.MainMenu));
+
+			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
+			Host.RunFor(1f);
+			Assert.Equal(2, _server.Geo.ConsentReports.Count);
+		}
+
+		[Fact]
+		public void ConsentButtonInSettingsReopensThePanelToChangeTheAnswer()
+		{
+			_server.Geo.Country = "BR";
+			Launch();
+			Assert.True(Host.RunUntil(() => Scene == Scenes.Splash, 5f));
+			var button = Host.GetField<GameObject>(BuildConsentButton(), "_consentDefault");
+			Assert.True(button.activeSelf);
+
+			Host.Call(UnityEngine.Object.FindObjectOfType<ConsentStatus>(), "Change");
+			Host.Step();
+			var panel = Panel();
+			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
+			Assert.True(Part<GameObject>(panel, "_stageUnity").activeSelf);
+			Assert.False(Part<GameObject>(panel, "_stage1").activeSelf);
+
+			Host.Call(panel, "ClickOnUnityPrivacy");
+			Assert.True(Host.RunUntil(() => Part<Button>(panel, "_unityNextButton").gameObject.activeSelf, 3f));
+			Click(panel, "_unityNextButton");
+			Click(panel, "_closeButton");
+			Host.Step();
+
+			Assert.Equal(ConsentState.REJECTED, Consent.GetConsentState());
+			Assert.Equal(Scenes.MainMenu, Scene);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WithTheGeoServiceDownInternetCheckerLetsTheGameGoOn()
+		{
+			_server.Geo.Country = "US";
+			_server.Geo.Down = true;
+			Launch();
+
+			Assert.True(Host.RunUntil(() => Scene == Scenes.Splash, 5f));
+			Assert.Equal(ConsentState.UNKNOWN, Consent.GetConsentState());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<InternetChecker>());
+			Host.RunFor(12f);
+			Assert.Equal(ConsentState.UNKNOWN, Consent.GetConsentState());
+
+			_server.Geo.Down = false;
+			Assert.True(Host.RunUntil(() => Consent.GetConsentState() == ConsentState.APPROVED, 30f));
+			Host.Step();
+			Assert.Null(UnityEngine.Object.FindObjectOfType<InternetChecker>());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<ConsentInitializer>());
+			Assert.False(FirebaseAnalytics.CollectionEnabled);
+			Assert.Equal(Scenes.Splash, Scene);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
