@@ -147,6 +147,7 @@ namespace Game.Tests
 			Launch();
 			Assert.True(Host.RunUntil(() => Scene == Scenes.Splash, 5f));
 			var button = Host.GetField<GameObject>(BuildConsentButton(), "_consentDefault");
+			Host.Step();
 			Assert.True(button.activeSelf);
 
 			Host.Call(UnityEngine.Object.FindObjectOfType<ConsentStatus>(), "Change");
