@@ -55,6 +55,8 @@ namespace Game.Tests
 			const BindingFlags F = BindingFlags.Static | BindingFlags.NonPublic;
 			typeof(FeedPlayerProgress).GetField("_instance", F).SetValue(null, null);
 			typeof(FeedGameplayContext).GetField("_instance", F).SetValue(null, null);
+			typeof(RemoteConfig).GetField("_activated", F).SetValue(null, false);
+			typeof(RemoteConfig).GetField("_fetched", F).SetValue(null, false);
 			((Dictionary<string, DateTime>)typeof(Core.Gameplay.Timer).GetField("_cachedTimers", F).GetValue(null)).Clear();
 		}
 
