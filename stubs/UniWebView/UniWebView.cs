@@ -54,6 +54,7 @@ public class UniWebView : MonoBehaviour
 		Host.BeginIO();
 		var task = Fetch(UrlMap.Map(url));
 		task.ContinueWith(_ => Host.EndIO());
+		yield return null; // like a real web view, it reports on a later frame, never inside Load
 		yield return new WaitUntil(() => task.IsCompleted);
 		if (task.IsFaulted)
 		{
