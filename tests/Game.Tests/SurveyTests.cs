@@ -91,9 +91,7 @@ namespace Game.Tests
 		[Fact]
 		public void WithNoServerTheSurveyFailsAndTheGameGoesOn()
 		{
-			var gone = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", gone.UrlMap);
-			gone.Dispose();
+			Environment.SetEnvironmentVariable("STUB_URL_MAP", "https://survey.example:443=http://127.0.0.1:1/survey");
 			SurveyScene.Build();
 			Host.Step(30);
 			Assert.False(PlayerPrefs.HasKey(Token));
