@@ -54,6 +54,7 @@ public class UniWebView : MonoBehaviour
 		Host.BeginIO();
 		var task = Fetch(UrlMap.Map(url));
 		task.ContinueWith(_ => Host.EndIO());
+		yield return null; // the plug-in reports a page on a later frame, never inside Load
 		yield return new WaitUntil(() => task.IsCompleted);
 		if (task.IsFaulted)
 		{

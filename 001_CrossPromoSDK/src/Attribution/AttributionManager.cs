@@ -1,11 +1,12 @@
 /*
  * Reports an ad's lifecycle to the attribution endpoints as a chain of ids. The fill request
  * yields FillID; the fill sends it and yields ViewID; the view sends that and yields ClickID; the
- * click sends that. The calls must run in this order, each after the previous one completes, or
- * the next call posts a null id. Each id is written onto the advertisement itself, so that object
- * carries the state between calls.
+ * click sends that. Each call waits until the advertisement's previous call has completed, so it
+ * posts the id that call returned. Each id is written onto the advertisement itself, so that
+ * object carries the state between calls.
  */
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.Networking;
@@ -24,14 +25,12 @@ namespace CrossPromoSDK.Attribution
 	{
 		public static IAsyncOperation SendFillRequest(IAdvertisement advertisement)
 		{
-			var fillRequestParams = new FillRequestParams
+			return InTurn(advertisement, () => FillAPI.CreateFillRequest(new FillRequestParams
 			{
 				adType = advertisement.Type,
 				creativeId = advertisement.Creative._id,
 				isCached = advertisement.IsLoadedFromCache,
-			};
-
-			return FillAPI.CreateFillRequest(fillRequestParams).Then( (fillRes) =>
+			})).Then( (fillRes) =>
 			{
 				advertisement.FillID = fillRes.fillRequestId;
 			});
@@ -39,15 +38,13 @@ namespace CrossPromoSDK.Attribution
 
 		public static IAsyncOperation SendFill(IAdvertisement advertisement)
 		{
-			var fillParams = new FillParams
+			return InTurn(advertisement, () => FillAPI.CreateFill(new FillParams
 			{
 				adType = advertisement.Type,
 				creativeId = advertisement.Creative._id,
 				fillRequestId = advertisement.FillID,
 				isCached = advertisement.IsLoadedFromCache,
-			};
-
-			return FillAPI.CreateFill(fillParams).Then( (fillRes) =>
+			})).Then( (fillRes) =>
 			{
 				advertisement.ViewID = fillRes.viewId;
 			});
@@ -55,14 +52,12 @@ namespace CrossPromoSDK.Attribution
 
 		public static IAsyncOperation SendView(IAdvertisement advertisement)
 		{
-			var viewParams = new ViewParams
+			return InTurn(advertisement, () => ViewAPI.CreateView(new ViewParams
 			{
 				adType = advertisement.Type,
 				creativeId = advertisement.Creative._id,
 				viewId = advertisement.ViewID
-			};
-
-			return ViewAPI.CreateView(viewParams).Then( (fillRes) =>
+			})).Then( (fillRes) =>
 			{
 				advertisement.ClickID = fillRes.clickId;
 			});
@@ -74,14 +69,30 @@ namespace CrossPromoSDK.Attribution
 		/// </summary>
 		public static UnityFx.Async.IAsyncOperation<ClickResult> SendClick(IAdvertisement advertisement)
 		{
-			var clickParams = new ClickParams
+			return InTurn(advertisement, () => ClickAPI.CreateClick(new ClickParams
 			{
 				adType = advertisement.Type,
 				creativeId = advertisement.Creative._id,
 				clickId = advertisement.ClickID,
-			};
+			}));
+		}
 
-			return ClickAPI.CreateClick(clickParams);
+		static readonly Dictionary<IAdvertisement, IAsyncOperation> LastReport = new Dictionary<IAdvertisement, IAsyncOperation>();
+
+		// An advertisement's reports go out one after another: each is built and sent once the one
+		// before has settled and stored its id.
+		static IAsyncOperation<T> InTurn<T>(IAdvertisement advertisement, Func<IAsyncOperation<T>> send)
+		{
+			var result = new AsyncCompletionSource<T>();
+			IAsyncOperation previous;
+			LastReport.TryGetValue(advertisement, out previous);
+			LastReport[advertisement] = result;
+			(previous ?? AsyncResult.FromResult(0)).AddCompletionCallback(_ => send().AddCompletionCallback(op =>
+			{
+				if (op.IsCompletedSuccessfully) result.TrySetResult(((IAsyncOperation<T>)op).Result);
+				else result.TrySetException(op.Exception);
+			}));
+			return result;
 		}
 	}
 }

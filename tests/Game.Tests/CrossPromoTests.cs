@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CrossPromoSDK.Auth;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class CrossPromoTests : HostTest
+	{
+		readonly Servers.StubServer _server = Servers.StubServer.Start();
+		Servers.AdServer Ads => _server.Ads;
+		readonly List<string> _errors = new List<string>();
+		AdsResult? _result;
+
+		public CrossPromoTests()
+		{
+			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
+			Application.logMessageReceived += OnLog;
+			CrossPromoScene.ColdStart();
+		}
+
+		void OnLog(string message, string stack, LogType type) { if (type == LogType.Error || type == LogType.Exception) _errors.Add(message); }
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnLog;
+			base.Dispose();
+			_server.Dispose();
+		}
+
+		/// <summary>The reply of the step before that issued the id this report sent (fill-request → fill → view → click).</summary>
+		Servers.AdServer.Report IssuedBy(IEnumerable<Servers.AdServer.Report> step, Servers.AdServer.Report report) =>
+			Assert.Single(step, r => r.Reply == report.SentId && r.CreativeId == report.CreativeId);
+
+		[Fact]
+		public void ShowWaitsBehindThePreloaderDisplaysAnAdReportsTheViewAndACloseCallsBackShown()
+		{
+			var manager = CrossPromoScene.BuildServices();
+			manager.Show(r => _result = r);
+			Assert.Equal(0f, Time.timeScale);
+
+			var preloaderSeen = false;
+			Assert.True(CrossPromoScene.RunRealtime(() => { preloaderSeen |= CrossPromoScene.PreloaderShown(); return CrossPromoScene.ShownAd() != null; }, 10f));
+			Assert.True(preloaderSeen);
+			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Views.Count == 1 && !CrossPromoScene.PreloaderShown(), 5f));
+			var view = Ads.Views.Single();
+			var fill = IssuedBy(Ads.Fills, view);
+			IssuedBy(Ads.FillRequests, fill);
+			Assert.Contains("uniwebview://click", CrossPromoScene.ShownAd().Content);
+			Assert.Null(_result);
+
+			CrossPromoScene.ShownAd().ReceiveMessage("uniwebview://close");
+			Assert.Equal(AdsResult.SHOWN, _result);
+			Assert.Equal(1f, Time.timeScale);
+			Host.Step(2);
+			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Empty(Ads.Clicks);
+			Assert.Empty(Host.OpenedUrls);
+			Assert.Empty(_errors);
+		}
+
+		[Fact]
+		public void AClickOnACachedAdPostsTheClickAndOpensTheStoreLink()
+		{
+			var manager = CrossPromoScene.BuildServices();
+			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Fills.Count >= 2, 10f));
+
+			manager.Show(r => _result = r);
+			var ad = CrossPromoScene.ShownAd();
+			Assert.NotNull(ad);
+			Assert.False(CrossPromoScene.PreloaderShown());
+			ad.ReceiveMessage("uniwebview://click");
+			Assert.Equal(AdsResult.SHOWN, _result);
+			Assert.Equal(1f, Time.timeScale);
+
+			Assert.True(CrossPromoScene.RunRealtime(() => Host.OpenedUrls.Count > 0, 5f));
+			var click = Ads.Clicks.Single();
+			IssuedBy(Ads.Views, click);
+			Assert.StartsWith("https://store.example/apps/", click.Reply);
+			Assert.Equal(click.Reply, Host.OpenedUrls.Single());
+			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Empty(_errors);
+		}
+
+		[Fact]
+		public void ASecondLaunchSignsInWithTheSavedConsumerToken()
+		{
+			CrossPromoScene.BuildServices();
+			Assert.True(CrossPromoScene.RunRealtime(() => PlayerPrefs.HasKey(CrossPromoAuthorization.ConsumerTokenKey), 10f));
+			var token = PlayerPrefs.GetString(CrossPromoAuthorization.ConsumerTokenKey);
+
+			Relaunch();
+			CrossPromoScene.ColdStart();
+			CrossPromoScene.BuildServices();
+			Assert.True(CrossPromoScene.RunRealtime(() => Ads.AuthRequests.Count == 2 && Ads.Requests.Count(p => p == "/remote-config") == 2, 10f));
+
+			var (first, second) = (Ads.AuthRequests.First(), Ads.AuthRequests.Last());
+			Assert.Null(first.ConsumerToken);
+			Assert.True(first.FirstOpen);
+			Assert.Equal(token, second.ConsumerToken);
+			Assert.False(second.FirstOpen);
+			Assert.Equal(token, PlayerPrefs.GetString(CrossPromoAuthorization.ConsumerTokenKey));
+			Assert.Empty(_errors);
+		}
+
+		[Fact]
+		public void WithTheServerDownShowCallsBackFailedWithinItsTimeoutAndTheGameGoesOn()
+		{
+			using (var closed = Servers.StubServer.Start()) Environment.SetEnvironmentVariable("STUB_URL_MAP", closed.UrlMap);
+			var manager = CrossPromoScene.BuildServices();
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			manager.Show(r => _result = r);
+
+			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 16f));
+			Assert.True(clock.Elapsed.TotalSeconds < 16);
+			Assert.Equal(AdsResult.FAILED, _result);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(CrossPromoScene.RunRealtime(() => !CrossPromoScene.PreloaderShown(), 1f));
+			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WhenNoCreativePageLoadsShowCallsBackFailed()
+		{
+			using (var closed = Servers.StubServer.Start())
+				lock (Ads.RemoteConfig) Ads.RemoteConfig["containerUrl"] = closed.BaseUrl + "/containers";
+			var manager = CrossPromoScene.BuildServices();
+			manager.Show(r => _result = r);
+
+			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 16f));
+			Assert.Equal(AdsResult.FAILED, _result);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(Ads.PagesServed);
+			Assert.Equal(3, Ads.FillRequests.Count);
+			Assert.Empty(Ads.Fills);
+			Assert.Null(CrossPromoScene.ShownAd());
+		}
+
+		[Fact]
+		public void APaidFullVersionSkipsTheAd()
+		{
+			StoreBilling.PaidProductIds.Add("FullVersion");
+			try
+			{
+				var manager = CrossPromoScene.BuildServices();
+				Host.Step(2);
+				manager.Show(r => _result = r);
+				Assert.Equal(AdsResult.SHOWN, _result);
+				Assert.Equal(1f, Time.timeScale);
+				Assert.True(CrossPromoScene.RunRealtime(() => Ads.Fills.Count >= 2, 10f));
+				Assert.Null(CrossPromoScene.ShownAd());
+				Assert.Empty(Ads.Views);
+				Assert.Empty(_errors);
+			}
+			finally { StoreBilling.PaidProductIds.Clear(); }
+		}
+
+		[Fact]
+		public void TheDemoScreenLoadsFromOneButtonAndShowsFromTheOther()
+		{
+			var demo = CrossPromoScene.BuildDemo();
+			var load = Host.GetField<Button>(demo, "_loadButton");
+			var show = Host.GetField<Button>(demo, "_showButton");
+			Assert.False(show.interactable);
+
+			load.OnPointerClick(null);
+			Assert.True(CrossPromoScene.RunRealtime(() => show.interactable, 10f));
+			show.OnPointerClick(null);
+			Assert.NotNull(CrossPromoScene.ShownAd());
+			Assert.False(show.interactable);
+			Assert.False(EventSystem.current);
+
+			CrossPromoScene.ShownAd().ReceiveMessage("uniwebview://close");
+			Assert.True(EventSystem.current);
+			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Views.Count == 1, 5f));
+			Assert.Empty(_errors);
+		}
+	}
+}
