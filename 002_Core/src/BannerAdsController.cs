@@ -11,7 +11,7 @@ public class BannerAdsController : MonoBehaviour
     [SerializeField] private List<BannerSceneInfo> _bottomBannersScenes;
     [SerializeField] private List<BannerSceneInfo> _topBannersScenes;
 
-    private AdsType _adsType;
+    private AdsType _adsType = AdsType.None;
 
     private string _placement = string.Empty;
 

@@ -37,6 +37,8 @@ namespace Game.Tests
 			typeof(FeedPlayerProgress).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			((Dictionary<string, System.DateTime>)typeof(Timer).GetField("_cachedTimers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			AppodealAds.Unity.Api.Appodeal.Shown.Clear();
+			foreach (var (t, f) in new[] { (typeof(IAPController), "m_StoreController"), (typeof(IAPController), "m_StoreExtensionProvider"), (typeof(IAPSettings), "_instance") })
+				t.GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		private static T Asset<T>(string name, params (string field, object value)[] fields) where T : ScriptableObject
@@ -57,7 +59,6 @@ namespace Game.Tests
 		public static void BuildServices()
 		{
 			ResetStatics();
-			Host.RegisterResource("IAPs", Asset<IAPSettings>("IAPs", ("IAPList", new List<IAPInfo> { Asset<IAPInfo>("FullVersion", ("name", "FullVersion")) })));
 			var cow = AnimalAsset(Animal, true);
 			var pig = AnimalAsset(NextAnimal, false);
 			var milk = Item("Milk", true);

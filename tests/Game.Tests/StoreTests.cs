@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using System.Linq;
+using AppodealAds.Unity.Api;
+using Core.Services;
+using Project;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StoreTests : HostTest
+	{
+		private const string Premium = PorridgeScene.NextAnimal;
+		private readonly List<string> _log = new List<string>(), _passed = new List<string>(), _restored = new List<string>();
+
+		public StoreTests() { Application.logMessageReceived += OnLog; }
+		private void OnLog(string message, string stack, LogType type) => _log.Add(message);
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnLog;
+			StoreBilling.PaidProductIds.Clear();
+			Application.platform = RuntimePlatform.LinuxPlayer;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			base.Dispose();
+		}
+
+		private sealed class AdsListener : IAdsListener
+		{
+			public readonly List<string> States = new List<string>();
+			public void OnAdsStarted(AdsType adsType, string adsState) => States.Add("started " + adsState);
+			public void OnAdsCompleted(AdsType adsType, string adsState) => States.Add(adsState);
+		}
+
+		/// <summary>The start scene's kept objects (their Start runs: the store initializes), listening
+		/// to the purchase events; then the MainMenu scene when asked for.</summary>
+		private void Launch(bool menu = true)
+		{
+			StoreScene.BuildServices();
+			IAPController.Instance.AddOnPurchasedPassListener(_passed.Add);
+			IAPController.Instance.AddOnRestoreListener(_restored.Add);
+			Host.Step();
+			if (!menu) return;
+			SceneManager.LoadScene(StoreScene.Menu);
+			Host.Step(2);
+		}
+
+		private static T Popup<T>() where T : Component
+		{
+			T popup = null;
+			Assert.True(Host.RunUntil(() => (popup = PopupContainer.Instance.GetComponentInChildren<T>()) != null, 2));
+			return popup;
+		}
+
+		private static FullVersionPopupController OpenShop()
+		{
+			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.FullVersion, null, true);
+			return Popup<FullVersionPopupController>();
+		}
+
+		/// <summary>The parental gate that a purchase or an ad opens: the sum it asks for, as the parent reads it.</summary>
+		private static (ParentalDialogController gate, int answer) Gate()
+		{
+			var gate = Popup<ParentalDialogController>();
+			var task = gate.GetComponentInChildren<Text>();
+			Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(task.text), 1));
+			var terms = task.text.TrimEnd('?', '=').Split('+');
+			return (gate, int.Parse(terms[0]) + int.Parse(terms[1]));
+		}
+
+		private static bool Opened(string animal) => FeedPlayerProgress.Instance.IsAnimalOpened(animal);
+
+		[Fact]
+		public void BuyingAsShippedFailsBehindTheGateAndNothingOpens()
+		{
+			Launch();
+			var shop = OpenShop();
+			shop.GetComponentInChildren<IAPBuyItem>().BuyItem();
+			var (gate, answer) = Gate();
+			gate.ProcessParental(answer + 1);
+			Host.RunFor(1);
+			Assert.True(gate);
+			Assert.DoesNotContain(_log, l => l.StartsWith("Purchasing product"));
+
+			gate.ProcessParental(answer);
+			Assert.False(gate);
+			Assert.Contains("Purchasing product asychronously: 'FullVersion'", _log);
+			Assert.Contains(_log, l => l.StartsWith("OnPurchaseFailed: FAIL. Product: 'FullVersion'"));
+			Assert.Empty(_passed);
+			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
+			Assert.False(PlayerPrefs.HasKey("IAPFullVersion"));
+			Assert.False(Opened(Premium));
+			Assert.True(shop);
+
+			// Restore: this platform (like Google Play) has no restore call; it answers "fail" as at start, and nothing is owned.
+			shop.GetComponentInChildren<IAPRestoreButton>().Restore();
+			Assert.Equal(new[] { "fail", "fail" }, _restored);
+			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
+			Assert.True(AdsManager.Instance.ShowAds(AdsType.Intersitial));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PayingClosesTheShopAndRemovesTheBanner()
+		{
+			Launch();
+			Assert.Equal(StoreScene.PanelBannerY, StoreScene.Panel.anchoredPosition.y);
+			var shop = OpenShop();
+			StoreBilling.PaidProductIds.Add("FullVersion");
+			shop.GetComponentInChildren<IAPBuyItem>().BuyItem();
+			var (gate, answer) = Gate();
+			gate.ProcessParental(answer);
+
+			Assert.Equal(new[] { "FullVersion" }, _passed);
+			Assert.Equal(1, PlayerPrefs.GetInt("IAPFullVersion"));
+			Assert.False(shop);
+			Assert.False(Appodeal.BannerVisible);
+			Assert.Equal(StoreScene.PanelY, StoreScene.Panel.anchoredPosition.y);
+			Assert.True(Opened(Premium));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WithTheFullVersionOwnedEveryAnimalIsOpenAndNoAdShows()
+		{
+			StoreBilling.PaidProductIds.Add("FullVersion");
+			Launch();
+			Assert.All(GameplaySettings.Instance.feedGameplaySettings.animals, a => Assert.True(Opened(a.AnimalId)));
+			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(PorridgeScene.NextProduct));
+			Assert.Null(Object.FindObjectOfType<BannerAdsController>());
+			Assert.Equal(StoreScene.PanelY, StoreScene.Panel.anchoredPosition.y);
+			foreach (var type in new[] { AdsType.Intersitial, AdsType.Reward, AdsType.BannerBottom, AdsType.BannerTop })
+				Assert.False(AdsManager.Instance.ShowAds(type));
+			Assert.Empty(Appodeal.Shown);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RestoreOnAppleAsksTheStoreAgain()
+		{
+			Application.platform = RuntimePlatform.IPhonePlayer;
+			Launch(menu: false);
+			Assert.Equal(new[] { "success" }, _restored); // at start: the store finds nothing
+			Assert.Empty(_passed);
+			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
+
+			StoreBilling.PaidProductIds.Add("FullVersion"); // bought on another device
+			new GameObject("RestoreButton").AddComponent<IAPRestoreButton>().Restore();
+			Assert.Equal(new[] { "FullVersion" }, _passed);
+			Assert.Equal(new[] { "success", "success" }, _restored);
+			Assert.Equal(1, PlayerPrefs.GetInt("IAPFullVersion"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RewardedAdOpensThePremiumAnimalUntilTheMenuRelocksIt()
+		{
+			Launch();
+			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = Premium }, true);
+			Popup<RewardPopupController>().ShowAds();
+			var (gate, answer) = Gate();
+			gate.ProcessParental(answer);
+			Assert.Equal(new[] { (Appodeal.REWARDED_VIDEO, (string)null) }, Appodeal.Shown.Where(s => s.Type == Appodeal.REWARDED_VIDEO));
+
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Feeding" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.Equal(Premium, FeedGameplayContext.Instance.AnimalId);
+			Assert.True(Opened(Premium));
+			Assert.Equal(AnimalProgress.UnlockType.OpenedForAds, FeedPlayerProgress.Instance.GetAnimal(Premium).unlockType);
+
+			SceneLoader.LoadScene(StoreScene.Menu, "LevelLoader", "ScreenLoader");
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == StoreScene.Menu && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.False(Opened(Premium));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void OfflineTheRewardPopupGivesWayToNoAdsAndTheAnimalStaysLocked()
+		{
+			Launch();
+			Application.internetReachability = NetworkReachability.NotReachable;
+			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = Premium }, true);
+			var reward = Popup<RewardPopupController>();
+			reward.ShowAds();
+			var (gate, answer) = Gate();
+			gate.ProcessParental(answer);
+			Assert.False(reward);
+			var noAds = Popup<PopupController>();
+			Assert.Equal("NoAdsPopup(Clone)", noAds.name);
+			Assert.DoesNotContain(Appodeal.Shown, s => s.Type == Appodeal.REWARDED_VIDEO);
+			Assert.False(Opened(Premium));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void SecondInterstitialWithin180SecondsIsRefused()
+		{
+			Launch(menu: false);
+			var listener = new AdsListener();
+			Assert.True(AdsManager.Instance.ShowAds(AdsType.Intersitial, listener));
+			Assert.Empty(listener.States); // the plug-in answers on the next frame
+			Host.Step();
+			Assert.Equal(new[] { "shown", "closed" }, listener.States);
+
+			Host.RunFor(170);
+			Assert.False(AdsManager.Instance.ShowAds(AdsType.Intersitial));
+			Assert.True(AdsManager.Instance.ShowAds(AdsType.Reward)); // only interstitials wait
+			Host.RunFor(10);
+			Assert.True(AdsManager.Instance.ShowAds(AdsType.Intersitial));
+			Assert.Equal(2, Appodeal.Shown.Count(s => s.Type == Appodeal.INTERSTITIAL));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void BannerSceneShowsTheBottomBannerAndTheLayoutMakesRoom()
+		{
+			Launch(menu: false);
+			Host.RunFor(3);
+			Assert.False(Appodeal.BannerVisible); // the start scene is not among the banner scenes
+
+			SceneManager.LoadScene(StoreScene.Menu);
+			Host.Step();
+			Assert.True(Appodeal.BannerVisible);
+			Assert.Equal(new[] { (Appodeal.BANNER_BOTTOM, (string)null) }, Appodeal.Shown);
+			Assert.Equal(StoreScene.PanelBannerY, StoreScene.Panel.anchoredPosition.y);
+
+			SceneLoader.LoadScene("Feeding", "LevelLoader", "Feeding");
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Feeding" && SceneLoader.CurrentRequest.IsDone, 10));
+			Host.RunFor(3);
+			Assert.False(Appodeal.BannerVisible);
+			Assert.Single(Appodeal.Shown);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
