@@ -180,7 +180,7 @@ namespace UnityEngine
 		public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
 		public static int loadedLevel => SceneManagement.SceneManager.GetActiveScene().buildIndex;
 		public static void OpenURL(string url) { Host.OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
-		public static bool Quitting { get; private set; }
+		public static bool Quitting { get; internal set; }
 		public static void Quit() { Quitting = true; Debug.Log("Application.Quit"); }
 		public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
 		public static AsyncOperation LoadLevelAsync(string name) => SceneManagement.SceneManager.LoadSceneAsync(name);
