@@ -13,18 +13,10 @@ using ExperimentSDK.Scripts;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityFx.Async;
+using APIError = CrossPromoSDK.API.APIError;
 
 namespace ExperimentSDK.API
 {
-    [Serializable]
-    internal class APIError
-    {
-        public string name;
-        public string message;
-        public int code;
-        public string type;
-    }
-
     internal class ApiClient : MonoBehaviour
     {
         public const string BaseUrl = "https://survey.example:443";
