@@ -81,7 +81,7 @@ public class MainMenuNavigationController : NavigationController
             PlayerPrefs.SetInt("FullVersionShowed", 1);
             if (!IAPController.Instance.IsProductPurchased("FullVersion"))
             {
-                PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.FullVersion);
+                PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.FullVersion, null, true);
             }
         }
     }

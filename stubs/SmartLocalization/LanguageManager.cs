@@ -1,9 +1,9 @@
 // Stand-in for the SmartLocalization plug-in (LanguageManager, SmartCultureInfo): languages are the game's
 // own files in 002_Core/Resources/Localization: Languages.json lists the codes (the first is the default),
-// Language.<code>.json holds key -> text; both are read with Resources.Load<TextAsset>. Host.Reset()
+// Language.<code>.json holds key -> text; both are read with Resources.Load<TextAsset>. The system
+// language is Application.systemLanguage, which the host sets as a device would. Host.Reset()
 // (a new launch) drops the manager, so the next one starts on the default language.
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.Json;
 using UnityEngine;
 
@@ -47,9 +47,12 @@ namespace SmartLocalization
 			return _languages.Exists(c => c.languageCode == languageCode);
 		}
 
+		private static readonly Dictionary<SystemLanguage, string> SystemLanguageCodes = new Dictionary<SystemLanguage, string> {
+			{ SystemLanguage.English, "en" }, { SystemLanguage.Russian, "ru" }, { SystemLanguage.German, "de" }, { SystemLanguage.French, "fr" }, { SystemLanguage.Spanish, "es" } };
+
 		public string GetSupportedSystemLanguageCode()
 		{
-			string code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+			string code = SystemLanguageCodes.TryGetValue(Application.systemLanguage, out var c) ? c : string.Empty;
 			return IsLanguageSupported(code) ? code : _languages.Count > 0 ? _languages[0].languageCode : string.Empty;
 		}
 
