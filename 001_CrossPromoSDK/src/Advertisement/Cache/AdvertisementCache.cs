@@ -61,7 +61,7 @@ namespace CrossPromoSDK.Advertisement.Cache
 
 		public IAdvertisement GetTopAdvertisement(AdvertisementType adType)
 		{
-			return GetAll().OrderBy(a => a.GetPriority()).FirstOrDefault(ad => (ad.Type & adType) != 0);
+			return GetAll().OrderByDescending(a => a.GetPriority()).FirstOrDefault(ad => (ad.Type & adType) != 0);
 		}
 
 		public IAdvertisement Get(string id)
