@@ -323,7 +323,7 @@ public class BakingTrayController : InteractableObjectController, IInputHandler,
         {
             // _startPosition comes from the base class. The tutorial paused at touch start resumes
             // here.
-            MoveToPosition(_startPosition, true);
+            StartCoroutine(MoveToPosition(_startPosition, true));
             ContinueTutorial();
         }
 
