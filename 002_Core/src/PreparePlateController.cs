@@ -119,7 +119,6 @@ public class PreparePlateController : InteractableObjectController, IInputHandle
             var prepabreFilling = _productController.GetPrepareDragPrefab();
             if (prepabreFilling != null)
             {
-                _applingComleted = true;
                 _productPiece = Instantiate(prepabreFilling, transform.position, Quaternion.identity).GetComponent<ProductPieceController>();
 
                 if (_completedObject != null)
@@ -162,6 +161,7 @@ public class PreparePlateController : InteractableObjectController, IInputHandle
         {
             if (_productPiece.IsAboveTarget)
             {
+                _applingComleted = true;
                 if (OnProductAdded != null)
                 {
                     OnProductAdded(_productController);

@@ -18,7 +18,6 @@ namespace Game.Tests
 	{
 		public const string Scene = "FeedingPie";
 		public static readonly Vector3 TrayPlace = new Vector3(0, 0, 0), FeedingPlace = new Vector3(0, -3, 0), AnimalPlace = new Vector3(7, 3, 0);
-		public static PieScene Current;
 
 		public ProductSettings Flour, Apple, Cheese, Banana, Jam;
 		public ItemSettings Lattice;
@@ -40,14 +39,14 @@ namespace Game.Tests
 		public PieCookingStage Stage => Host.GetField<PieCookingStage>(Gameplay, "_currentStage");
 		public ProductController Product(ItemSettings item) => Host.GetField<List<ProductController>>(Gameplay, "_productInstances").Find(p => p.Id == item.ItemId);
 
-		/// <summary>A fresh launch: the objects the earlier scenes leave, the settings, the prefabs
-		/// and the scenes.</summary>
+		/// <summary>A fresh launch (none of the game's statics that a process starts without are
+		/// kept): the objects the earlier scenes leave, the settings, the prefabs and the scenes.</summary>
 		public static PieScene Boot()
 		{
 			foreach (var type in new[] { typeof(FeedPlayerProgress), typeof(FeedGameplayContext), typeof(IAPSettings) })
 				type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			((Dictionary<string, System.DateTime>)typeof(Timer).GetField("_cachedTimers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-			var pie = Current = new PieScene();
+			var pie = new PieScene();
 			pie.Build();
 			return pie;
 		}
@@ -65,13 +64,10 @@ namespace Game.Tests
 
 		private void Record()
 		{
-			if (!ReferenceEquals(Gameplay, null) && !ReferenceEquals(Gameplay.gameObject, null))
-			{
-				var s = Stage.ToString();
-				if (Stage == PieCookingStage.Select && Host.GetField<bool>(Gameplay, "_doughtStarted")) s = "Dough";
-				if (Stage == PieCookingStage.CapSelect && Host.GetField<BakingTrayController>(Stove, "_bakingTrayController") != null) s = "Baking";
-				if (Stages.LastOrDefault() != s) Stages.Add(s);
-			}
+			var s = Stage.ToString();
+			if (Stage == PieCookingStage.Select && Host.GetField<bool>(Gameplay, "_doughtStarted")) s = "Dough";
+			if (Stage == PieCookingStage.CapSelect && Host.GetField<BakingTrayController>(Stove, "_bakingTrayController") != null) s = "Baking";
+			if (Stages.LastOrDefault() != s) Stages.Add(s);
 		}
 
 		// ---------- what the earlier scenes leave, the settings, the prefabs ----------
@@ -103,9 +99,9 @@ namespace Game.Tests
 			settings.itemsPremium = new List<ItemSettings>();
 			settings.porridgeColors = new List<Color> { Color.white };
 
-			new GameObject("GameplaySettings").AddComponent<GameplaySettings>().feedGameplaySettings = settings;
 			Host.Build(() =>
 			{
+				new GameObject("GameplaySettings").AddComponent<GameplaySettings>().feedGameplaySettings = settings;
 				var store = new GameObject("IAPController").AddComponent<IAPController>();
 				store.PurchasePass = new IAPEvent();
 				store.Restore = new IAPEvent();
