@@ -248,17 +248,6 @@ namespace UnityEngine
 				p.Readable = p.Writable = true;
 				return p;
 			}
-			// Like Unity's serializer, a class without a parameterless constructor is made without running one.
-			protected override JsonObjectContract CreateObjectContract(Type t)
-			{
-				var c = base.CreateObjectContract(t);
-				if (!t.IsValueType && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
-				{
-					c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-					c.DefaultCreatorNonPublic = false;
-				}
-				return c;
-			}
 		}
 		private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
 		{

@@ -1,9 +1,10 @@
 // The host's part of the "FeedingPie" scene: Unity's loader would build these objects from the
 // scene file, and the product and cap prefabs from the project's assets (editor data, not written
-// here). Boot makes what the earlier scenes leave behind (the gameplay settings, the store, ads and
-// sound managers), registers the prefabs where ResourcesManager loads them by item id and the
-// scenes; the scene builder makes the pie scene's objects with their serialized fields before
-// Awake. The helpers play the user: touches at screen points of world positions.
+// here). Boot makes what the earlier scenes leave behind (the gameplay settings; the store, whose
+// products come from the IAPs data file; the ads and sound managers), registers the prefabs where
+// ResourcesManager loads them by item id, and the scenes; the scene builder makes the pie scene's
+// objects with their serialized fields before Awake. The helpers play the user: touches at the
+// screen points of world positions.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -73,12 +74,6 @@ namespace Game.Tests
 		// ---------- what the earlier scenes leave, the settings, the prefabs ----------
 		private void Build()
 		{
-			var iaps = ScriptableObject.CreateInstance<IAPSettings>();
-			var fullVersion = ScriptableObject.CreateInstance<IAPInfo>();
-			fullVersion.name = "FullVersion";
-			Host.SetField(iaps, "IAPList", new List<IAPInfo> { fullVersion });
-			Host.RegisterResource("IAPs", iaps);
-
 			Flour = Item<ProductSettings>("Flour");
 			Apple = Item<ProductSettings>("Apple");
 			Cheese = Item<ProductSettings>("Cheese");
