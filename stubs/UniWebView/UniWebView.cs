@@ -67,6 +67,7 @@ public class UniWebView : MonoBehaviour
 
 	static async Task<KeyValuePair<int, string>> Fetch(string url)
 	{
+		if (!UrlMap.IsLocal(url)) throw new HttpRequestException("Cannot resolve destination host");
 		using (var response = await Http.GetAsync(url))
 			return new KeyValuePair<int, string>((int)response.StatusCode, await response.Content.ReadAsStringAsync());
 	}

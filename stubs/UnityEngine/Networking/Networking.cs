@@ -27,6 +27,10 @@ namespace UnityEngine.Networking
 			return url;
 		}
 
+		/// <summary>Only this machine is reached: any other address fails as it would with no network,
+		/// so no run calls the addresses that the code names.</summary>
+		public static bool IsLocal(string url) => Uri.TryCreate(url, UriKind.Absolute, out var u) && u.IsLoopback;
+
 		private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
 		internal sealed class Response { public int Status; public byte[] Body; public string Error; }
@@ -38,6 +42,7 @@ namespace UnityEngine.Networking
 			{
 				try
 				{
+					if (!IsLocal(Map(url))) return new Response { Body = new byte[0], Error = "Cannot resolve destination host" };
 					using var cts = new CancellationTokenSource(timeoutSeconds > 0 ? TimeSpan.FromSeconds(timeoutSeconds) : Timeout.InfiniteTimeSpan);
 					var req = new HttpRequestMessage(new HttpMethod(method ?? "GET"), Map(url));
 					if (body != null) req.Content = new ByteArrayContent(body);
