@@ -19,19 +19,17 @@ namespace Game.Tests
 		public const string ClosedServers = "https://adserver.example:443=http://127.0.0.1:1;https://survey.example:443=http://127.0.0.1:1";
 		public static readonly Vector3 Stack = new Vector3(-7, -3, 0), Washer = new Vector3(0, -2, 0), SoapPlace = new Vector3(-4, -2, 0), Finish = new Vector3(7, -3, 0), FaucetPlace = new Vector3(0, 3, 0);
 		// Bubbles on the plate (local): small soap bubbles, big ones the sponge takes, water drops.
-		public static readonly Vector3[] Small = { new Vector3(-0.45f, 0.3f, 0), new Vector3(0, 0.3f, 0), new Vector3(0.45f, 0.3f, 0) },
-			Big = { new Vector3(-0.3f, -0.3f, 0), new Vector3(0.3f, -0.3f, 0) },
-			Water = { new Vector3(-0.45f, 0, 0), new Vector3(0.45f, 0, 0) };
+		private static readonly Vector3[] SmallSpots = { new Vector3(-0.45f, 0.3f, 0), new Vector3(0, 0.3f, 0), new Vector3(0.45f, 0.3f, 0) },
+			BigSpots = { new Vector3(-0.3f, -0.3f, 0), new Vector3(0.3f, -0.3f, 0) },
+			WaterSpots = { new Vector3(-0.45f, 0, 0), new Vector3(0.45f, 0, 0) };
 
 		public sealed class Objects
 		{
-			public WashGameplay Gameplay;
 			public FaucetController Faucet;
 			public FaucetCollider Stream;
-			public ParticleSystem Water, Splashes;
+			public ParticleSystem Water;
 			public SpongeController Sponge;
 			public SoapController Soap;
-			public GameplayNavigationController Navigation;
 		}
 
 		public static Objects Last;
@@ -72,6 +70,13 @@ namespace Game.Tests
 			Host.RegisterScene(Scene, () => Last = Build());
 			Host.RegisterScene("MainMenu");
 		}
+
+		/// <summary>The "Feeding" scene as PorridgeScene builds it, with its back control.</summary>
+		public static void RegisterFeeding() => Host.RegisterScene(PorridgeScene.Scene, () =>
+		{
+			PorridgeScene.Last = PorridgeScene.Build();
+			Go("Navigation", Vector3.zero).AddComponent<GameplayNavigationController>();
+		});
 
 		private static GameObject Go(string name, Vector3 pos, Transform parent = null, string tag = null)
 		{
@@ -116,9 +121,9 @@ namespace Game.Tests
 			var pieces = Go("DirtPieces", Vector3.zero, go.transform);
 			for (var i = 0; i < 2; i++) Go("Splash", new Vector3(i - 0.5f, 0, 0), pieces.transform).AddComponent<SpriteRenderer>();
 			Host.SetField(plate, "_dirtPieces", pieces);
-			Host.SetField(plate, "_soapSmallLayers", Layer(go, "SmallBubbles", "Bubble", Small));
-			Host.SetField(plate, "_soapBigLayers", Layer(go, "BigBubbles", "BigBubble", Big));
-			Host.SetField(plate, "_waterLayers", Layer(go, "WaterDrops", "WaterBubble", Water));
+			Host.SetField(plate, "_soapSmallLayers", Layer(go, "SmallBubbles", "Bubble", SmallSpots));
+			Host.SetField(plate, "_soapBigLayers", Layer(go, "BigBubbles", "BigBubble", BigSpots));
+			Host.SetField(plate, "_waterLayers", Layer(go, "WaterDrops", "WaterBubble", WaterSpots));
 			Host.SetField(plate, "_stackPosition", Stack);
 			Host.SetField(plate, "_washerPosition", Washer);
 			Host.SetField(plate, "_soapPosition", SoapPlace);
@@ -142,7 +147,7 @@ namespace Game.Tests
 			var cam = Go("Main Camera", new Vector3(0, 0, -10), null, "MainCamera").AddComponent<Camera>();
 			cam.orthographicSize = 5;
 			Host.SetField(Go("TouchInput", Vector3.zero).AddComponent<TouchInputProcess>(), "_dragTreshold", 0.2f);
-			o.Navigation = Go("Navigation", Vector3.zero).AddComponent<GameplayNavigationController>();
+			Go("Navigation", Vector3.zero).AddComponent<GameplayNavigationController>();
 
 			var faucet = Sprited("Faucet", FaucetPlace, new Vector2(1.5f, 1f));
 			var stream = Sprited("Stream", new Vector3(0, -0.2f, 0), new Vector2(0.4f, 4f), faucet.transform, "Faucet");
@@ -156,8 +161,7 @@ namespace Game.Tests
 			Host.SetField(o.Faucet, "_particleSystems", new List<ParticleSystemContainer> { new ParticleSystemContainer { id = "water", system = o.Water } });
 			Host.SetField(o.Faucet, "_tutorial", Tutorial<FaucetTutorial>("FaucetTutorial"));
 			var splashTrigger = Go("WaterTrigger", Washer).AddComponent<WaterTrigger>();
-			o.Splashes = Go("Splashes", Washer).AddComponent<ParticleSystem>();
-			Host.SetField(splashTrigger, "_waterSplashes", o.Splashes);
+			Host.SetField(splashTrigger, "_waterSplashes", Go("Splashes", Washer).AddComponent<ParticleSystem>());
 			Host.SetField(splashTrigger, "_waterFlow", o.Water);
 
 			var spongeHint = Tutorial<SpongeTutorial>("SpongeTutorial");
@@ -170,9 +174,9 @@ namespace Game.Tests
 			Host.SetField(o.Soap, "_bubblesTags", new[] { "Bubble", "BigBubble" });
 			Host.SetField(o.Soap, "_tutorial", spongeHint);
 
-			o.Gameplay = Go("WashGameplay", Vector3.zero).AddComponent<WashGameplay>();
-			Host.SetField(o.Gameplay, "_platePrefab", PlatePrefab());
-			Host.SetField(o.Gameplay, "_scenario", new List<WashingScenarioPhase> { Phase("water_1", o.Faucet), Phase("soap", o.Soap), Phase("sponge", o.Sponge), Phase("water_2", o.Faucet) });
+			var gameplay = Go("WashGameplay", Vector3.zero).AddComponent<WashGameplay>();
+			Host.SetField(gameplay, "_platePrefab", PlatePrefab());
+			Host.SetField(gameplay, "_scenario", new List<WashingScenarioPhase> { Phase("water_1", o.Faucet), Phase("soap", o.Soap), Phase("sponge", o.Sponge), Phase("water_2", o.Faucet) });
 			return o;
 		}
 	}

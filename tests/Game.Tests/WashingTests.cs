@@ -22,7 +22,7 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= OnLog;
-			foreach (var e in Host.Exceptions) System.Console.WriteLine("DBGX " + e);
+			UnityEngine.Purchasing.StoreBilling.PaidProductIds.Clear();
 			base.Dispose();
 		}
 		private void OnLog(string text, string stack, LogType type) => _log.Add(text);
@@ -134,17 +134,126 @@ namespace Game.Tests
 			Assert.Same(settings.GetAnimal(PorridgeScene.NextAnimal).PlateSprite, second.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite);
 
 			Wash(first);
-			Assert.True(Near(second.transform.position, WashingScene.Washer));
+			Assert.Same(second, WashableController.Current);
 			Assert.Equal(new[] { PorridgeScene.Animal, PorridgeScene.NextAnimal }, FeedPlayerProgress.Instance.animalsToFeed);
 			Wash(second);
 
 			Assert.Empty(FeedPlayerProgress.Instance.animalsToFeed);
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.CurrentRequest.IsDone, 30));
-			Assert.Equal(new[] { (Appodeal.INTERSTITIAL, (string)null) }, Appodeal.Shown);
-			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(WashingScene.Scene, SceneManager.GetActiveScene().name);
+			AssertLeftThroughPromoAndSurvey();
+			Assert.Empty(Host.Exceptions);
+		}
+
+		/// <summary>The way to the menu ran through the cross-promotion and then the survey step
+		/// (both failed at once: no server), then the interstitial, then the menu.</summary>
+		private void AssertLeftThroughPromoAndSurvey()
+		{
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.CurrentRequest.IsDone, 10));
 			var promo = _log.FindIndex(l => l.StartsWith("CrossPromo were FAILED"));
 			var survey = _log.FindIndex(l => l.StartsWith("Experiment SDK: error"));
-			Assert.InRange(promo, 0, survey);
+			var ad = _log.FindIndex(l => l.StartsWith("Appodeal: show"));
+			Assert.True(0 <= promo && promo < survey && survey < ad, string.Join("\n", _log));
+			Assert.Equal(new[] { (Appodeal.INTERSTITIAL, (string)null) }, Appodeal.Shown);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void EscapeInFeedingResetsTheContextAndGoesToTheMenuThroughPromoAndSurvey()
+		{
+			Services();
+			WashingScene.RegisterFeeding();
+			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
+			Load(PorridgeScene.Scene);
+			Host.RunFor(1f);
+			Input.PressKey(KeyCode.Escape);
+			Host.Step();
+			Assert.Equal(string.Empty, FeedGameplayContext.Instance.AnimalId);
+			AssertLeftThroughPromoAndSurvey();
+			Assert.Empty(FeedPlayerProgress.Instance.animalsToFeed);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void EscapeInWashingKeepsTheUnwashedPlateForNextTime()
+		{
+			Services();
+			Fed(pigToo: false);
+			Load(WashingScene.Scene);
+			// The Pig is opened but was not fed: only the Cow's plate comes.
+			var plate = Assert.Single(Plates);
+			Assert.Same(GameplaySettings.Instance.feedGameplaySettings.GetAnimal(PorridgeScene.Animal).PlateSprite, plate.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite);
+			Host.RunFor(1f);
+			Input.PressKey(KeyCode.Escape);
+			AssertLeftThroughPromoAndSurvey();
+			Assert.Equal(PorridgeScene.Animal, FeedGameplayContext.Instance.AnimalId);
+			Assert.Equal(new[] { PorridgeScene.Animal }, FeedPlayerProgress.Instance.animalsToFeed);
+
+			Load(WashingScene.Scene);
+			Assert.Single(Plates);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void FullVersionGoesToTheMenuWithoutPromoSurveyOrAd()
+		{
+			UnityEngine.Purchasing.StoreBilling.PaidProductIds.Add("FullVersion");
+			Services();
+			Fed(pigToo: false);
+			Load(WashingScene.Scene);
+			Host.RunFor(1f);
+			Input.PressKey(KeyCode.Escape);
+			Host.Step(2);
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.Contains("CrossPromo: fullversion is purchased", _log);
+			Assert.Contains("Experiment: fullversion is purchased", _log);
+			Assert.DoesNotContain("CrossPromo: Show", _log);
+			Assert.DoesNotContain("Experiment: Show", _log);
+			Assert.Empty(Appodeal.Shown);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void FaucetLetGoMidRinseStopsTheWaterAndTheStepWaits()
+		{
+			Services();
+			Fed(pigToo: false);
+			Load(WashingScene.Scene);
+			S = WashingScene.Last;
+			var plate = Assert.Single(Plates);
+			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.Washer) && S.Faucet.enabled, 10));
+			Rinse(plate, 0.3f, -0.45f);
+			Assert.False(S.Water.isPlaying);
+			Assert.False(S.Stream.GetComponent<Collider2D>().enabled);
+			Host.RunFor(1f);
+			Assert.True(Near(plate.transform.position, WashingScene.Washer));
+			Assert.True(S.Faucet.enabled);
+			Assert.False(S.Soap.gameObject.activeSelf);
+
+			Rinse(plate, 0.3f, 0.45f);
+			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.SoapPlace) && S.Soap.gameObject.activeSelf, 5));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void IdleFaucetShakesThenItsHintSwingsAndATouchEndsIt()
+		{
+			Services();
+			Fed(pigToo: false);
+			Load(WashingScene.Scene);
+			S = WashingScene.Last;
+			Assert.True(Host.RunUntil(() => S.Faucet.IsLocked, 10));
+			Assert.InRange(Time.timeSinceLevelLoad, 3f, 3.2f);
+			Assert.True(TutorialController.CurrentTutorial == null);
+			Assert.True(Host.RunUntil(() => TutorialController.CurrentTutorial != null, 10));
+			Assert.InRange(Time.timeSinceLevelLoad, 5f, 5.2f);
+			var hint = Assert.IsType<FaucetTutorial>(TutorialController.CurrentTutorial);
+			Assert.Same(S.Faucet.spriteRenderer.sprite, hint.GetComponent<SpriteRenderer>().sprite);
+			Assert.True(Host.RunUntil(() => Near(hint.transform.position, WashingScene.FaucetPlace + new Vector3(-3f, 0.72f, 0)), 3));
+
+			Touch(S.Faucet.transform.position, TouchPhase.Began);
+			Assert.True(TutorialController.CurrentTutorial == null);
+			Assert.False(hint);
+			Assert.True(S.Water.isPlaying);
 			Assert.Empty(Host.Exceptions);
 		}
 	}
