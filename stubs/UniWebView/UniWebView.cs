@@ -51,9 +51,9 @@ public class UniWebView : MonoBehaviour
 
 	IEnumerator LoadPage(string url)
 	{
-		Host.BeginIO();
+		var endIO = Host.BeginIO();
 		var task = Fetch(UrlMap.Map(url));
-		task.ContinueWith(_ => Host.EndIO());
+		task.ContinueWith(_ => endIO());
 		yield return null; // like a real web view, it reports on a later frame, never inside Load
 		yield return new WaitUntil(() => task.IsCompleted);
 		if (task.IsFaulted)

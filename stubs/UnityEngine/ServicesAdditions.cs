@@ -10,11 +10,7 @@ namespace UnityEngine
 	{
 		internal static void Later(Action answer)
 		{
-			var loop = SynchronizationContext.Current;
-			if (loop == null)
-				answer();
-			else
-				loop.Post(_ => answer(), null);
+			Host.MainThreadContext.Post(_ => answer(), null);
 		}
 	}
 }

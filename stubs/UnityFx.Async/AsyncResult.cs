@@ -105,12 +105,12 @@ namespace UnityFx.Async
 				if (IsCompleted)
 					return false;
 
-				var context = System.Threading.SynchronizationContext.Current;
-				_callbacks.Add(context == null ? action : op =>
+				var context = UnityEngine.Host.MainThreadContext;
+				_callbacks.Add(!UnityEngine.Host.OnMainThread ? action : op =>
 				{
-					// As in Unity, a callback registered on the main loop runs there, even when the
+					// As in Unity, a callback registered on the main thread runs there, even when the
 					// operation completes on another thread (a timer, a socket).
-					if (System.Threading.SynchronizationContext.Current == context) action(op);
+					if (UnityEngine.Host.OnMainThread) action(op);
 					else context.Post(_ => action(op), null);
 				});
 				return true;

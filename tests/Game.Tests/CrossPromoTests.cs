@@ -91,7 +91,7 @@ namespace Game.Tests
 		public void ASecondLaunchSignsInWithTheSavedConsumerToken()
 		{
 			CrossPromoScene.BuildServices();
-			Assert.True(CrossPromoScene.RunRealtime(() => PlayerPrefs.HasKey(CrossPromoAuthorization.ConsumerTokenKey), 10f));
+			Assert.True(CrossPromoScene.RunRealtime(() => PlayerPrefs.HasKey(CrossPromoAuthorization.ConsumerTokenKey) && Ads.Requests.Contains("/remote-config"), 10f));
 			var token = PlayerPrefs.GetString(CrossPromoAuthorization.ConsumerTokenKey);
 
 			Relaunch();

@@ -38,7 +38,7 @@ namespace Game.Tests
 		public static void ResetSdk()
 		{
 			const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic;
-			typeof(CrossPromoSDK.CrossPromotion).GetField("_manager", S).SetValue(null, null);
+			CrossPromoScene.ColdStart();
 			typeof(ExperimentSDK.ExperimentManager).GetField("_isInitialized", S).SetValue(null, false);
 			typeof(ExperimentSDK.ExperimentManager).GetField("_preloader", S).SetValue(null, null);
 		}

@@ -37,7 +37,7 @@ namespace UnityEngine.Networking
 
 		internal static Task<Response> Send(string method, string url, byte[] body, Dictionary<string, string> headers, int timeoutSeconds)
 		{
-			Host.BeginIO();
+			var endIO = Host.BeginIO();
 			return Task.Run(async () =>
 			{
 				try
@@ -55,7 +55,7 @@ namespace UnityEngine.Networking
 				}
 				catch (OperationCanceledException) { return new Response { Body = new byte[0], Error = "Request timeout" }; }
 				catch (Exception e) { return new Response { Body = new byte[0], Error = "Cannot connect to destination host: " + e.Message }; }
-				finally { Host.EndIO(); }
+				finally { endIO(); }
 			});
 		}
 	}
