@@ -50,7 +50,7 @@ namespace Game.Tests
 		}
 		private static ItemSettings Item(string id, bool open) => Asset<ProductSettings>(id, ("_itemId", id), ("_isOpenedOnStart", open));
 		private static AnimalSettings AnimalAsset(string id, bool open) => Asset<AnimalSettings>(id, ("_animalId", id), ("_isOpenedOnStart", open));
-		private static Sprite NewSprite() => Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+		internal static Sprite NewSprite() => Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
 		private static SceneSoundInfo Sounds(string name) => Asset<SceneSoundInfo>(name, ("MusicInScene", new int[0]), ("voiceIdle", new int[0]), ("sfxIdle", new int[0]),
 			("Actions", new SceneActionSounds[0]), ("Timer", 10f));
 
@@ -103,7 +103,7 @@ namespace Game.Tests
 			Host.RegisterScene("Washing");
 		}
 
-		private static GameObject Go(string name, Vector3 pos, Transform parent = null, string tag = null)
+		internal static GameObject Go(string name, Vector3 pos, Transform parent = null, string tag = null)
 		{
 			var go = new GameObject(name);
 			if (parent != null) go.transform.SetParent(parent, false);
@@ -126,7 +126,7 @@ namespace Game.Tests
 			go.AddComponent<SpriteRenderer>().sprite = NewSprite();
 			return go;
 		}
-		private static GameObject Tutorial<T>(string name) where T : TutorialController => Host.Prefab(name, go =>
+		internal static GameObject Tutorial<T>(string name) where T : TutorialController => Host.Prefab(name, go =>
 		{
 			go.AddComponent<SpriteRenderer>();
 			var hand = new GameObject("Hand");

@@ -78,31 +78,17 @@ namespace Game.Tests
 			Go("Navigation", Vector3.zero).AddComponent<GameplayNavigationController>();
 		});
 
-		private static GameObject Go(string name, Vector3 pos, Transform parent = null, string tag = null)
-		{
-			var go = new GameObject(name);
-			if (parent != null) go.transform.SetParent(parent, false);
-			go.transform.position = pos;
-			if (tag != null) go.tag = tag;
-			return go;
-		}
-		private static Sprite NewSprite() => Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+		private static GameObject Go(string name, Vector3 pos, Transform parent = null, string tag = null) => PorridgeScene.Go(name, pos, parent, tag);
 		private static GameObject Sprited(string name, Vector3 pos, Vector2 box, Transform parent = null, string tag = null)
 		{
 			var go = Go(name, pos, parent, tag);
-			go.AddComponent<SpriteRenderer>().sprite = NewSprite();
+			go.AddComponent<SpriteRenderer>().sprite = PorridgeScene.NewSprite();
 			var col = go.AddComponent<BoxCollider2D>();
 			col.size = box;
 			col.isTrigger = true;
 			return go;
 		}
-		private static GameObject Tutorial<T>(string name) where T : TutorialController => Host.Prefab(name, go =>
-		{
-			go.AddComponent<SpriteRenderer>();
-			var hand = new GameObject("Hand");
-			hand.transform.SetParent(go.transform, false);
-			Host.SetField(go.AddComponent<T>(), "_hand", hand);
-		});
+		private static GameObject Tutorial<T>(string name) where T : TutorialController => PorridgeScene.Tutorial<T>(name);
 
 		private static GameObject Layer(GameObject plate, string name, string tag, Vector3[] spots)
 		{
@@ -114,7 +100,7 @@ namespace Game.Tests
 		/// <summary>The dirty plate: the animal's picture, the dirt and its splashes, three bubble layers.</summary>
 		private static GameObject PlatePrefab() => Host.Prefab("Plate", go =>
 		{
-			go.AddComponent<SpriteRenderer>().sprite = NewSprite();
+			go.AddComponent<SpriteRenderer>().sprite = PorridgeScene.NewSprite();
 			var plate = go.AddComponent<WashableController>();
 			Host.SetField(plate, "_animalSpriteRenderer", Go("Animal", Vector3.zero, go.transform).AddComponent<SpriteRenderer>());
 			Host.SetField(plate, "_dirtRenderer", Go("Dirt", Vector3.zero, go.transform).AddComponent<SpriteRenderer>());
