@@ -63,31 +63,20 @@ public class LeanTween : MonoBehaviour
 		});
 	}
 
-	public static LTDescr moveX(GameObject gameObject, float to, float time)
-	{
-		var transform = gameObject.transform;
-		return Add(gameObject, time, () =>
-		{
-			var from = transform.position.x;
-			return ratio =>
-			{
-				var position = transform.position;
-				position.x = from + (to - from) * ratio;
-				transform.position = position;
-			};
-		});
-	}
+	public static LTDescr moveX(GameObject gameObject, float to, float time) => MoveAxis(gameObject, 0, to, time);
 
-	public static LTDescr moveY(GameObject gameObject, float to, float time)
+	public static LTDescr moveY(GameObject gameObject, float to, float time) => MoveAxis(gameObject, 1, to, time);
+
+	private static LTDescr MoveAxis(GameObject gameObject, int axis, float to, float time)
 	{
 		var transform = gameObject.transform;
 		return Add(gameObject, time, () =>
 		{
-			var from = transform.position.y;
+			var from = transform.position[axis];
 			return ratio =>
 			{
 				var position = transform.position;
-				position.y = from + (to - from) * ratio;
+				position[axis] = from + (to - from) * ratio;
 				transform.position = position;
 			};
 		});
