@@ -1,7 +1,8 @@
 // The start: does what Unity does when the game is launched and no more. It runs the
 // [RuntimeInitializeOnLoadMethod] methods, starts the stand-in servers and points the code's
 // server addresses at them, loads the first scene (the consent scene, which goes on to the splash)
-// and runs the player loop until the scene list that AppLoader asked for has loaded.
+// and runs the player loop until the scene list that AppLoader asked for has loaded; then it prints
+// what the menu shows, a line for each animal's tile.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,6 +26,10 @@ namespace Player
 
 			var loaded = Host.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.MainMenu
 				&& Project.SceneLoader.CurrentRequest.IsDone, 120f);
+			Host.Step(2);
+			foreach (var tile in UnityEngine.Object.FindObjectsOfType<AnimalButton>())
+				Console.WriteLine($"{tile.AnimalId}: " + (tile.IsLocked ? "locked" : !tile.IsReady ? "resting"
+					: "hungry, wants " + FeedPlayerProgress.Instance.GetAnimal(tile.AnimalId).dishType.ToString().ToLower()));
 			Host.Quit();
 			Console.WriteLine($"Loaded scene: {SceneManager.GetActiveScene().name}");
 			return loaded ? 0 : 1;

@@ -11,19 +11,25 @@ namespace Player
 	{
 		public const string Consent = "Consent";
 		public const string Splash = "Splash";
-		public const string MainMenu = "MainMenu";
+		public const string MainMenu = "MainMenu", Feeding = "Feeding", FeedingPie = "FeedingPie", Washing = "Washing", LevelLoader = "LevelLoader";
 		public const string SplashRequest = "Splash";
 
+		/// <summary>Every scene that the game loads, with its builder, and the resources it loads by path.
+		/// The loading scene that SceneLoader shows between scenes holds only art.</summary>
 		public static void Register()
 		{
 			Host.RegisterScene(Consent, () => BuildConsent());
 			Host.RegisterScene(Splash, () => BuildSplash());
-			foreach (var name in new[] { MainMenu, "Feeding", "FeedingPie", "Washing" })
-				Host.RegisterScene(name);
+			Host.RegisterScene(MainMenu, () => MainMenuScene.Build());
+			Host.RegisterScene(Feeding, () => FeedingScene.Build());
+			Host.RegisterScene(FeedingPie, () => FeedingPieScene.Build());
+			Host.RegisterScene(Washing, () => WashingScene.Build());
+			Host.RegisterScene(LevelLoader);
+			Kept.RegisterResources();
 		}
 
 		/// <summary>The consent scene: the services that start from the consent answer (the analytics
-		/// manager with Firebase, Remote Config, the Unity Analytics switch, the screen log) and
+		/// manager with Firebase, the Unity Analytics switch, the screen log) and
 		/// RalroLix.ConsentInitializer with its panel as a child: texts, agree and decline, the final
 		/// text with its close button, the Unity Analytics stage and the year picker (a scroll list
 		/// whose content the year generator fills and a vertical layout stacks).</summary>
@@ -32,7 +38,6 @@ namespace Player
 			var analytics = new GameObject("AnalyticsManager");
 			var firebase = analytics.AddComponent<FirebaseAnalyticsService>();
 			Host.SetField(analytics.AddComponent<AnalyticsManager>(), "_services", new List<AnalyticsService> { firebase });
-			new GameObject("RemoteConfig").AddComponent<RemoteConfig>();
 			new GameObject("UnityAnalyticsDisabler").AddComponent<UnityAnalyticsDisabler>();
 			var screen = new GameObject("ScreenAnalytics").AddComponent<ScreenAnalytics>();
 			Host.SetField(screen, "_screenName", "consent");
@@ -84,8 +89,8 @@ namespace Player
 		private static Text Label(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
 		private static Button Press(GameObject parent, string name) => Child(parent, name).AddComponent<Button>();
 
-		/// <summary>The splash scene: AppInitializer, a disabled AppLoader that asks for the menu, the
-		/// progress bar, the background and the sound manager.</summary>
+		/// <summary>The splash scene: the kept objects, AppInitializer, a disabled AppLoader that asks
+		/// for the menu, the progress bar, the background and the sound manager (inactive until loading).</summary>
 		public static AppInitializer BuildSplash(List<PermissionContainer> permissions = null)
 		{
 			var loader = new GameObject("AppLoader").AddComponent<AppLoader>();
@@ -100,7 +105,7 @@ namespace Player
 			Host.SetField(progress, "_requestTitle", SplashRequest);
 			Host.SetField(progress, "_slider", slider);
 
-			var soundManager = new GameObject("SoundManager");
+			var soundManager = Kept.Build();
 			soundManager.SetActive(false);
 			var bg = new GameObject("Background");
 

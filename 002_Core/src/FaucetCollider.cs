@@ -1,7 +1,7 @@
 /*
  * Trigger area of the faucet that washes the current plate. Its collider starts off and is
  * switched by EnableCollision and DisableCollision. While it is on, water bubbles that enter are
- * shown and counted down. Lingering soap or water bubbles that can be removed are hidden and
+ * shown and counted down. Lingering shown soap or water bubbles that can be removed are hidden and
  * counted toward the finish, and either count reaching zero ends the faucet animation.
  */
 using UnityEngine;
@@ -46,9 +46,9 @@ public class FaucetCollider : MonoBehaviour
         {
             var soap = collider.GetComponent<SoapBubbleController>();
 
-            // Stay fires on every physics step while the colliders overlap, so a bubble is removed
-            // as soon as its CanBeRemoved turns true.
-            if(soap.CanBeRemoved)
+            // Stay fires on every physics step while the colliders overlap, so a shown bubble is
+            // removed as soon as its CanBeRemoved turns true; one never shown has nothing to rinse.
+            if(soap.IsShowed && soap.CanBeRemoved)
             {
                 soap.Hide();
 
