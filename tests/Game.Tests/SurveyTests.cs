@@ -58,6 +58,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SurveyReadPastTheTimeLimitThenClosedCallsBackShownOnce()
+		{
+			using var server = Servers.StubServer.Start();
+			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
+			SurveyScene.Build();
+			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+			var results = new System.Collections.Generic.List<AdsResult>();
+			ExperimentSDKManager.Instance.Show(results.Add);
+			var page = Page();
+			page.ReceiveMessage("uniwebview://message?text=LOAD");
+
+			Assert.False(CrossPromoScene.RunRealtime(() => results.Count > 0, 17f));
+			page.ReceiveMessage("uniwebview://message?text=CLOSE");
+			Host.Step(10);
+			Assert.Equal(new[] { AdsResult.SHOWN }, results);
+		}
+
+		[Fact]
+		public void SurveyPageThatNeverSaysLoadFailsByTheTimeout()
+		{
+			using var server = Servers.StubServer.Start();
+			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
+			SurveyScene.Build();
+			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+			Show();
+			Page();
+
+			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 20f));
+			Assert.Equal(AdsResult.FAILED, _result);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
 		public void StoredTokenTheServerRejectsLeadsToANewSignInAndTheSurveyStillShows()
 		{
 			using var server = Servers.StubServer.Start();

@@ -2,9 +2,9 @@
  * Static entry point of the survey module. Initialize authorizes the device once, using a base64
  * device fingerprint, and schedules creation of the loading overlay on the main thread. Display
  * shows that overlay, creates a survey, opens it and resolves when the survey finishes or fails,
- * all under a 16-second timeout. An INVALID_TOKEN error clears the token and retries. Vote posts
- * one chosen variant. Display depends on the shared _preloader, so Initialize must have run and
- * the main thread must have processed its queue first.
+ * with a 16-second timeout until its page loads. An INVALID_TOKEN error clears the token and
+ * retries. Vote posts one chosen variant. Display depends on the shared _preloader, so Initialize
+ * must have run and the main thread must have processed its queue first.
  */
 using System;
 using ExperimentSDK.API.Auth;
@@ -106,17 +106,21 @@ namespace ExperimentSDK
         }
 
         /// <summary>
-        /// The 16000 ms limit runs from this call until InternalDisplay's operation settles, which
-        /// happens only on the survey's OnFinish or an error. Both the normal path and the timeout
-        /// path hide the overlay.
+        /// The 16000 ms limit runs from this call until the page says LOAD (or the display settles
+        /// first); then the time is the player's. Only one of the timeout and the display's end calls
+        /// back. Both the normal path and the timeout path hide the overlay.
         /// </summary>
         public static IAsyncOperation Display(Callback<string> onError = null, Callback onFinish = null, Callback onDisplay = null)
         {
+            var loaded = new AsyncCompletionSource();
+            IAsyncOperation op = null;
             return TimeoutAsync.Run(() =>
             {
-                var op = InternalDisplay(onDisplay);
+                op = InternalDisplay(() => { loaded.TrySetCompleted(); onDisplay?.Invoke(); });
                 op.AddCompletionCallback(x =>
                 {
+                    if (loaded.TrySetCompleted() == false && loaded.IsFaulted)
+                        return;
                     _preloader.Hide();
                     
                     if (x.Exception != null)
@@ -129,12 +133,13 @@ namespace ExperimentSDK
                     }
                 });
 
-                return op;
+                return loaded;
             }, 16000, () =>
             {
+                loaded.TrySetException(new Exception("timeout"));
                 _preloader.Hide();
                 onError?.Invoke("timeout");   
-            });
+            }).Then(() => op);
         }
 
         private static IAsyncOperation InternalDisplay(Callback onDisplay = null)
