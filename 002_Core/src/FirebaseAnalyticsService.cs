@@ -27,6 +27,7 @@ public class FirebaseAnalyticsService : AnalyticsService, RalroLix.IConsentListe
 
     public void OnDecline(bool useCOPPA)
     {
+        FirebaseAnalytics.SetAnalyticsCollectionEnabled(false);
     }
 
     public override void Init(bool useCOPPA)

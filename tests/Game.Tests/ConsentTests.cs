@@ -85,6 +85,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EuPlayerWhoDeclinesIsNotLoggedAfterTheAnswer()
+		{
+			_server.Geo.Country = "SE";
+			var panel = Launch();
+			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
+			Assert.Contains(FirebaseAnalytics.Logged, e => e.Name == "screen_view");
+
+			PickYear(panel, 1990);
+			Click(panel, "_disagreeButton");
+			Host.Call(panel, "ClickOnUnityPrivacy");
+			Assert.True(Host.RunUntil(() => Part<Button>(panel, "_unityNextButton").gameObject.activeSelf, 3f));
+			Click(panel, "_unityNextButton");
+			Click(panel, "_closeButton");
+			Host.Step();
+			FirebaseAnalytics.Logged.Clear();
+			AnalyticsManager.Instance.LogScreen("main_menu");
+			AnalyticsManager.Instance.LogEvent("main_menu:select_animal:cow");
+
+			Assert.Equal(ConsentState.REJECTED, Consent.GetConsentState());
+			Assert.Empty(FirebaseAnalytics.Logged);
+		}
+
+		[Fact]
 		public void PlayerOutsideEuAgreesWithoutThePanelAndTheMenuReadsRemoteConfig()
 		{
 			_server.Geo.Country = "US";
@@ -149,6 +172,8 @@ namespace Game.Tests
 			var button = Host.GetField<GameObject>(BuildConsentButton(), "_consentDefault");
 			Host.Step();
 			Assert.True(button.activeSelf);
+			AnalyticsManager.Instance.LogScreen("main_menu");
+			Assert.Equal("screen_view", FirebaseAnalytics.Logged[^1].Name);
 
 			Host.Call(UnityEngine.Object.FindObjectOfType<ConsentStatus>(), "Change");
 			Host.Step();
@@ -165,6 +190,10 @@ namespace Game.Tests
 
 			Assert.Equal(ConsentState.REJECTED, Consent.GetConsentState());
 			Assert.Equal(Scenes.MainMenu, Scene);
+			FirebaseAnalytics.Logged.Clear();
+			AnalyticsManager.Instance.LogScreen("main_menu");
+			AnalyticsManager.Instance.LogEvent("main_menu:select_animal:cow");
+			Assert.Empty(FirebaseAnalytics.Logged);
 			Assert.Empty(Host.Exceptions);
 		}
 
