@@ -1,39 +1,21 @@
-using System;
-using System.Reflection;
+using System.Linq;
 using Player;
 using Project.Dialogs;
 using RalroLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The host's part for the consent tests. The consent scene itself is built by
-	/// Player.Scenes.BuildConsent (the Player starts there); here are the game's statics as a new
-	/// process has them, the menu's objects that read the answer and Remote Config, and the user's
-	/// moves on the panel.</summary>
+	/// <summary>The user's moves on the consent panel, which Player.Scenes.BuildConsent builds
+	/// (the Player starts there), and on the menu's parental gate.</summary>
 	public static class ConsentScene
 	{
-		/// <summary>The game's statics and the stand-ins' state back to their start, as in a new process.</summary>
-		public static void NewProcess()
+		/// <summary>The game started as the Player starts it, at the consent scene.</summary>
+		public static ConsentPanel StartGame()
 		{
-			foreach (var (type, field, value) in new (Type, string, object)[] {
-				(typeof(ConsentInitializer), "_launchCounter", (byte)0), (typeof(ConsentInitializer), "_playerInEU", false),
-				(typeof(ConsentInitializer), "_playerInUSA", false), (typeof(ConsentInitializer), "_internetAvaliable", false),
-				(typeof(RemoteConfig), "_activated", false), (typeof(RemoteConfig), "_fetched", false), (typeof(RemoteConfig), "defaults", null) })
-				type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-			Firebase.Analytics.FirebaseAnalytics.SetAnalyticsCollectionEnabled(true);
-			Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
-			Firebase.RemoteConfig.FirebaseRemoteConfig.ServerValues.Clear();
-			UnityEngine.Analytics.DataPrivacy.OptedOut = false;
-		}
-
-		/// <summary>Launches at the consent scene; the splash and the menu load empty.</summary>
-		public static ConsentPanel Launch()
-		{
-			Scenes.Register();
-			Host.RegisterScene(Scenes.Splash);
 			SceneManager.LoadScene(Scenes.Consent);
 			Host.Step();
 			return Panel();
@@ -68,19 +50,12 @@ namespace Game.Tests
 			Click(panel, "_closeButton");
 		}
 
-		/// <summary>The settings' consent button: a ConsentStatus whose button calls Change.</summary>
-		public static ConsentStatus BuildConsentButton() => Host.Build(() =>
+		/// <summary>A grown-up answers the parental gate's sum.</summary>
+		public static void PassGate()
 		{
-			var status = new GameObject("ConsentStatus").AddComponent<ConsentStatus>();
-			Host.SetField(status, "_consentDefault", new GameObject("ConsentButton"));
-			return status;
-		});
-
-		/// <summary>The menu's parental gate and YouTube button, which read Remote Config.</summary>
-		public static YouTubeButton BuildYouTubeButton() => Host.Build(() =>
-		{
-			new GameObject("ParentalGateManager").AddComponent<ParentalGateManager>();
-			return new GameObject("YouTubeButton").AddComponent<YouTubeButton>();
-		});
+			Text task = null;
+			Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty((task = PopupContainer.Instance.GetComponentInChildren<ParentalDialogController>()?.GetComponentInChildren<Text>())?.text), 2f));
+			task.GetComponentInParent<ParentalDialogController>().ProcessParental(task.text.TrimEnd('=', '?').Split('+').Sum(int.Parse));
+		}
 	}
 }

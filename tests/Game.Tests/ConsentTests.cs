@@ -19,13 +19,11 @@ namespace Game.Tests
 		public ConsentTests()
 		{
 			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
-			NewProcess();
 		}
 
 		public override void Dispose()
 		{
 			base.Dispose();
-			NewProcess();
 			_server.Dispose();
 		}
 
@@ -44,7 +42,7 @@ namespace Game.Tests
 		{
 			_server.Geo.Country = "DE";
 			FirebaseAnalytics.SetAnalyticsCollectionEnabled(false); // so the answer is seen to turn it on
-			var panel = Launch();
+			var panel = StartGame();
 
 			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
 			Assert.True(Part<GameObject>(panel, "_stageAge").activeSelf);
@@ -72,7 +70,7 @@ namespace Game.Tests
 		public void EuPlayerAgedThirteenIsDeclinedWithoutBeingAsked()
 		{
 			_server.Geo.Country = "FR";
-			var panel = Launch();
+			var panel = StartGame();
 			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
 
 			PickYear(panel, DateTime.Now.Year - 13);
@@ -88,7 +86,7 @@ namespace Game.Tests
 		public void EuPlayerWhoDeclinesIsNotLoggedAfterTheAnswer()
 		{
 			_server.Geo.Country = "SE";
-			var panel = Launch();
+			var panel = StartGame();
 			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
 			Assert.Contains(FirebaseAnalytics.Logged, e => e.Name == "screen_view");
 
@@ -113,7 +111,7 @@ namespace Game.Tests
 			_server.Geo.Country = "US";
 			Firebase.RemoteConfig.FirebaseRemoteConfig.ServerValues["parent_control"] = false;
 			Firebase.RemoteConfig.FirebaseRemoteConfig.ServerValues["YoutubeButton"] = false;
-			var panel = Launch();
+			var panel = StartGame();
 
 			Assert.False(PanelShownUntil(panel, Scenes.Splash));
 			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
@@ -122,9 +120,9 @@ namespace Game.Tests
 			Assert.True(Reported(1));
 			Assert.Equal(new[] { Yes }, _server.Geo.ConsentReports);
 
-			var youTube = BuildYouTubeButton();
+			Assert.True(Host.RunUntil(() => Scene == Scenes.MainMenu, 10f));
 			Host.Step();
-			Assert.False(youTube.gameObject.activeSelf);
+			Assert.False(GameObject.Find("Canvas").transform.Find("YouTube").gameObject.activeSelf);
 			var passed = false;
 			ParentalGateManager.Show(() => passed = true);
 			Assert.True(passed);
@@ -135,12 +133,11 @@ namespace Game.Tests
 		public void LaterLaunchReusesTheKeptAnswerWithoutThePanel()
 		{
 			_server.Geo.Country = "DE";
-			AgreeAsAdult(Launch());
+			AgreeAsAdult(StartGame());
 			Assert.True(Reported(2));
 
 			Relaunch();
-			NewProcess();
-			var panel = Launch();
+			var panel = StartGame();
 
 			Assert.False(PanelShownUntil(panel, Scenes.Splash));
 			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
@@ -152,11 +149,11 @@ namespace Game.Tests
 		public void SecondLaunchInTheSameRunLoadsTheSubsequentScene()
 		{
 			_server.Geo.Country = "DE";
-			AgreeAsAdult(Launch());
+			AgreeAsAdult(StartGame());
 			Assert.True(Reported(2));
+			Assert.True(Host.RunUntil(() => Scene == Scenes.MainMenu, 10f));
 
-			Relaunch();
-			Assert.False(PanelShownUntil(Launch(), Scenes.MainMenu));
+			Assert.False(PanelShownUntil(StartGame(), Scenes.MainMenu));
 
 			Assert.Equal(ConsentState.APPROVED, Consent.GetConsentState());
 			Host.RunFor(1f);
@@ -167,11 +164,12 @@ namespace Game.Tests
 		public void ConsentButtonInSettingsReopensThePanelToChangeTheAnswer()
 		{
 			_server.Geo.Country = "BR";
-			Launch();
-			Assert.True(Host.RunUntil(() => Scene == Scenes.Splash, 5f));
-			var button = Host.GetField<GameObject>(BuildConsentButton(), "_consentDefault");
+			StartGame();
+			Assert.True(Host.RunUntil(() => Scene == Scenes.MainMenu, 10f));
+			UnityEngine.Object.FindObjectOfType<MusicSoundSwitch>().OpenSettings();
+			PassGate();
 			Host.Step();
-			Assert.True(button.activeSelf);
+			Assert.True(GameObject.Find("ConsentButton").activeSelf);
 			AnalyticsManager.Instance.LogScreen("main_menu");
 			Assert.Equal("screen_view", FirebaseAnalytics.Logged[^1].Name);
 
@@ -202,7 +200,7 @@ namespace Game.Tests
 		{
 			_server.Geo.Country = "US";
 			_server.Geo.Down = true;
-			Launch();
+			StartGame();
 
 			Assert.True(Host.RunUntil(() => Scene == Scenes.Splash, 5f));
 			Assert.Equal(ConsentState.UNKNOWN, Consent.GetConsentState());
@@ -216,7 +214,7 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<InternetChecker>());
 			Assert.Null(UnityEngine.Object.FindObjectOfType<ConsentInitializer>());
 			Assert.False(FirebaseAnalytics.CollectionEnabled);
-			Assert.Equal(Scenes.Splash, Scene);
+			Assert.Equal(Scenes.MainMenu, Scene);
 			Assert.Empty(Host.Exceptions);
 		}
 	}

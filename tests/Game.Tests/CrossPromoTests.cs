@@ -21,7 +21,6 @@ namespace Game.Tests
 		{
 			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
 			Application.logMessageReceived += OnLog;
-			CrossPromoScene.ColdStart();
 		}
 
 		void OnLog(string message, string stack, LogType type) { if (type == LogType.Error || type == LogType.Exception) _errors.Add(message); }
@@ -33,6 +32,17 @@ namespace Game.Tests
 			_server.Dispose();
 		}
 
+		/// <summary>The web view of the ad on screen, or null.</summary>
+		static UniWebView ShownAd() => UnityEngine.Object.FindObjectsOfType<UniWebView>().FirstOrDefault(w => w.IsShowing);
+		/// <summary>True while the preloader's spinner is on screen.</summary>
+		static bool PreloaderShown() => UnityEngine.Object.FindObjectOfType<RotatePreloader>() != null;
+		/// <summary>The game launched: the cross-promotion manager is among the kept objects.</summary>
+		static CrossPromoManager Launched()
+		{
+			Launch();
+			return CrossPromoManager.Instance;
+		}
+
 		/// <summary>The reply of the step before that issued the id this report sent (fill-request → fill → view → click).</summary>
 		Servers.AdServer.Report IssuedBy(IEnumerable<Servers.AdServer.Report> step, Servers.AdServer.Report report) =>
 			Assert.Single(step, r => r.Reply == report.SentId && r.CreativeId == report.CreativeId);
@@ -40,25 +50,25 @@ namespace Game.Tests
 		[Fact]
 		public void ShowWaitsBehindThePreloaderDisplaysAnAdReportsTheViewAndACloseCallsBackShown()
 		{
-			var manager = CrossPromoScene.BuildServices();
+			var manager = Launched();
 			manager.Show(r => _result = r);
 			Assert.Equal(0f, Time.timeScale);
 
 			var preloaderSeen = false;
-			Assert.True(CrossPromoScene.RunRealtime(() => { preloaderSeen |= CrossPromoScene.PreloaderShown(); return CrossPromoScene.ShownAd() != null; }, 10f));
+			Assert.True(RunRealtime(() => { preloaderSeen |= PreloaderShown(); return ShownAd() != null; }, 10f));
 			Assert.True(preloaderSeen);
-			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Views.Count == 1 && !CrossPromoScene.PreloaderShown(), 5f));
+			Assert.True(RunRealtime(() => Ads.Views.Count == 1 && !PreloaderShown(), 5f));
 			var view = Ads.Views.Single();
 			var fill = IssuedBy(Ads.Fills, view);
 			IssuedBy(Ads.FillRequests, fill);
-			Assert.Contains("uniwebview://click", CrossPromoScene.ShownAd().Content);
+			Assert.Contains("uniwebview://click", ShownAd().Content);
 			Assert.Null(_result);
 
-			CrossPromoScene.ShownAd().ReceiveMessage("uniwebview://close");
+			ShownAd().ReceiveMessage("uniwebview://close");
 			Assert.Equal(AdsResult.SHOWN, _result);
 			Assert.Equal(1f, Time.timeScale);
 			Host.Step(2);
-			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Null(ShownAd());
 			Assert.Empty(Ads.Clicks);
 			Assert.Empty(Host.OpenedUrls);
 			Assert.Empty(_errors);
@@ -67,37 +77,36 @@ namespace Game.Tests
 		[Fact]
 		public void AClickOnACachedAdPostsTheClickAndOpensTheStoreLink()
 		{
-			var manager = CrossPromoScene.BuildServices();
-			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Fills.Count >= 2, 10f));
+			var manager = Launched();
+			Assert.True(RunRealtime(() => Ads.Fills.Count >= 2, 10f));
 
 			manager.Show(r => _result = r);
-			var ad = CrossPromoScene.ShownAd();
+			var ad = ShownAd();
 			Assert.NotNull(ad);
-			Assert.False(CrossPromoScene.PreloaderShown());
+			Assert.False(PreloaderShown());
 			ad.ReceiveMessage("uniwebview://click");
 			Assert.Equal(AdsResult.SHOWN, _result);
 			Assert.Equal(1f, Time.timeScale);
 
-			Assert.True(CrossPromoScene.RunRealtime(() => Host.OpenedUrls.Count > 0, 5f));
+			Assert.True(RunRealtime(() => Host.OpenedUrls.Count > 0, 5f));
 			var click = Ads.Clicks.Single();
 			IssuedBy(Ads.Views, click);
 			Assert.StartsWith("https://store.example/apps/", click.Reply);
 			Assert.Equal(click.Reply, Host.OpenedUrls.Single());
-			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Null(ShownAd());
 			Assert.Empty(_errors);
 		}
 
 		[Fact]
 		public void ASecondLaunchSignsInWithTheSavedConsumerToken()
 		{
-			CrossPromoScene.BuildServices();
-			Assert.True(CrossPromoScene.RunRealtime(() => PlayerPrefs.HasKey(CrossPromoAuthorization.ConsumerTokenKey) && Ads.Requests.Contains("/remote-config"), 10f));
+			Launched();
+			Assert.True(RunRealtime(() => PlayerPrefs.HasKey(CrossPromoAuthorization.ConsumerTokenKey) && Ads.Requests.Contains("/remote-config"), 10f));
 			var token = PlayerPrefs.GetString(CrossPromoAuthorization.ConsumerTokenKey);
 
 			Relaunch();
-			CrossPromoScene.ColdStart();
-			CrossPromoScene.BuildServices();
-			Assert.True(CrossPromoScene.RunRealtime(() => Ads.AuthRequests.Count == 2 && Ads.Requests.Count(p => p == "/remote-config") == 2, 10f));
+			Launched();
+			Assert.True(RunRealtime(() => Ads.AuthRequests.Count == 2 && Ads.Requests.Count(p => p == "/remote-config") == 2, 10f));
 
 			var (first, second) = (Ads.AuthRequests.First(), Ads.AuthRequests.Last());
 			Assert.Null(first.ConsumerToken);
@@ -112,16 +121,16 @@ namespace Game.Tests
 		public void WithTheServerDownShowCallsBackFailedWithinItsTimeoutAndTheGameGoesOn()
 		{
 			using (var closed = Servers.StubServer.Start()) Environment.SetEnvironmentVariable("STUB_URL_MAP", closed.UrlMap);
-			var manager = CrossPromoScene.BuildServices();
+			var manager = Launched();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			manager.Show(r => _result = r);
 
-			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 16f));
+			Assert.True(RunRealtime(() => _result != null, 16f));
 			Assert.True(clock.Elapsed.TotalSeconds < 16);
 			Assert.Equal(AdsResult.FAILED, _result);
 			Assert.Equal(1f, Time.timeScale);
-			Assert.True(CrossPromoScene.RunRealtime(() => !CrossPromoScene.PreloaderShown(), 1f));
-			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.True(RunRealtime(() => !PreloaderShown(), 1f));
+			Assert.Null(ShownAd());
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -130,16 +139,16 @@ namespace Game.Tests
 		{
 			using (var closed = Servers.StubServer.Start())
 				lock (Ads.RemoteConfig) Ads.RemoteConfig["containerUrl"] = closed.BaseUrl + "/containers";
-			var manager = CrossPromoScene.BuildServices();
+			var manager = Launched();
 			manager.Show(r => _result = r);
 
-			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 16f));
+			Assert.True(RunRealtime(() => _result != null, 16f));
 			Assert.Equal(AdsResult.FAILED, _result);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Empty(Ads.PagesServed);
 			Assert.Equal(3, Ads.FillRequests.Count);
 			Assert.Empty(Ads.Fills);
-			Assert.Null(CrossPromoScene.ShownAd());
+			Assert.Null(ShownAd());
 		}
 
 		[Fact]
@@ -148,13 +157,13 @@ namespace Game.Tests
 			StoreBilling.PaidProductIds.Add("FullVersion");
 			try
 			{
-				var manager = CrossPromoScene.BuildServices();
+				var manager = Launched();
 				Host.Step(2);
 				manager.Show(r => _result = r);
 				Assert.Equal(AdsResult.SHOWN, _result);
 				Assert.Equal(1f, Time.timeScale);
-				Assert.True(CrossPromoScene.RunRealtime(() => Ads.Fills.Count >= 2, 10f));
-				Assert.Null(CrossPromoScene.ShownAd());
+				Assert.True(RunRealtime(() => Ads.Fills.Count >= 2, 10f));
+				Assert.Null(ShownAd());
 				Assert.Empty(Ads.Views);
 				Assert.Empty(_errors);
 			}
@@ -164,21 +173,21 @@ namespace Game.Tests
 		[Fact]
 		public void TheDemoScreenLoadsFromOneButtonAndShowsFromTheOther()
 		{
-			var demo = CrossPromoScene.BuildDemo();
+			var demo = Host.Build(Player.SampleScenes.BuildCrossPromoDemo);
 			var load = Host.GetField<Button>(demo, "_loadButton");
 			var show = Host.GetField<Button>(demo, "_showButton");
 			Assert.False(show.interactable);
 
 			load.OnPointerClick(null);
-			Assert.True(CrossPromoScene.RunRealtime(() => show.interactable, 10f));
+			Assert.True(RunRealtime(() => show.interactable, 10f));
 			show.OnPointerClick(null);
-			Assert.NotNull(CrossPromoScene.ShownAd());
+			Assert.NotNull(ShownAd());
 			Assert.False(show.interactable);
 			Assert.False(EventSystem.current);
 
-			CrossPromoScene.ShownAd().ReceiveMessage("uniwebview://close");
+			ShownAd().ReceiveMessage("uniwebview://close");
 			Assert.True(EventSystem.current);
-			Assert.True(CrossPromoScene.RunRealtime(() => Ads.Views.Count == 1, 5f));
+			Assert.True(RunRealtime(() => Ads.Views.Count == 1, 5f));
 			Assert.Empty(_errors);
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ExperimentSDK;
 using UnityEngine;
 using Xunit;
@@ -8,29 +9,42 @@ namespace Game.Tests
 	public class SurveyTests : HostTest
 	{
 		private const string Token = "EXP_AUTH_TOKEN";
+		private readonly Servers.StubServer _server = Servers.StubServer.Start();
 		private AdsResult? _result;
 
+		public SurveyTests() => Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
+		public override void Dispose()
+		{
+			base.Dispose();
+			_server.Dispose();
+		}
+
 		/// <summary>The loading overlays on screen.</summary>
-		private static RotatePreloader[] Spinners() => UnityEngine.Object.FindObjectsOfType<RotatePreloader>();
+		private static ExperimentSDK.RotatePreloader[] Spinners() => UnityEngine.Object.FindObjectsOfType<ExperimentSDK.RotatePreloader>();
+
+		/// <summary>The game launched (the survey manager among the kept objects) and signed in.</summary>
+		private static void SignedIn()
+		{
+			Launch();
+			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+		}
 
 		private void Show() => ExperimentSDKManager.Instance.Show(r => _result = r);
 
-		/// <summary>The survey page as the web view got it, once loaded.</summary>
+		/// <summary>The survey page's web view (the cross-promotion's ads load in others), once loaded.</summary>
+		private static UniWebView Survey() => UnityEngine.Object.FindObjectsOfType<UniWebView>().FirstOrDefault(v => v.Content?.Contains(Servers.SurveyServer.Question) == true);
 		private static UniWebView Page()
 		{
 			UniWebView view = null;
-			Assert.True(Host.RunUntil(() => (view = UnityEngine.Object.FindObjectOfType<UniWebView>()) != null && view.Content != null, 30f));
+			Assert.True(Host.RunUntil(() => (view = Survey()) != null, 30f));
 			return view;
 		}
 
 		[Fact]
 		public void ShownSurveyPostsTheVoteAndCloseCallsBackShown()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
-			SurveyScene.Build();
-			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
-			Assert.Equal(1, server.Surveys.SignIns);
+			SignedIn();
+			Assert.Equal(1, _server.Surveys.SignIns);
 
 			Show();
 			Assert.Equal(0f, Time.timeScale);
@@ -43,8 +57,8 @@ namespace Game.Tests
 			page.ReceiveMessage("uniwebview://message?text=LOAD");
 			Assert.True(page.IsShowing);
 			page.ReceiveMessage("uniwebview://message?text=VOTE2");
-			Assert.True(Host.RunUntil(() => server.Surveys.Votes.Count == 1, 30f));
-			Assert.Equal("2", server.Surveys.Votes[0].VariantId);
+			Assert.True(Host.RunUntil(() => _server.Surveys.Votes.Count == 1, 30f));
+			Assert.Equal("2", _server.Surveys.Votes[0].VariantId);
 			Assert.Null(_result);
 
 			page.ReceiveMessage("uniwebview://message?text=CLOSE");
@@ -60,16 +74,13 @@ namespace Game.Tests
 		[Fact]
 		public void SurveyReadPastTheTimeLimitThenClosedCallsBackShownOnce()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
-			SurveyScene.Build();
-			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+			SignedIn();
 			var results = new System.Collections.Generic.List<AdsResult>();
 			ExperimentSDKManager.Instance.Show(results.Add);
 			var page = Page();
 			page.ReceiveMessage("uniwebview://message?text=LOAD");
 
-			Assert.False(CrossPromoScene.RunRealtime(() => results.Count > 0, 17f));
+			Assert.False(RunRealtime(() => results.Count > 0, 17f));
 			page.ReceiveMessage("uniwebview://message?text=CLOSE");
 			Host.Step(10);
 			Assert.Equal(new[] { AdsResult.SHOWN }, results);
@@ -78,14 +89,11 @@ namespace Game.Tests
 		[Fact]
 		public void SurveyPageThatNeverSaysLoadFailsByTheTimeout()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
-			SurveyScene.Build();
-			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+			SignedIn();
 			Show();
 			Page();
 
-			Assert.True(CrossPromoScene.RunRealtime(() => _result != null, 20f));
+			Assert.True(RunRealtime(() => _result != null, 20f));
 			Assert.Equal(AdsResult.FAILED, _result);
 			Assert.Equal(1f, Time.timeScale);
 		}
@@ -93,25 +101,22 @@ namespace Game.Tests
 		[Fact]
 		public void StoredTokenTheServerRejectsLeadsToANewSignInAndTheSurveyStillShows()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
-			SurveyScene.Build();
-			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
+			SignedIn();
 			var stored = PlayerPrefs.GetString(Token);
-			server.Surveys.ForgetTokens();
+			_server.Surveys.ForgetTokens();
 
 			Relaunch();
-			SurveyScene.Build();
+			Launch();
 			Host.Step(10);
-			Assert.Equal(1, server.Surveys.SignIns);
+			Assert.Equal(1, _server.Surveys.SignIns);
 			Show();
 			var page = Page();
-			Assert.Equal(2, server.Surveys.SignIns);
+			Assert.Equal(2, _server.Surveys.SignIns);
 			Assert.NotEqual(stored, PlayerPrefs.GetString(Token));
 
 			page.ReceiveMessage("uniwebview://message?text=LOAD");
 			page.ReceiveMessage("uniwebview://message?text=VOTE1");
-			Assert.True(Host.RunUntil(() => server.Surveys.Votes.Count == 1, 30f));
+			Assert.True(Host.RunUntil(() => _server.Surveys.Votes.Count == 1, 30f));
 			page.ReceiveMessage("uniwebview://message?text=CLOSE");
 			Assert.True(Host.RunUntil(() => _result != null, 30f));
 			Assert.Equal(AdsResult.SHOWN, _result);
@@ -125,7 +130,7 @@ namespace Game.Tests
 		public void WithNoServerTheSurveyFailsAndTheGameGoesOn()
 		{
 			Environment.SetEnvironmentVariable("STUB_URL_MAP", "https://survey.example:443=http://127.0.0.1:1/survey");
-			SurveyScene.Build();
+			Launch();
 			Host.Step(30);
 			Assert.False(PlayerPrefs.HasKey(Token));
 
@@ -135,16 +140,14 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 			Host.Step(10);
 			Assert.Empty(Spinners());
-			Assert.Null(UnityEngine.Object.FindObjectOfType<UniWebView>());
+			Assert.Null(Survey());
 			Assert.Empty(Host.Exceptions);
 		}
 
 		[Fact]
 		public void PaidFullVersionSkipsTheSurvey()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
-			SurveyScene.Build();
+			Launch();
 			UnityEngine.Purchasing.StoreBilling.PaidProductIds.Add("FullVersion");
 			Assert.True(Host.RunUntil(() => PlayerPrefs.HasKey(Token), 30f));
 
@@ -152,23 +155,21 @@ namespace Game.Tests
 			Assert.Equal(AdsResult.SHOWN, _result);
 			Assert.Equal(1f, Time.timeScale);
 			Host.Step(30);
-			Assert.Null(UnityEngine.Object.FindObjectOfType<UniWebView>());
+			Assert.Null(Survey());
 		}
 
 		[Fact]
 		public void SampleClearsItsTokenSignsInAndShowsASurvey()
 		{
-			using var server = Servers.StubServer.Start();
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", server.UrlMap);
 			PlayerPrefs.SetString(Token, "t-unknown");
 			var log = new System.Collections.Generic.List<string>();
 			Application.LogCallback listen = (text, _, __) => log.Add(text);
 			Application.logMessageReceived += listen;
 			try
 			{
-				var sample = SurveyScene.BuildSample(cleanAuth: true);
+				var sample = Host.Build(() => Player.SampleScenes.BuildSurveySample(cleanAuth: true));
 				Assert.True(Host.RunUntil(() => log.Contains("Experiments initialized!"), 30f));
-				Assert.Equal(1, server.Surveys.SignIns);
+				Assert.Equal(1, _server.Surveys.SignIns);
 				Assert.NotEqual("t-unknown", PlayerPrefs.GetString(Token));
 
 				sample.InitSurvey();
@@ -177,7 +178,7 @@ namespace Game.Tests
 				Assert.Contains("BEGIN DISPLAY", log);
 				page.ReceiveMessage("uniwebview://message?text=CLOSE");
 				Assert.True(Host.RunUntil(() => log.Contains("FINISH DISPLAY"), 5f));
-				Assert.Equal(1, server.Surveys.SignIns);
+				Assert.Equal(1, _server.Surveys.SignIns);
 				Assert.Empty(Host.Exceptions);
 			}
 			finally { Application.logMessageReceived -= listen; }
