@@ -1,51 +1,44 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Core.Gameplay;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
-using static Game.Tests.DeviceScene;
+using static Player.GameAsset;
 
 namespace Game.Tests
 {
 	public class DeviceTests : HostTest
 	{
-		public DeviceTests()
-		{
-			LocalNotification.Scheduled.Clear();
-			LocalNotification.Cancelled.Clear();
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			MainMenuScene.ForgetStatics();
-			Application.systemLanguage = SystemLanguage.English;
-		}
+		private static T Named<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
+		private static T[] Shown<T>() where T : PopupController => PopupContainer.Instance.GetComponentsInChildren<T>();
 
 		// ---------- language ----------
+		private static void AssertLanguage(string code, string name, string next)
+		{
+			var language = UnityEngine.Object.FindObjectOfType<ChangeLanguage>();
+			Assert.Equal(code, LanguageManager.Instance.LoadedLanguage);
+			Assert.Equal(name, Named<Text>("LANGUAGE_NAME").text);
+			Assert.Equal(next, Named<Text>("NEXT_LANGUAGE_NAME").text);
+			Assert.Same(language.IconsInfo.IcosInfos.Single(i => i.LanguageCode == code).FlagSprite, language.LanguageIcon.overrideSprite);
+		}
+
 		[Fact]
 		public void LanguageStartsAsTheDeviceAndTheChosenOneIsKept()
 		{
 			Application.systemLanguage = SystemLanguage.Russian;
 			Launch();
-			Assert.Equal("ru", LanguageManager.Instance.LoadedLanguage);
-			Assert.Equal("Русский", Last.Name.text);
-			Assert.Equal("English", Last.NextName.text);
-			Assert.Same(RuFlag, Last.Flag.overrideSprite);
+			AssertLanguage("ru", "Русский", "English");
 
-			Last.English.OnPointerClick(null);
-			Assert.Equal("English", Last.Name.text);
-			Assert.Equal("Русский", Last.NextName.text);
-			Assert.Same(EnFlag, Last.Flag.overrideSprite);
+			Named<Button>("en").OnPointerClick(null);
+			AssertLanguage("en", "English", "Русский");
 
 			Relaunch();
+			Application.systemLanguage = SystemLanguage.Russian;
 			Launch();
-			Assert.Equal("en", LanguageManager.Instance.LoadedLanguage);
-			Assert.Equal("English", Last.Name.text);
-			Assert.Same(EnFlag, Last.Flag.overrideSprite);
+			AssertLanguage("en", "English", "Русский");
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -54,34 +47,23 @@ namespace Game.Tests
 		{
 			Application.systemLanguage = SystemLanguage.German;
 			Launch();
-			Assert.Equal("en", LanguageManager.Instance.LoadedLanguage);
-			Assert.Equal("English", Last.Name.text);
-			Assert.Same(EnFlag, Last.Flag.overrideSprite);
+			AssertLanguage("en", "English", "Русский");
 		}
 
 		// ---------- sound ----------
 		private static SoundManager Sound => SoundManager.Instance;
 
-		private static void SoundLaunch() => Launch(() =>
-		{
-			var sm = UnityEngine.Object.FindObjectOfType<SoundManager>();
-			sm.ScenesSoundInfo = new[] { Sounds(Menu, new[] { 1 }, new[] { 4 }, 3f, Action("tap", new[] { 3 }, new[] { 2 })), Sounds("Feeding", new[] { 5 }, new int[0], 10f) };
-			sm.DefaultSoundsInfo = Sounds("Default", new int[0], new int[0], 10f, Action("on_enter_first", new[] { 3 }, new int[0]));
-		});
-
 		[Fact]
 		public void SoundPlaysSceneMusicActionsVoiceAndIdleAndTheMuteChoiceIsKept()
 		{
 			Application.systemLanguage = SystemLanguage.Russian;
-			Host.RegisterScene("Feeding");
-			RegisterClips(("00001", 2f), ("00002_en", 1f), ("00002_ru", 1f), ("00003", 0.5f), ("00004_en", 1f), ("00005", 2f));
-			SoundLaunch();
+			Launch();
 			Assert.Equal("00001", Sound.MusicSource.clip.name);
 			Assert.True(Sound.MusicSource.isPlaying);
 			// MusicSoundSwitch greets with the default list's action.
 			Assert.Equal(new[] { "00003" }, Sound.SfxSource.PlayedOneShots.Select(c => c.name));
 
-			Last.Tap.OnPointerClick(null);
+			Named<Button>("Settings").OnPointerClick(null);
 			Assert.Equal(2, Sound.SfxSource.PlayedOneShots.Count);
 			Assert.Equal("00002_ru", Sound.VoiceSource.clip.name);
 			Assert.True(Sound.VoiceSource.isPlaying);
@@ -89,47 +71,40 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => Sound.IdleSource.isPlaying, 4));
 			Assert.Equal("00004_en", Sound.IdleSource.clip.name);
 
-			SceneManager.LoadScene("Feeding");
+			SceneManager.LoadScene(Player.Scenes.Feeding);
 			Host.Step(2);
 			Assert.Equal("00005", Sound.MusicSource.clip.name);
 			Assert.True(Sound.MusicSource.isPlaying);
-			SceneManager.LoadScene(Menu);
+			SceneManager.LoadScene(Player.Scenes.MainMenu);
 			Host.Step(2);
 
-			Last.Switch.SoundButton.OnPointerClick(null);
-			Last.Switch.MusicButton.OnPointerClick(null);
-			Assert.Same(Off, Last.Switch.SoundImage.overrideSprite);
+			var settings = UnityEngine.Object.FindObjectOfType<MusicSoundSwitch>();
+			settings.SoundButton.onClick.Invoke();
+			settings.MusicButton.onClick.Invoke();
+			Assert.Same(settings.SoundOff, settings.SoundImage.overrideSprite);
 			Assert.True(Sound.MusicSource.mute);
 			var played = Sound.SfxSource.PlayedOneShots.Count;
-			Last.Tap.OnPointerClick(null);
+			Named<Button>("Settings").OnPointerClick(null);
 			Assert.Equal(played, Sound.SfxSource.PlayedOneShots.Count);
 			Assert.Equal(1, PlayerPrefs.GetInt("sound_mute"));
 			Assert.Equal(1, PlayerPrefs.GetInt("music_mute"));
 
 			Relaunch();
-			RegisterClips(("00001", 2f), ("00003", 0.5f));
-			SoundLaunch();
+			Launch();
 			Assert.True(Sound.SoundMute && Sound.MusicMute && Sound.SfxSource.mute && Sound.MusicSource.mute);
 			Assert.False(Sound.MusicSource.isPlaying);
 			Assert.Empty(Sound.SfxSource.PlayedOneShots);
-			Assert.Same(Off, Last.Switch.MusicImage.overrideSprite);
+			settings = UnityEngine.Object.FindObjectOfType<MusicSoundSwitch>();
+			Assert.Same(settings.MusicOff, settings.MusicImage.overrideSprite);
 			Assert.Empty(Host.Exceptions);
 		}
 
 		// ---------- notifications ----------
-		private static void NotificationLaunch() => Launch(() =>
-		{
-			var bridge = new GameObject("Notifications").AddComponent<NotificationBridge>();
-			Host.SetField(bridge, "_config", Reminders(
-				new NotificationDesc { Continuous = true, MessageKeys = new[] { "NOTIFICATION_HUNGRY" }, ShowAfterDays = 2 },
-				new NotificationDesc { MessageKeys = new[] { "NOTIFICATION_COME_BACK" }, ShowAfterDays = 7 }));
-		});
-
 		[Fact]
 		public void RemindersAreScheduledInTheGamesLanguageOnPauseAndCancelledOnResumeAndStart()
 		{
 			Application.systemLanguage = SystemLanguage.Russian;
-			NotificationLaunch();
+			Launch();
 			Host.Pause(true);
 			var hungry = "Зверята проголодались! Приходи их покормить.";
 			Assert.Equal(Enumerable.Range(1, 10).Select(i => (hungry, 2 * i)).Append(("Мы соскучились! Заходи поиграть.", 7)),
@@ -143,47 +118,34 @@ namespace Game.Tests
 
 			// The game is killed in the background; the next start cancels what it left.
 			Relaunch();
-			LocalNotification.Cancelled.Clear();
-			NotificationLaunch();
+			Launch();
 			Assert.Empty(LocalNotification.Scheduled);
 			Assert.Equal(left, LocalNotification.Cancelled);
 			Assert.Empty(Host.Exceptions);
 		}
 
 		// ---------- device bonus ----------
-		private const string BonusFlag = "bonus_tablet";
-
-		private static void BonusLaunch() => Launch(menu: canvas =>
-		{
-			var bonus = new GameObject("DeviceBonus").AddComponent<DeviceBonus>();
-			var settings = GameplaySettings.Instance.feedGameplaySettings;
-			Host.SetField(bonus, "_bonusId", BonusFlag);
-			Host.SetField(bonus, "_deviceNames", new List<DeviceBonus.DeviceInfo> { Device("KT-1", "KidTab One"), Device("KT-2", "KidTab Two") });
-			Host.SetField(bonus, "_animalsToOpen", new List<AnimalSettings> { settings.GetAnimal(PorridgeScene.NextAnimal) });
-			Host.SetField(bonus, "_productsToOpen", settings.products.Where(p => p.ItemId == PorridgeScene.NextProduct).ToList());
-		});
-
 		[Fact]
 		public void AMatchingDeviceUnlocksTheBonusOnceWithItsPopup()
 		{
 			SystemInfo.deviceModel = "Acme KT-200";
-			BonusLaunch();
+			Launch();
 			Assert.True(Host.RunUntil(() => Shown<BonusAnimalPopupController>().Length > 0, 2));
 			var popup = Shown<BonusAnimalPopupController>().Single();
 			Assert.True(popup.gameObject.activeInHierarchy);
-			Assert.Equal("A gift for KidTab Two owners!", Host.GetField<UnityEngine.UI.Text>(popup, "_text").text);
-			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(PorridgeScene.NextAnimal));
-			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(PorridgeScene.NextProduct));
-			Assert.False(FeedPlayerProgress.Instance.IsAnimalJustOpened(PorridgeScene.NextAnimal));
-			Assert.Equal(1, PlayerPrefs.GetInt(BonusFlag));
+			Assert.Equal("A gift for KidTab Two owners!", Host.GetField<Text>(popup, "_text").text);
+			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));
+			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(Honey));
+			Assert.False(FeedPlayerProgress.Instance.IsAnimalJustOpened(Pig));
+			Assert.Equal(1, PlayerPrefs.GetInt(Player.Kept.BonusId));
 
 			Relaunch();
 			SystemInfo.deviceModel = "Acme KT-200";
-			BonusLaunch();
+			Launch();
 			Host.RunFor(1);
 			Assert.Empty(Shown<BonusAnimalPopupController>());
-			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(PorridgeScene.NextAnimal));
-			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(PorridgeScene.NextProduct));
+			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));
+			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(Honey));
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -191,11 +153,11 @@ namespace Game.Tests
 		public void AnOtherDeviceGetsNoBonus()
 		{
 			SystemInfo.deviceModel = "Acme KT";
-			BonusLaunch();
+			Launch();
 			Host.RunFor(1);
 			Assert.Empty(Shown<BonusAnimalPopupController>());
-			Assert.False(FeedPlayerProgress.Instance.IsAnimalOpened(PorridgeScene.NextAnimal));
-			Assert.False(PlayerPrefs.HasKey(BonusFlag));
+			Assert.False(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));
+			Assert.False(PlayerPrefs.HasKey(Player.Kept.BonusId));
 		}
 
 		// ---------- log capture ----------
@@ -238,10 +200,11 @@ namespace Game.Tests
 		{
 			Launch();
 			Assert.Equal(1, PlayerPrefs.GetInt("RunCount"));
-			// A feeding of the Cow ends (it opens the Pig), then its plate is washed.
-			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
+			// The Cat rests; a feeding of the Cow ends (it opens the Pig), then its plate is washed.
+			Timer.AddTimerFromNow(Cat, 300);
+			FeedGameplayContext.Initiazile(Cow);
 			FeedGameplayContext.Instance.CompleteFeeding(600);
-			Assert.True(FeedPlayerProgress.Instance.IsAnimalNeedWashing(PorridgeScene.Animal));
+			Assert.True(FeedPlayerProgress.Instance.IsAnimalNeedWashing(Cow));
 			FeedPlayerProgress.Instance.ResetAnimalsToWash();
 			Host.RunFor(1);
 			Assert.Empty(Shown<FullVersionPopupController>());
@@ -250,9 +213,9 @@ namespace Game.Tests
 			Relaunch();
 			Launch();
 			Assert.Equal(2, PlayerPrefs.GetInt("RunCount"));
-			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(PorridgeScene.NextAnimal));
-			Assert.False(FeedPlayerProgress.Instance.IsAnimalNeedWashing(PorridgeScene.Animal));
-			Assert.InRange(Timer.TimeRemains(PorridgeScene.Animal).TotalSeconds, 560, 600);
+			Assert.True(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));
+			Assert.False(FeedPlayerProgress.Instance.IsAnimalNeedWashing(Cow));
+			Assert.InRange(Timer.TimeRemains(Cow).TotalSeconds, 560, 600);
 			Assert.True(Host.RunUntil(() => Shown<FullVersionPopupController>().Length > 0, 2));
 			Host.Quit();
 

@@ -4,16 +4,18 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Game.Tests.MainMenuScene;
+using static Player.GameAsset;
 
 namespace Game.Tests
 {
 	public class MainMenuTests : HostTest
 	{
-		public override void Dispose() { base.Dispose(); ForgetStatics(); }
-
+		private static AnimalButton Tile(string id) => Object.FindObjectsOfType<AnimalButton>().First(b => b.AnimalId == id);
+		private static GameObject Part(AnimalButton tile, string name) => tile.transform.Find(name)?.gameObject ?? tile.transform.Find("Hunger/" + name).gameObject;
+		private static T Top<T>() where T : PopupController => PopupContainer.Instance.GetComponentsInChildren<T>().LastOrDefault();
 		private static void Tap(AnimalButton tile) => tile.OnPointerClick(new PointerEventData(EventSystem.current));
 		private static bool Active(AnimalButton tile, string part) => Part(tile, part).activeInHierarchy;
+		private static Sprite Locker(AnimalButton tile) => Part(tile, "Locker").GetComponent<UnityEngine.UI.Image>().sprite;
 
 		[Theory]
 		[InlineData("Feeding", "Pie", "FeedingPie")] // two porridges in a row: the next dish is a pie
@@ -21,16 +23,16 @@ namespace Game.Tests
 		public void TilesShowTheirStateAndPlayLoadsTheHungryAnimalsDishScene(string twiceInARow, string bubble, string scene)
 		{
 			PlayerPrefs.SetInt(twiceInARow, 2);
-			Timer.AddTimerFromNow(Resting, 300);
-			Launch(Settings());
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
 
-			var hungry = Tile(Hungry); var resting = Tile(Resting); var locked = Tile(Locked);
+			var hungry = Tile(Cow); var resting = Tile(Cat); var locked = Tile(Pig);
 			Assert.True(hungry.IsReady);
 			Assert.False(Active(hungry, "Locker") || Active(hungry, "Timer"));
 			Assert.True(Active(hungry, "Hunger"));
 			Assert.True(Active(hungry, bubble));
 			Assert.False(Active(hungry, bubble == "Pie" ? "Porridge" : "Pie"));
-			if (bubble == "Porridge") Assert.Equal(FeedPlayerProgress.Instance.GetAnimal(Hungry).GetPorridgeColor(), Part(hungry, "Porridge/Fill").GetComponent<UnityEngine.UI.Image>().color);
+			if (bubble == "Porridge") Assert.Equal(FeedPlayerProgress.Instance.GetAnimal(Cow).GetPorridgeColor(), Part(hungry, "Porridge/Fill").GetComponent<UnityEngine.UI.Image>().color);
 			Assert.False(resting.IsReady || resting.IsLocked);
 			Assert.True(Active(resting, "Timer"));
 			Assert.StartsWith("04:", Part(resting, "Timer").GetComponentInChildren<UnityEngine.UI.Text>().text);
@@ -38,13 +40,12 @@ namespace Game.Tests
 			Assert.True(locked.IsLocked);
 			Assert.True(Active(locked, "Locker"));
 			Assert.False(Active(locked, "Timer") || Active(locked, "Hunger"));
-			Assert.Same(SimpleLocker, Part(locked, "Locker").GetComponent<UnityEngine.UI.Image>().sprite);
+			Assert.Same(Host.GetField<Sprite>(locked, "_simpleLockerSprite"), Locker(locked));
 			Assert.Same(hungry, ScrollSnap.Instance.focusedButton);
 
-			var play = Object.FindObjectOfType<PlayButton>();
-			play.OnPointerClick(null);
+			Object.FindObjectOfType<PlayButton>().OnPointerClick(null);
 			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 10f));
-			Assert.Equal(Hungry, FeedGameplayContext.Instance.AnimalId);
+			Assert.Equal(Cow, FeedGameplayContext.Instance.AnimalId);
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -58,8 +59,8 @@ namespace Game.Tests
 		[Fact]
 		public void LockedAnimalTapPassesTheParentalGateToTheFullVersionPopup()
 		{
-			Launch(Settings());
-			Tap(Tile(Locked));
+			Launch();
+			Tap(Tile(Pig));
 			Host.RunFor(0.5f);
 			var gate = Top<ParentalDialogController>();
 			Assert.NotNull(gate);
@@ -77,13 +78,13 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(Premium)] // locked, in the full version
-		[InlineData(Resting)] // resting, no full version: an ad feeds it now
+		[InlineData(Lion)] // locked, in the full version
+		[InlineData(Cat)] // resting, no full version: an ad feeds it now
 		public void TapOnAPremiumOrRestingAnimalOpensThePremiumPopupForIt(string id)
 		{
-			Timer.AddTimerFromNow(Resting, 300);
-			Launch(Settings(withPremium: true));
-			Assert.Same(PremiumLocker, Part(Tile(Premium), "Locker").GetComponent<UnityEngine.UI.Image>().sprite);
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
+			Assert.NotSame(Host.GetField<Sprite>(Tile(Lion), "_simpleLockerSprite"), Locker(Tile(Lion)));
 
 			Tap(Tile(id));
 			Host.RunFor(0.5f);
@@ -98,9 +99,9 @@ namespace Game.Tests
 		[Fact]
 		public void WithEveryAnimalRestingTheFedUpPopupShowsTheSoonestCountdown()
 		{
-			Timer.AddTimerFromNow(Hungry, 600);
-			Timer.AddTimerFromNow(Resting, 300);
-			Launch(Settings());
+			Timer.AddTimerFromNow(Cow, 600);
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
 			Host.RunFor(0.5f);
 
 			var popup = Top<PopupController>();
@@ -113,12 +114,12 @@ namespace Game.Tests
 		[Fact]
 		public void EscapeClosesOnlyTheTopPopup()
 		{
-			Timer.AddTimerFromNow(Hungry, 600);
-			Timer.AddTimerFromNow(Resting, 300);
-			Launch(Settings());
+			Timer.AddTimerFromNow(Cow, 600);
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
 			Host.RunFor(0.5f);
 			var fedUp = Top<PopupController>();
-			Tap(Tile(Locked));
+			Tap(Tile(Pig));
 			Host.RunFor(0.5f);
 			var gate = Top<ParentalDialogController>();
 			Assert.NotNull(gate);
@@ -140,29 +141,29 @@ namespace Game.Tests
 		[Fact]
 		public void AfterAFeedingTheNewLevelPopupShowsTheAnimalItOpened()
 		{
-			Timer.AddTimerFromNow(Resting, 300);
-			Launch(Settings());
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
 			Object.FindObjectOfType<PlayButton>().OnPointerClick(null);
 			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name.StartsWith("Feeding"), 10f));
 
 			FeedGameplayContext.Instance.CompleteFeeding(120); // as the feeding scene does at its end
-			Project.SceneLoader.LoadScene("MainMenu", "LevelLoader", "ScreenLoader");
+			Project.SceneLoader.LoadScene(Player.Scenes.MainMenu, Player.Scenes.LevelLoader, "ScreenLoader");
 			Assert.True(Host.RunUntil(() => Top<LevelPopupController>() != null, 10f));
 
 			var popup = Top<LevelPopupController>();
 			Assert.Equal("3", popup.transform.Find("Level").GetComponent<UnityEngine.UI.Text>().text);
-			Assert.True(popup.transform.Find("Products2").gameObject.activeSelf);
-			Assert.Equal("berry", popup.transform.Find("Products2/Name0").GetComponent<UnityEngine.UI.Text>().text);
-			Assert.False(FeedPlayerProgress.Instance.IsAnimalJustOpened(Locked));
-			Assert.True(Tile(Locked).IsReady);
-			Assert.True(Active(Tile(Hungry), "Timer"));
+			Assert.True(popup.transform.Find("Products1").gameObject.activeSelf);
+			Assert.Equal(Honey, popup.transform.Find("Products1/Name0").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.False(FeedPlayerProgress.Instance.IsAnimalJustOpened(Pig));
+			Assert.True(Tile(Pig).IsReady);
+			Assert.True(Active(Tile(Cow), "Timer"));
 			Assert.Empty(Host.Exceptions);
 		}
 
 		[Fact]
 		public void SettingsOpenBehindTheGateAndEscapeClosesThem()
 		{
-			Launch(Settings());
+			Launch();
 			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
 			settings.OpenSettings();
 			Host.RunFor(0.5f);
