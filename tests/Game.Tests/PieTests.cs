@@ -1,20 +1,61 @@
+using System.Collections.Generic;
 using System.Linq;
 using Core.Gameplay;
+using Player;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Game.Tests.PieScene;
+using static Player.FeedingPieScene;
 
 namespace Game.Tests
 {
 	public class PieTests : HostTest
 	{
+		/// <summary>Stages as they come, one entry a change: the gameplay's stage, with Dough (the dough
+		/// being made in Select) and Baking (the tray in the stove in CapSelect) told apart.</summary>
+		private readonly List<string> _stages = new List<string>();
+		private static Objects Pie => Last;
+		private static PieCookingStage Stage => Host.GetField<PieCookingStage>(Pie.Gameplay, "_currentStage");
+		private static ProductController Product(string id) => Host.GetField<List<ProductController>>(Pie.Gameplay, "_productInstances").Find(p => p.Id == id);
+
+		/// <summary>The kept objects, then the pie scene with one recipe for the Cat, as the menu's play button loads it.</summary>
+		private void Play(string recipe)
+		{
+			Host.RegisterScene(Scenes.FeedingPie, () => Build(recipe));
+			FeedGameplayContext.Initiazile(GameAsset.Cat);
+			Launch(Scenes.FeedingPie);
+			Host.AddFrameHook(() =>
+			{
+				var s = Stage.ToString();
+				if (Stage == PieCookingStage.Select && Host.GetField<bool>(Pie.Gameplay, "_doughtStarted")) s = "Dough";
+				if (Stage == PieCookingStage.CapSelect && Host.GetField<BakingTrayController>(Pie.Stove, "_bakingTrayController") != null) s = "Baking";
+				if (_stages.LastOrDefault() != s) _stages.Add(s);
+			});
+		}
+
 		/// <summary>A tap on a UI button a frame after the last change, as a user's would come.</summary>
 		private static void Click(GameObject button)
 		{
 			Host.Step();
 			button.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null));
+		}
+
+		/// <summary>Puts a finger down, moves it along the way in steps, holds it there and lifts it.</summary>
+		private static void Drag(Vector3 from, Vector3 to)
+		{
+			Touch(from, TouchPhase.Began);
+			for (var i = 1; i <= 8; i++) Touch(Vector3.Lerp(from, to, i / 8f), TouchPhase.Moved);
+			Host.Step(15);
+			Touch(to, TouchPhase.Ended);
+		}
+
+		/// <summary>A finger moved through the points, one a frame, then lifted.</summary>
+		private static void Swipe(params Vector3[] points)
+		{
+			Touch(points[0], TouchPhase.Began);
+			foreach (var p in points.Skip(1)) Touch(p, TouchPhase.Moved);
+			Touch(points[points.Length - 1], TouchPhase.Ended);
 		}
 
 		/// <summary>Where an eased move back ends: the ease is sampled a frame's step past its end.</summary>
@@ -25,13 +66,13 @@ namespace Game.Tests
 		[Fact]
 		public void PieIsMadeStageByStageFedAndWashingIsAskedFor()
 		{
-			var pie = Boot();
-			pie.Play("Cat", pie.ApplePie);
-			var apple = pie.Product(pie.Apple);
-			var cheese = pie.Product(pie.Cheese);
-			var plate0 = pie.Plates[0].transform.position;
-			var plate1 = pie.Plates[1].transform.position;
-			Assert.Equal(new object[] { -2f, 2f, false }, new object[] { plate0.x, plate1.x, pie.Plates[2].gameObject.activeSelf });
+			Timer.AddTimerFromNow(GameAsset.Cow, 600); // fed earlier: the Cat is the last one hungry, so feeding it opens the next level
+			Play("ApplePie");
+			var apple = Product(GameAsset.Apple);
+			var cheese = Product(GameAsset.Cheese);
+			var plate0 = Pie.Plates[0].transform.position;
+			var plate1 = Pie.Plates[1].transform.position;
+			Assert.Equal(new object[] { -2f, 2f, false }, new object[] { plate0.x, plate1.x, Pie.Plates[2].gameObject.activeSelf });
 
 			// Select: the products in the recipe's order; one out of turn goes back to its shelf.
 			var shelf = cheese.transform.position;
@@ -43,22 +84,22 @@ namespace Game.Tests
 			Assert.False(apple.gameObject.activeSelf || cheese.gameObject.activeSelf);
 
 			// Dough: the flour goes into the tray, which shows the dough.
-			Assert.True(Host.RunUntil(() => pie.Product(pie.Flour).gameObject.activeInHierarchy, 2));
-			Drag(pie.Product(pie.Flour).transform.position, TrayPlace);
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.Prepare, 10));
-			Assert.True(pie.Tray.transform.Find("Dough").gameObject.activeSelf);
+			Assert.True(Host.RunUntil(() => Product(GameAsset.Flour).gameObject.activeInHierarchy, 2));
+			Drag(Product(GameAsset.Flour).transform.position, TrayPlace);
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.Prepare, 10));
+			Assert.True(Pie.Tray.transform.Find("Dough").gameObject.activeSelf);
 
 			// Prepare: the apple is cut along both lines, the cheese rubbed on the grater.
-			var board = pie.Board.transform.position;
+			var board = Pie.Board.transform.position;
 			Drag(plate0, board);
-			Assert.True(pie.CutScreen.gameObject.activeSelf);
+			Assert.True(Pie.CutScreen.gameObject.activeSelf);
 			foreach (var x in new[] { -0.5f, 0.5f }) Swipe(new Vector3(x, 2.5f), new Vector3(x, 1f), new Vector3(x, -0.5f));
-			Assert.True(Host.RunUntil(() => pie.Plates[0].PrepareComleted, 10));
+			Assert.True(Host.RunUntil(() => Pie.Plates[0].PrepareComleted, 10));
 			Assert.Null(Object.FindObjectOfType<CuttingItemController>());
 			Drag(plate1, board);
 			var grater = Object.FindObjectOfType<GraterObjectController>().transform.position;
 			Swipe(new[] { grater }.Concat(Enumerable.Range(0, 8).Select(i => board + new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 0))).ToArray());
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.Filling, 10));
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.Filling, 10));
 
 			// Filling: both plates and the jam go into the tray; the jam's clip calls its event.
 			Drag(plate0, TrayPlace);
@@ -67,47 +108,46 @@ namespace Game.Tests
 			Drag(jam.transform.position, TrayPlace);
 			Assert.True(Host.RunUntil(() => jam.GetComponent<Animator>().TriggersSet.Contains("Leak"), 5));
 			Host.Call(jam, "FinishObject");
-			Assert.Equal(new[] { "AppleLayer(Clone)", "CheeseLayer(Clone)", "JamLayer(Clone)" }, Names(pie.Tray.transform.Find("Inner")));
+			Assert.Equal(new[] { "AppleLayer(Clone)", "CheeseLayer(Clone)", "JamLayer(Clone)" }, Names(Pie.Tray.transform.Find("Inner")));
 
 			// Cap, baking, decoration.
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.CapSelect, 5));
-			Click(pie.CapButtons.transform.GetChild(0).gameObject);
-			Click(pie.NextStep.gameObject);
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.Decorate, 15));
-			Assert.Equal(new[] { "ReadyCap" }, Names(pie.Tray.transform.Find("Lattice(Clone)")));
-			Click(pie.DecoButtons.transform.GetChild(0).gameObject);
-			Click(pie.NextStep.gameObject);
-			Assert.Contains("CheeseTopping(Clone)", Names(pie.Tray.transform));
-			Assert.Equal(PieCookingStage.Feeding, pie.Stage);
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.CapSelect, 5));
+			Click(Pie.CapButtons.transform.GetChild(0).gameObject);
+			Click(Pie.NextStep.gameObject);
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.Decorate, 15));
+			Assert.Equal(new[] { "ReadyCap" }, Names(Pie.Tray.transform.Find("Lattice(Clone)")));
+			Click(Pie.DecoButtons.transform.GetChild(0).gameObject);
+			Click(Pie.NextStep.gameObject);
+			Assert.Contains("CheeseTopping(Clone)", Names(Pie.Tray.transform));
+			Assert.Equal(PieCookingStage.Feeding, Stage);
 
 			// Feeding: the tray dropped away goes back to its place, then the animal eats it.
-			Assert.Equal(FeedingPlace, pie.Tray.transform.position);
+			Assert.Equal(FeedingPlace, Pie.Tray.transform.position);
 			Drag(FeedingPlace, new Vector3(-5, -3));
-			Assert.True(Host.RunUntil(() => Near(pie.Tray.transform.position, TrayPlace) && !pie.Tray.IsLocked, 5));
-			Assert.Equal(PieCookingStage.Feeding, pie.Stage);
+			Assert.True(Host.RunUntil(() => Near(Pie.Tray.transform.position, TrayPlace) && !Pie.Tray.IsLocked, 5));
+			Assert.Equal(PieCookingStage.Feeding, Stage);
 			Drag(TrayPlace, AnimalPlace);
-			Assert.Equal(new[] { "Feed" }, pie.Animal.GetComponent<Animator>().TriggersSet);
-			Assert.Equal("Dog", FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Washing" && Project.SceneLoader.CurrentRequest.IsDone, 10));
-			Assert.Equal(new[] { "Select", "Dough", "Prepare", "Filling", "CapSelect", "Baking", "Decorate", "Feeding", "Complete" }, pie.Stages);
+			Assert.Equal(new[] { "Feed" }, Pie.Animal.GetComponent<Animator>().TriggersSet);
+			Assert.Equal(GameAsset.Pig, FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
+			Assert.True(Loaded(Scenes.Washing));
+			Assert.Equal(new[] { "Select", "Dough", "Prepare", "Filling", "CapSelect", "Baking", "Decorate", "Feeding", "Complete" }, _stages);
 			Assert.Empty(Host.Exceptions);
 
-			// Saved: a later launch finds the cat to wash and resting, and the dog opened.
+			// Saved: a later launch finds the cat to wash and resting, and the pig opened.
 			Relaunch();
-			Boot();
-			Assert.Equal(new[] { "Cat" }, FeedPlayerProgress.Instance.animalsToFeed);
-			Assert.Equal(new[] { "Cat", "Dog" }, FeedPlayerProgress.Instance.openedAnimals);
-			Assert.InRange(Timer.TimeRemains("Cat").TotalSeconds, 100, 160);
+			Launch();
+			Assert.Equal(new[] { GameAsset.Cat }, FeedPlayerProgress.Instance.animalsToFeed);
+			Assert.Equal(new[] { GameAsset.Cow, GameAsset.Cat, GameAsset.Pig }, FeedPlayerProgress.Instance.openedAnimals);
+			Assert.InRange(Timer.TimeRemains(GameAsset.Cat).TotalSeconds, 260, 320);
 		}
 
 		[Fact]
 		public void FillingDroppedAwayFromTheTrayIsStillToBeAdded()
 		{
-			var pie = Boot();
-			pie.Play("Cat", pie.BananaPie);
-			var plate = pie.Plates[0].transform.position;
-			Drag(pie.Product(pie.Banana).transform.position, plate);
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.Filling, 10));
+			Play("BananaPie");
+			var plate = Pie.Plates[0].transform.position;
+			Drag(Product(GameAsset.Banana).transform.position, plate);
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.Filling, 10));
 
 			Drag(plate, new Vector3(-5, 0));
 			var jam = Object.FindObjectOfType<FillingItemController>();
@@ -115,11 +155,11 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => jam.GetComponent<Animator>().TriggersSet.Contains("Leak"), 5));
 			Host.Call(jam, "FinishObject");
 			Host.RunFor(3);
-			Assert.Equal(PieCookingStage.Filling, pie.Stage);
+			Assert.Equal(PieCookingStage.Filling, Stage);
 
 			Drag(plate, TrayPlace);
-			Assert.True(Host.RunUntil(() => pie.Stage == PieCookingStage.CapSelect, 5));
-			Assert.Equal(new[] { "JamLayer(Clone)", "BananaLayer(Clone)" }, Names(pie.Tray.transform.Find("Inner")));
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.CapSelect, 5));
+			Assert.Equal(new[] { "JamLayer(Clone)", "BananaLayer(Clone)" }, Names(Pie.Tray.transform.Find("Inner")));
 			Assert.Empty(Host.Exceptions);
 		}
 	}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppodealAds.Unity.Api;
 using Core.Services;
+using Player;
 using Project;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -13,7 +14,7 @@ namespace Game.Tests
 {
 	public class StoreTests : HostTest
 	{
-		private const string Premium = PorridgeScene.NextAnimal;
+		private const string Premium = GameAsset.Lion;
 		private readonly List<string> _log = new List<string>(), _passed = new List<string>(), _restored = new List<string>();
 
 		public StoreTests() { Application.logMessageReceived += OnLog; }
@@ -22,7 +23,6 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= OnLog;
-			StoreBilling.PaidProductIds.Clear();
 			Application.platform = RuntimePlatform.LinuxPlayer;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			base.Dispose();
@@ -35,18 +35,21 @@ namespace Game.Tests
 			public void OnAdsCompleted(AdsType adsType, string adsState) => States.Add(adsState);
 		}
 
-		/// <summary>The start scene's kept objects (their Start runs: the store initializes), listening
-		/// to the purchase events; then the MainMenu scene when asked for.</summary>
+		/// <summary>The kept objects as Launch builds them, listening to the purchase events before their
+		/// Start runs (the store initializes); then the menu when asked for.</summary>
 		private void Launch(bool menu = true)
 		{
-			StoreScene.BuildServices();
+			Host.Build(() => Kept.Build());
+			RalroLix.Consent.Agree(true);
 			IAPController.Instance.AddOnPurchasedPassListener(_passed.Add);
 			IAPController.Instance.AddOnRestoreListener(_restored.Add);
 			Host.Step();
 			if (!menu) return;
-			SceneManager.LoadScene(StoreScene.Menu);
+			SceneManager.LoadScene(Scenes.MainMenu);
 			Host.Step(2);
 		}
+
+		private static float PanelY => ((RectTransform)Object.FindObjectOfType<BannerAdsLayout>().transform).anchoredPosition.y;
 
 		private static T Popup<T>() where T : Component
 		{
@@ -107,7 +110,7 @@ namespace Game.Tests
 		public void PayingClosesTheShopAndRemovesTheBanner()
 		{
 			Launch();
-			Assert.Equal(StoreScene.PanelBannerY, StoreScene.Panel.anchoredPosition.y);
+			Assert.Equal(MainMenuScene.PanelBannerY, PanelY);
 			var shop = OpenShop();
 			StoreBilling.PaidProductIds.Add("FullVersion");
 			shop.GetComponentInChildren<IAPBuyItem>().BuyItem();
@@ -118,7 +121,7 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("IAPFullVersion"));
 			Assert.False(shop);
 			Assert.False(Appodeal.BannerVisible);
-			Assert.Equal(StoreScene.PanelY, StoreScene.Panel.anchoredPosition.y);
+			Assert.Equal(MainMenuScene.PanelY, PanelY);
 			Assert.True(Opened(Premium));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -129,9 +132,9 @@ namespace Game.Tests
 			StoreBilling.PaidProductIds.Add("FullVersion");
 			Launch();
 			Assert.All(GameplaySettings.Instance.feedGameplaySettings.animals, a => Assert.True(Opened(a.AnimalId)));
-			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(PorridgeScene.NextProduct));
+			Assert.True(FeedPlayerProgress.Instance.IsProductOpened(GameAsset.Honey));
 			Assert.Null(Object.FindObjectOfType<BannerAdsController>());
-			Assert.Equal(StoreScene.PanelY, StoreScene.Panel.anchoredPosition.y);
+			Assert.Equal(MainMenuScene.PanelY, PanelY);
 			foreach (var type in new[] { AdsType.Intersitial, AdsType.Reward, AdsType.BannerBottom, AdsType.BannerTop })
 				Assert.False(AdsManager.Instance.ShowAds(type));
 			Assert.Empty(Appodeal.Shown);
@@ -165,13 +168,12 @@ namespace Game.Tests
 			gate.ProcessParental(answer);
 			Assert.Equal(new[] { (Appodeal.REWARDED_VIDEO, (string)null) }, Appodeal.Shown.Where(s => s.Type == Appodeal.REWARDED_VIDEO));
 
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Feeding" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Loaded(Scenes.Feeding));
 			Assert.Equal(Premium, FeedGameplayContext.Instance.AnimalId);
 			Assert.True(Opened(Premium));
 			Assert.Equal(AnimalProgress.UnlockType.OpenedForAds, FeedPlayerProgress.Instance.GetAnimal(Premium).unlockType);
 
-			SceneLoader.LoadScene(StoreScene.Menu, "LevelLoader", "ScreenLoader");
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == StoreScene.Menu && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Load(Scenes.MainMenu));
 			Assert.False(Opened(Premium));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -220,14 +222,13 @@ namespace Game.Tests
 			Host.RunFor(3);
 			Assert.False(Appodeal.BannerVisible); // the start scene is not among the banner scenes
 
-			SceneManager.LoadScene(StoreScene.Menu);
+			SceneManager.LoadScene(Scenes.MainMenu);
 			Host.Step();
 			Assert.True(Appodeal.BannerVisible);
 			Assert.Equal(new[] { (Appodeal.BANNER_BOTTOM, (string)null) }, Appodeal.Shown);
-			Assert.Equal(StoreScene.PanelBannerY, StoreScene.Panel.anchoredPosition.y);
+			Assert.Equal(MainMenuScene.PanelBannerY, PanelY);
 
-			SceneLoader.LoadScene("Feeding", "LevelLoader", "Feeding");
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Feeding" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Load(Scenes.Feeding));
 			Host.RunFor(3);
 			Assert.False(Appodeal.BannerVisible);
 			Assert.Single(Appodeal.Shown);
