@@ -1,7 +1,8 @@
 // The game's settings asset (FeedGameplaySettings), which the editor holds and GameplaySettings
 // carries across scenes: the animals, the products and pie items, the open steps and the porridge
-// colours. The Cow and the Cat are open at start, feeding one of them opens the Pig (with honey),
-// the Lion comes with the full version. Every scene reads this one asset.
+// colours. The Cow and the Cat are open at start, feeding one while the other rests opens the Pig (with honey),
+// the Lion comes with the full version. The porridge scene's spoon and plate are items open at
+// start: its scenario leaves out the objects of unopened items. Every scene reads this one asset.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -22,7 +23,7 @@ namespace Player
 				("_size", ProductSize.Medium), ("_location", ProductLocation.Shelf));
 			var animals = new[] { Animal(Cow, true), Animal(Cat, true), Animal(Pig, false), Animal(Lion, false) }.ToList();
 			var products = new[] { Milk, Oats }.Concat(PieProducts).Select(id => Product(id, true)).Append(Product(Honey, false)).ToList();
-			products.Add(Make.Asset<ItemSettings>(Lattice, ("_itemId", Lattice), ("_isOpenedOnStart", true), ("_image", Make.Blank())));
+			products.AddRange(new[] { Lattice, "Spoon", "Plate" }.Select(id => Make.Asset<ItemSettings>(id, ("_itemId", id), ("_isOpenedOnStart", true), ("_image", Make.Blank()))));
 			OpenStep Step(int animal, params string[] items) => new OpenStep { name = (animal + 1).ToString(), animal = animals[animal], products = products.Where(p => items.Contains(p.ItemId)).ToList() };
 
 			var settings = Make.Asset<FeedGameplaySettings>("FeedGameplaySettings");

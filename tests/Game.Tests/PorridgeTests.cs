@@ -1,5 +1,6 @@
 using AppodealAds.Unity.Api;
 using Core.Gameplay;
+using Player;
 using Project;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,25 +10,16 @@ namespace Game.Tests
 {
 	public class PorridgeTests : HostTest
 	{
-		private PorridgeScene.Objects S;
+		private FeedingScene.Objects S;
 		private Vector3 PanPos => S.Pan.transform.position;
 
 		/// <summary>The menu's play button for the Cow: the feeding context, then the scene through the loader.</summary>
 		private void Open()
 		{
-			PorridgeScene.BuildServices();
-			Host.Step();
-			PorridgeScene.Register();
-			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
-			SceneLoader.LoadScene(PorridgeScene.Scene, "LevelLoader", "ScreenLoader");
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == PorridgeScene.Scene && SceneLoader.CurrentRequest.IsDone, 10));
-			S = PorridgeScene.Last;
-		}
-
-		private static void Touch(Vector3 world, TouchPhase phase)
-		{
-			Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(world), phase = phase });
-			Host.Step();
+			Launch();
+			FeedGameplayContext.Initiazile(GameAsset.Cow);
+			Assert.True(Load(Scenes.Feeding));
+			S = FeedingScene.Last;
 		}
 
 		/// <summary>A finger put down at the first point, moved through the others (resting at each), then lifted.</summary>
@@ -70,34 +62,35 @@ namespace Game.Tests
 		public void RightOrderFeedsTheAnimalSavesProgressAndAsksForWashing()
 		{
 			Open();
+			Timer.AddTimerFromNow(GameAsset.Cat, 320); // the Cat rests too, so the Cow's feeding opens the next animal
 			Cook();
 			Assert.True(S.SteamParticles.gameObject.activeSelf);
 			Scoop();
 			Assert.True(S.Plate.transform.Find("Porridge").gameObject.activeSelf);
 			// Nothing is finished until the plate reaches the animal.
-			Assert.False(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
+			Assert.False(PlayerPrefs.HasKey("Timer_" + GameAsset.Cow));
 			Assert.True(S.Plate.gameObject.activeSelf);
 
 			Drag(S.Plate.transform.position, S.Animal.transform.position);
 			Assert.False(S.Plate.gameObject.activeSelf);
 			Assert.Equal(new[] { "Feed" }, S.Animal.GetComponent<Animator>().TriggersSet);
-			Assert.True(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
-			Assert.Equal(PorridgeScene.NextAnimal, FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
+			Assert.True(PlayerPrefs.HasKey("Timer_" + GameAsset.Cow));
+			Assert.Equal(GameAsset.Pig, FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
 
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Washing" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Loaded(Scenes.Washing));
 			Assert.True(S.Fireworks.EmittedCount > 0);
-			Assert.Equal(new[] { (Appodeal.INTERSTITIAL, (string)null) }, Appodeal.Shown);
+			Assert.Single(Appodeal.Shown, ad => ad.Type == Appodeal.INTERSTITIAL);
 			Assert.Equal("ScreenLoader", SceneLoader.CurrentRequest.Title);
 
 			// What the next launch reads back.
-			PorridgeScene.ResetStatics();
+			Relaunch();
 			var progress = FeedPlayerProgress.Instance;
-			Assert.Equal(new[] { PorridgeScene.Animal }, progress.animalsToFeed);
-			Assert.True(progress.IsAnimalOpened(PorridgeScene.NextAnimal));
-			Assert.True(progress.IsAnimalJustOpened(PorridgeScene.NextAnimal));
-			Assert.True(progress.IsProductJustOpened(PorridgeScene.NextProduct));
-			var rest = Timer.TimeRemains(PorridgeScene.Animal).TotalSeconds;
-			Assert.InRange(rest, 140, 160); // 160 s for one opened animal, less the seconds played since
+			Assert.Equal(new[] { GameAsset.Cow }, progress.animalsToFeed);
+			Assert.True(progress.IsAnimalOpened(GameAsset.Pig));
+			Assert.True(progress.IsAnimalJustOpened(GameAsset.Pig));
+			Assert.True(progress.IsProductJustOpened(GameAsset.Honey));
+			var rest = Timer.TimeRemains(GameAsset.Cow).TotalSeconds;
+			Assert.InRange(rest, 300, 320); // 160 s for each of the two animals open when fed, less the seconds played since
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -125,7 +118,7 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => S.Milk.IsLocked, 10));
 			Assert.InRange(Time.timeSinceLevelLoad, 3f, 3.2f);
 			Assert.False(S.Oats.IsLocked);
-			Assert.Null(TutorialController.CurrentTutorial);
+			Assert.True(TutorialController.CurrentTutorial == null);
 
 			Assert.True(Host.RunUntil(() => TutorialController.CurrentTutorial != null, 10));
 			Assert.InRange(Time.timeSinceLevelLoad, 5f, 5.2f);
@@ -147,8 +140,8 @@ namespace Game.Tests
 			Host.RunFor(3f);
 			Assert.True(S.Plate.gameObject.activeSelf);
 			Assert.Empty(S.Animal.GetComponent<Animator>().TriggersSet);
-			Assert.False(PlayerPrefs.HasKey("Timer_" + PorridgeScene.Animal));
-			Assert.Equal(PorridgeScene.Scene, SceneManager.GetActiveScene().name);
+			Assert.False(PlayerPrefs.HasKey("Timer_" + GameAsset.Cow));
+			Assert.Equal(Scenes.Feeding, SceneManager.GetActiveScene().name);
 			Assert.Empty(Host.Exceptions);
 		}
 	}

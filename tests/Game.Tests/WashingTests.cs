@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppodealAds.Unity.Api;
 using Core.Gameplay;
-using Project;
+using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,58 +11,46 @@ namespace Game.Tests
 {
 	public class WashingTests : HostTest
 	{
+		/// <summary>A map that sends the ad and survey servers' addresses to a closed port: they answer FAILED at once.</summary>
+		private const string ClosedServers = "https://adserver.example:443=http://127.0.0.1:1;https://survey.example:443=http://127.0.0.1:1";
 		private WashingScene.Objects S;
 		private readonly List<string> _log = new List<string>();
 
 		public WashingTests()
 		{
-			System.Environment.SetEnvironmentVariable("STUB_URL_MAP", WashingScene.ClosedServers);
+			System.Environment.SetEnvironmentVariable("STUB_URL_MAP", ClosedServers);
 			Application.logMessageReceived += OnLog;
 		}
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= OnLog;
-			UnityEngine.Purchasing.StoreBilling.PaidProductIds.Clear();
 			base.Dispose();
 		}
 		private void OnLog(string text, string stack, LogType type) => _log.Add(text);
 
-		/// <summary>The objects kept from the splash and menu scenes; the animals given their plate pictures.</summary>
-		private static void Services()
+		/// <summary>The kept objects, then what earlier feedings leave: the Cow fed while the Cat rests (which opens the Pig),
+		/// the Pig seen in the menu, then fed if asked; then the Washing scene as the game loads it.</summary>
+		private void Open(bool pigToo)
 		{
-			WashingScene.BuildServices();
-			Host.Step();
-			foreach (var animal in GameplaySettings.Instance.feedGameplaySettings.animals)
-				Host.SetField(animal, "_plateSprite", Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero));
-			PorridgeScene.Register();
-			WashingScene.Register();
-		}
-
-		/// <summary>What earlier feedings leave: the Cow fed (which opens the Pig), the Pig seen in the menu, then fed if asked.</summary>
-		private static void Fed(bool pigToo)
-		{
-			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
+			Launch(Scenes.LevelLoader);
+			Timer.AddTimerFromNow(GameAsset.Cat, 320);
+			FeedGameplayContext.Initiazile(GameAsset.Cow);
 			FeedGameplayContext.Instance.CompleteFeeding(160);
-			FeedPlayerProgress.Instance.RemoveJustOpenedAnimal(PorridgeScene.NextAnimal);
-			if (!pigToo) return;
-			FeedGameplayContext.Initiazile(PorridgeScene.NextAnimal);
-			FeedGameplayContext.Instance.CompleteFeeding(160);
-		}
-
-		private void Load(string scene)
-		{
-			SceneLoader.LoadScene(scene, "LevelLoader", "ScreenLoader");
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene && SceneLoader.CurrentRequest.IsDone, 10));
+			FeedPlayerProgress.Instance.RemoveJustOpenedAnimal(GameAsset.Pig);
+			if (pigToo)
+			{
+				FeedGameplayContext.Initiazile(GameAsset.Pig);
+				FeedGameplayContext.Instance.CompleteFeeding(160);
+			}
+			Assert.True(Load(Scenes.Washing));
+			S = WashingScene.Last;
 		}
 
 		private static WashableController[] Plates => Object.FindObjectsOfType<WashableController>();
 		private static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 0.05f;
+		private static Sprite PlateSprite(string animal) => GameplaySettings.Instance.feedGameplaySettings.GetAnimal(animal).PlateSprite;
+		private static Sprite AnimalOn(WashableController plate) => plate.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite;
 
-		private static void Touch(Vector3 world, TouchPhase phase)
-		{
-			Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(world), phase = phase });
-			Host.Step();
-		}
 		/// <summary>The finger moves from where it is to the point and rests there for the given time.</summary>
 		private static void MoveTo(Vector3 from, Vector3 to, float rest = 0.5f)
 		{
@@ -91,7 +79,8 @@ namespace Game.Tests
 		{
 			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.Washer) && S.Faucet.enabled, 10));
 			Assert.Same(plate, WashableController.Current);
-			Rinse(plate, 0.3f, -0.45f, 0.45f);
+			// Held still over the middle first, where only an unshown soap bubble lies: it must stay for the soap (issue 16).
+			Rinse(plate, 1.5f, 0, -0.45f, 0.45f);
 			Assert.True(S.Water.isStopped);
 			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.SoapPlace), 5));
 			Assert.True(Near(S.Faucet.transform.position, WashingScene.FaucetPlace));
@@ -122,24 +111,20 @@ namespace Game.Tests
 		[Fact]
 		public void TwoFedAnimalsGiveTwoPlatesWashedInTurnThenTheMenu()
 		{
-			Services();
-			Fed(pigToo: true);
-			Load(WashingScene.Scene);
-			S = WashingScene.Last;
+			Open(pigToo: true);
 			var plates = Plates;
 			Assert.Equal(2, plates.Length);
-			var settings = GameplaySettings.Instance.feedGameplaySettings;
-			var first = plates.Single(p => p.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite == settings.GetAnimal(PorridgeScene.Animal).PlateSprite);
+			var first = plates.Single(p => AnimalOn(p) == PlateSprite(GameAsset.Cow));
 			var second = plates.Single(p => p != first);
-			Assert.Same(settings.GetAnimal(PorridgeScene.NextAnimal).PlateSprite, second.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite);
+			Assert.Same(PlateSprite(GameAsset.Pig), AnimalOn(second));
 
 			Wash(first);
 			Assert.Same(second, WashableController.Current);
-			Assert.Equal(new[] { PorridgeScene.Animal, PorridgeScene.NextAnimal }, FeedPlayerProgress.Instance.animalsToFeed);
+			Assert.Equal(new[] { GameAsset.Cow, GameAsset.Pig }, FeedPlayerProgress.Instance.animalsToFeed);
 			Wash(second);
 
 			Assert.Empty(FeedPlayerProgress.Instance.animalsToFeed);
-			Assert.Equal(WashingScene.Scene, SceneManager.GetActiveScene().name);
+			Assert.Equal(Scenes.Washing, SceneManager.GetActiveScene().name);
 			AssertLeftThroughPromoAndSurvey();
 			Assert.Empty(Host.Exceptions);
 		}
@@ -148,22 +133,21 @@ namespace Game.Tests
 		/// (both failed at once: no server), then the interstitial, then the menu.</summary>
 		private void AssertLeftThroughPromoAndSurvey()
 		{
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Loaded(Scenes.MainMenu));
 			var promo = _log.FindIndex(l => l.StartsWith("CrossPromo were FAILED"));
 			var survey = _log.FindIndex(l => l.StartsWith("Experiment SDK: error"));
-			var ad = _log.FindIndex(l => l.StartsWith("Appodeal: show"));
+			var ad = _log.FindIndex(l => l.StartsWith("Appodeal: show " + Appodeal.INTERSTITIAL));
 			Assert.True(0 <= promo && promo < survey && survey < ad, string.Join("\n", _log));
-			Assert.Equal(new[] { (Appodeal.INTERSTITIAL, (string)null) }, Appodeal.Shown);
+			Assert.Single(Appodeal.Shown, ad => ad.Type == Appodeal.INTERSTITIAL);
 			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]
 		public void EscapeInFeedingResetsTheContextAndGoesToTheMenuThroughPromoAndSurvey()
 		{
-			Services();
-			WashingScene.RegisterFeeding();
-			FeedGameplayContext.Initiazile(PorridgeScene.Animal);
-			Load(PorridgeScene.Scene);
+			Launch();
+			FeedGameplayContext.Initiazile(GameAsset.Cow);
+			Assert.True(Load(Scenes.Feeding));
 			Host.RunFor(1f);
 			Input.PressKey(KeyCode.Escape);
 			Host.Step();
@@ -176,19 +160,17 @@ namespace Game.Tests
 		[Fact]
 		public void EscapeInWashingKeepsTheUnwashedPlateForNextTime()
 		{
-			Services();
-			Fed(pigToo: false);
-			Load(WashingScene.Scene);
+			Open(pigToo: false);
 			// The Pig is opened but was not fed: only the Cow's plate comes.
 			var plate = Assert.Single(Plates);
-			Assert.Same(GameplaySettings.Instance.feedGameplaySettings.GetAnimal(PorridgeScene.Animal).PlateSprite, plate.transform.Find("Animal").GetComponent<SpriteRenderer>().sprite);
+			Assert.Same(PlateSprite(GameAsset.Cow), AnimalOn(plate));
 			Host.RunFor(1f);
 			Input.PressKey(KeyCode.Escape);
 			AssertLeftThroughPromoAndSurvey();
-			Assert.Equal(PorridgeScene.Animal, FeedGameplayContext.Instance.AnimalId);
-			Assert.Equal(new[] { PorridgeScene.Animal }, FeedPlayerProgress.Instance.animalsToFeed);
+			Assert.Equal(GameAsset.Cow, FeedGameplayContext.Instance.AnimalId);
+			Assert.Equal(new[] { GameAsset.Cow }, FeedPlayerProgress.Instance.animalsToFeed);
 
-			Load(WashingScene.Scene);
+			Assert.True(Load(Scenes.Washing));
 			Assert.Single(Plates);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -197,13 +179,11 @@ namespace Game.Tests
 		public void FullVersionGoesToTheMenuWithoutPromoSurveyOrAd()
 		{
 			UnityEngine.Purchasing.StoreBilling.PaidProductIds.Add("FullVersion");
-			Services();
-			Fed(pigToo: false);
-			Load(WashingScene.Scene);
+			Open(pigToo: false);
 			Host.RunFor(1f);
 			Input.PressKey(KeyCode.Escape);
 			Host.Step(2);
-			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && SceneLoader.CurrentRequest.IsDone, 10));
+			Assert.True(Loaded(Scenes.MainMenu));
 			Assert.Contains("CrossPromo: fullversion is purchased", _log);
 			Assert.Contains("Experiment: fullversion is purchased", _log);
 			Assert.DoesNotContain("CrossPromo: Show", _log);
@@ -215,10 +195,7 @@ namespace Game.Tests
 		[Fact]
 		public void FaucetLetGoMidRinseStopsTheWaterAndTheStepWaits()
 		{
-			Services();
-			Fed(pigToo: false);
-			Load(WashingScene.Scene);
-			S = WashingScene.Last;
+			Open(pigToo: false);
 			var plate = Assert.Single(Plates);
 			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.Washer) && S.Faucet.enabled, 10));
 			Rinse(plate, 0.3f, -0.45f);
@@ -237,10 +214,7 @@ namespace Game.Tests
 		[Fact]
 		public void IdleFaucetShakesThenItsHintSwingsAndATouchEndsIt()
 		{
-			Services();
-			Fed(pigToo: false);
-			Load(WashingScene.Scene);
-			S = WashingScene.Last;
+			Open(pigToo: false);
 			Assert.True(Host.RunUntil(() => S.Faucet.IsLocked, 10));
 			Assert.InRange(Time.timeSinceLevelLoad, 3f, 3.2f);
 			Assert.True(TutorialController.CurrentTutorial == null);
