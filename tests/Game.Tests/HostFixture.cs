@@ -43,12 +43,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>The kept objects as the splash leaves them (a player outside the EU has agreed in the
-		/// consent scene), a frame so that their Start runs, then the scene; returns once it has loaded.</summary>
-		protected static void Launch(string scene = Scenes.MainMenu)
+		/// consent scene), beforeStart, a frame so that their Start runs, then the scene (none: null);
+		/// returns once it has loaded.</summary>
+		protected static void Launch(string scene = Scenes.MainMenu, Action beforeStart = null)
 		{
 			Host.Build(() => Kept.Build());
 			RalroLix.Consent.Agree(true);
+			beforeStart?.Invoke();
 			Host.Step();
+			if (scene == null) return;
 			SceneManager.LoadScene(scene);
 			Host.Step(2);
 		}

@@ -10,8 +10,8 @@ namespace Game.Tests
 {
 	public class PorridgeTests : HostTest
 	{
-		private FeedingScene.Objects S;
-		private Vector3 PanPos => S.Pan.transform.position;
+		private static FeedingScene.Objects S => FeedingScene.Last;
+		private static Vector3 PanPos => S.Pan.transform.position;
 
 		/// <summary>The menu's play button for the Cow: the feeding context, then the scene through the loader.</summary>
 		private void Open()
@@ -19,11 +19,10 @@ namespace Game.Tests
 			Launch();
 			FeedGameplayContext.Initiazile(GameAsset.Cow);
 			Assert.True(Load(Scenes.Feeding));
-			S = FeedingScene.Last;
 		}
 
 		/// <summary>A finger put down at the first point, moved through the others (resting at each), then lifted.</summary>
-		private static void Drag(params Vector3[] points)
+		internal static void Drag(params Vector3[] points)
 		{
 			Touch(points[0], TouchPhase.Began);
 			for (var p = 1; p < points.Length; p++)
@@ -37,7 +36,7 @@ namespace Game.Tests
 		private static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 0.2f;
 
 		/// <summary>Both products into the pan; the pan's clips call their events (steam, porridge ready).</summary>
-		private void Cook()
+		internal static void Cook()
 		{
 			foreach (var product in new[] { S.Milk, S.Oats })
 			{
@@ -52,7 +51,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The spoon into the pan, then over the plate; it fills the plate and goes away.</summary>
-		private void Scoop()
+		internal static void Scoop()
 		{
 			Drag(S.Spoon.transform.position, PanPos + new Vector3(0, 0.5f, 0), S.Plate.transform.position);
 			Assert.True(Host.RunUntil(() => !S.Spoon.gameObject.activeSelf, 5));

@@ -35,19 +35,13 @@ namespace Game.Tests
 			public void OnAdsCompleted(AdsType adsType, string adsState) => States.Add(adsState);
 		}
 
-		/// <summary>The kept objects as Launch builds them, listening to the purchase events before their
-		/// Start runs (the store initializes); then the menu when asked for.</summary>
-		private void Launch(bool menu = true)
+		/// <summary>The kept objects, listening to the purchase events before their Start runs (the store
+		/// initializes); then the menu when asked for.</summary>
+		private void Launch(bool menu = true) => Launch(menu ? Scenes.MainMenu : null, () =>
 		{
-			Host.Build(() => Kept.Build());
-			RalroLix.Consent.Agree(true);
 			IAPController.Instance.AddOnPurchasedPassListener(_passed.Add);
 			IAPController.Instance.AddOnRestoreListener(_restored.Add);
-			Host.Step();
-			if (!menu) return;
-			SceneManager.LoadScene(Scenes.MainMenu);
-			Host.Step(2);
-		}
+		});
 
 		private static float PanelY => ((RectTransform)Object.FindObjectOfType<BannerAdsLayout>().transform).anchoredPosition.y;
 
@@ -145,13 +139,13 @@ namespace Game.Tests
 		public void RestoreOnAppleAsksTheStoreAgain()
 		{
 			Application.platform = RuntimePlatform.IPhonePlayer;
-			Launch(menu: false);
+			Launch();
 			Assert.Equal(new[] { "success" }, _restored); // at start: the store finds nothing
 			Assert.Empty(_passed);
 			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
 
 			StoreBilling.PaidProductIds.Add("FullVersion"); // bought on another device
-			new GameObject("RestoreButton").AddComponent<IAPRestoreButton>().Restore();
+			OpenShop().GetComponentInChildren<IAPRestoreButton>().Restore();
 			Assert.Equal(new[] { "FullVersion" }, _passed);
 			Assert.Equal(new[] { "success", "success" }, _restored);
 			Assert.Equal(1, PlayerPrefs.GetInt("IAPFullVersion"));

@@ -129,6 +129,30 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		[Fact]
+		public void PlayOnAHungryPorridgeAnimalFeedsItAndAfterWashingTheMenuShowsItRestingAndTheNewLevel()
+		{
+			PlayerPrefs.SetInt("FeedingPie", 2); // two pies in a row: the next dish is porridge
+			Timer.AddTimerFromNow(GameAsset.Cat, 320);
+			Launch();
+			Object.FindObjectOfType<PlayButton>().OnPointerClick(null);
+			Assert.True(Loaded(Scenes.Feeding));
+			PorridgeTests.Cook();
+			PorridgeTests.Scoop();
+			PorridgeTests.Drag(FeedingScene.Last.Plate.transform.position, FeedingScene.Last.Animal.transform.position);
+			Assert.True(Loaded(Scenes.Washing));
+			S = WashingScene.Last;
+			Wash(Assert.Single(Plates));
+
+			Assert.True(Loaded(Scenes.MainMenu));
+			var cow = Object.FindObjectsOfType<AnimalButton>().Single(t => t.AnimalId == GameAsset.Cow);
+			Assert.False(cow.IsReady || cow.IsLocked);
+			LevelPopupController level = null;
+			Assert.True(Host.RunUntil(() => (level = PopupContainer.Instance.GetComponentInChildren<LevelPopupController>()) != null, 5));
+			Assert.Same(GameplaySettings.Instance.feedGameplaySettings.GetAnimal(GameAsset.Pig).Image, level.transform.Find("Animal").GetComponent<UnityEngine.UI.Image>().sprite);
+			Assert.Empty(Host.Exceptions);
+		}
+
 		/// <summary>The way to the menu ran through the cross-promotion and then the survey step
 		/// (both failed at once: no server), then the interstitial, then the menu.</summary>
 		private void AssertLeftThroughPromoAndSurvey()
