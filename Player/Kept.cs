@@ -70,7 +70,8 @@ namespace Player
 			sm.MusicSource = go.AddComponent<AudioSource>(); sm.SfxSource = go.AddComponent<AudioSource>(); sm.LoopSource = go.AddComponent<AudioSource>();
 			sm.VoiceSource = go.AddComponent<AudioSource>(); sm.IdleSource = go.AddComponent<AudioSource>();
 			sm.GameSoundsKeys = new List<string>();
-			sm.DefaultSoundsInfo = Info("Default", new int[0], new int[0], 10f, Action("on_enter_first", new[] { 3 }, new int[0]));
+			sm.DefaultSoundsInfo = Info("Default", new int[0], new int[0], 10f, Action("on_enter_first", new[] { 3 }, new int[0]),
+				Action("popup_appear", new[] { 3 }, new int[0]), Action("popup_close", new[] { 3 }, new int[0]));
 			sm.ScenesSoundInfo = new[] { Info(Scenes.MainMenu, new[] { 1 }, new[] { 4 }, 3f, Action("tap", new[] { 3 }, new[] { 2 })),
 				Info(Scenes.Feeding, new[] { 5 }, new int[0], 10f), Info(Scenes.FeedingPie, new[] { 5 }, new int[0], 10f),
 				Info(Scenes.Washing, new[] { 5 }, new int[0], 10f, Action("wash", new int[0], new int[0])) };
