@@ -124,11 +124,11 @@ namespace Player
 		public static Objects Build(string recipe = null)
 		{
 			var o = Last = new Objects();
-			FeedingScene.Basics();
+			var input = FeedingScene.Basics();
 			var receipts = new List<PieReceipt> {
 				Receipt("ApplePie", new[] { GameAsset.Flour }, new[] { GameAsset.Apple, GameAsset.Cheese }, new[] { GameAsset.Jam }, new[] { GameAsset.Cheese }),
 				Receipt("BananaPie", new string[0], new[] { GameAsset.Banana }, new[] { GameAsset.Jam }, new string[0]) };
-			Host.SetField(GameObject.FindObjectOfType<TouchInputProcess>(), "_cutTrail", Go("Trail").AddComponent<TrailRenderer>());
+			Host.SetField(input, "_cutTrail", Go("Trail").AddComponent<TrailRenderer>());
 			var timer = new GameObject("IngameTimer").AddComponent<IngameTimerController>();
 			Set(timer, ("_timerFace", Child(timer.gameObject, "Face", Vector3.zero).AddComponent<Image>()), ("_timerArrow", Child(timer.gameObject, "Arrow", Vector3.zero).AddComponent<RawImage>()));
 			var bubble = new GameObject("Bubble").AddComponent<BubbleController>();
@@ -171,7 +171,8 @@ namespace Player
 			animal.AddComponent<Animator>();
 			o.Animal = animal.AddComponent<AnimalController>();
 
-			Sprite(new GameObject("TableSmall"));
+			var tableSmall = new GameObject("TableSmall");
+			Sprite(tableSmall);
 			var decoPanel = Panel<ProductObjectsPanelController, DecoPanelButtonController>("DecoPanel", out o.DecoButtons);
 			var capsPanel = Panel<CapsObjectsPanelController, CapsPanelButtonController>("CapsPanel", out o.CapButtons);
 			o.NextStep = new GameObject("NextStep").AddComponent<Button>();
@@ -179,7 +180,7 @@ namespace Player
 			o.Gameplay = new GameObject("Gameplay").AddComponent<FeedPieGameplay>();
 			o.NextStep.onClick.AddListener(o.Gameplay.NextStep);
 			Set(o.Gameplay, ("_bubbleController", bubble), ("_decoPanel", decoPanel), ("_capsPanel", capsPanel), ("_spotsParent", spots), ("_bigTableSpotsParent", new GameObject("BigTableSpots")),
-				("_stove", o.Stove), ("_tableBig", new GameObject("TableBig")), ("_tableSmall", GameObject.Find("TableSmall")), ("_tableDeco", new GameObject("TableDeco")),
+				("_stove", o.Stove), ("_tableBig", new GameObject("TableBig")), ("_tableSmall", tableSmall), ("_tableDeco", new GameObject("TableDeco")),
 				("_commonBackground", new GameObject("Background")), ("_bakingPotObject", o.Tray), ("_preparePlates", o.Plates.ToList()), ("_prepareController", prepare),
 				("_nextStepButton", o.NextStep.gameObject), ("_allProducts", GameAsset.PieProducts.Select(GameAsset.Item<ProductSettings>).ToList()),
 				("_fillingProductsPosition", new List<Transform> { Child(o.Gameplay.gameObject, "Filling1", new Vector3(5, -2.5f, 0)).transform, Child(o.Gameplay.gameObject, "Filling2", new Vector3(6.5f, -2.5f, 0)).transform }),

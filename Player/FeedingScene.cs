@@ -46,11 +46,11 @@ namespace Player
 			Host.SetField(go.AddComponent<T>(), "_hand", Make.Go("Hand", go.transform));
 		});
 		/// <summary>The scene's camera and touch input, and the way back to the menu.</summary>
-		internal static void Basics()
+		internal static TouchInputProcess Basics()
 		{
 			At("Main Camera", new Vector3(0, 0, -10), null, "MainCamera").AddComponent<Camera>().orthographicSize = 5;
-			Host.SetField(Make.Go("TouchInput").AddComponent<TouchInputProcess>(), "_dragTreshold", 0.2f);
 			Make.Go("Navigation").AddComponent<GameplayNavigationController>();
+			return Make.Set(Make.Go("TouchInput").AddComponent<TouchInputProcess>(), ("_dragTreshold", 0.2f));
 		}
 
 		private static ScenarioPhase Phase(string id, params InteractableObjectController[] objects)

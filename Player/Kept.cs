@@ -131,7 +131,7 @@ namespace Player
 		});
 
 		/// <summary>The shop: close, buy the full version with its price, restore.</summary>
-		public static FullVersionPopupController FullVersionPopup() => Make.Popup<FullVersionPopupController>("FullVersionPopup", (go, c) =>
+		private static FullVersionPopupController FullVersionPopup() => Make.Popup<FullVersionPopupController>("FullVersionPopup", (go, c) =>
 		{
 			var fullVersion = IAPSettings.Instance.GetIAPByName("FullVersion");
 			Make.Set(c, ("_closeButton", Make.UI("Close", go.transform)));

@@ -80,12 +80,7 @@ namespace Player
 			return consent;
 		}
 
-		private static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
+		private static GameObject Child(GameObject parent, string name) => Make.Go(name, parent.transform);
 		private static Text Label(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
 		private static Button Press(GameObject parent, string name) => Child(parent, name).AddComponent<Button>();
 
