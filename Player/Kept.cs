@@ -1,6 +1,6 @@
 // The objects that the splash scene holds and keeps across scenes (their Awake or Start calls
 // DontDestroyOnLoad), each once, as Unity's loader would build them from the editor's data: the
-// settings asset, sound, purchases, ads, Remote Config, parental gate, popups with their prefabs, banners,
+// settings asset, sound, purchases, Remote Config, parental gate, popups with their prefabs, banners,
 // localization, progress sync, notifications and the two SDK managers; with them the splash's own
 // launch counter and device bonus, which run once a launch. The resources that the code loads by
 // path (the SDKs' preloader prefabs, blank sound clips; the pie's prefabs come with the settings).
@@ -34,9 +34,6 @@ namespace Player
 			var sound = Sounds();
 			var iap = new GameObject("IAPController").AddComponent<IAPController>();
 			iap.PurchasePass = new IAPEvent(); iap.Restore = new IAPEvent(); iap.PurchaseFail = new IAPEvent();
-			var ads = new GameObject("AdsManager");
-			var appodeal = Make.Set(ads.AddComponent<AppodealAdsService>(), ("_androidKey", "app-key"));
-			Make.Set(ads.AddComponent<AdsManager>(), ("_adsServices", new Core.Services.AdsService[] { appodeal }));
 			new GameObject("RemoteConfig").AddComponent<RemoteConfig>();
 			new GameObject("ParentalGateManager").AddComponent<ParentalGateManager>();
 			new GameObject("PopupManager").AddComponent<PopupManager>().PopupInfos = Popups();

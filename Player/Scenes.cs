@@ -29,15 +29,13 @@ namespace Player
 		}
 
 		/// <summary>The consent scene: the services that start from the consent answer (the analytics
-		/// manager with Firebase, the Unity Analytics switch, the screen log) and
+		/// manager with Firebase, the ads manager with Appodeal, the Unity Analytics switch, the screen log) and
 		/// RalroLix.ConsentInitializer with its panel as a child: texts, agree and decline, the final
 		/// text with its close button, the Unity Analytics stage and the year picker (a scroll list
 		/// whose content the year generator fills and a vertical layout stacks).</summary>
 		public static RalroLix.ConsentInitializer BuildConsent()
 		{
-			var analytics = new GameObject("AnalyticsManager");
-			var firebase = analytics.AddComponent<FirebaseAnalyticsService>();
-			Host.SetField(analytics.AddComponent<AnalyticsManager>(), "_services", new List<AnalyticsService> { firebase });
+			ConsentListeners();
 			new GameObject("UnityAnalyticsDisabler").AddComponent<UnityAnalyticsDisabler>();
 			var screen = new GameObject("ScreenAnalytics").AddComponent<ScreenAnalytics>();
 			Host.SetField(screen, "_screenName", "consent");
@@ -78,6 +76,18 @@ namespace Player
 			content.AddComponent<VerticalLayoutGroup>();
 			years.AddComponent<RalroLix.ConsentScrollSnap>();
 			return consent;
+		}
+
+		/// <summary>The managers that hear the consent answer, which this scene gives on every launch, and
+		/// keep themselves across scenes: analytics with Firebase, ads with Appodeal.</summary>
+		public static void ConsentListeners()
+		{
+			var analytics = new GameObject("AnalyticsManager");
+			var firebase = analytics.AddComponent<FirebaseAnalyticsService>();
+			Host.SetField(analytics.AddComponent<AnalyticsManager>(), "_services", new List<AnalyticsService> { firebase });
+			var ads = new GameObject("AdsManager");
+			var appodeal = Make.Set(ads.AddComponent<AppodealAdsService>(), ("_androidKey", "app-key"));
+			Make.Set(ads.AddComponent<AdsManager>(), ("_adsServices", new Core.Services.AdsService[] { appodeal }));
 		}
 
 		private static GameObject Child(GameObject parent, string name) => Make.Go(name, parent.transform);

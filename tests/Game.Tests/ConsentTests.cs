@@ -1,4 +1,5 @@
 using System;
+using AppodealAds.Unity.Api;
 using Firebase.Analytics;
 using Player;
 using Project.Dialogs;
@@ -103,6 +104,7 @@ namespace Game.Tests
 
 			Assert.Equal(ConsentState.REJECTED, Consent.GetConsentState());
 			Assert.Empty(FirebaseAnalytics.Logged);
+			Assert.True(AdsManager.Instance.ShowAds(Core.Services.AdsType.Intersitial)); // the decline starts the ads too
 		}
 
 		[Fact]
@@ -122,6 +124,7 @@ namespace Game.Tests
 
 			Assert.True(Host.RunUntil(() => Scene == Scenes.MainMenu, 10f));
 			Host.Step();
+			Assert.Equal(new[] { (Appodeal.BANNER_BOTTOM, (string)null) }, Appodeal.Shown); // the menu's banner, from the start
 			Assert.False(GameObject.Find("Canvas").transform.Find("YouTube").gameObject.activeSelf);
 			var passed = false;
 			ParentalGateManager.Show(() => passed = true);

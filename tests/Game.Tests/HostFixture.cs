@@ -42,12 +42,12 @@ namespace Game.Tests
 			try { Directory.Delete(DataPath, true); } catch (IOException) { }
 		}
 
-		/// <summary>The kept objects as the splash leaves them (a player outside the EU has agreed in the
-		/// consent scene), beforeStart, a frame so that their Start runs, then the scene (none: null);
-		/// returns once it has loaded.</summary>
+		/// <summary>The consent scene's managers and the kept objects as the splash leaves them (a player
+		/// outside the EU has agreed in the consent scene), beforeStart, a frame so that their Start runs,
+		/// then the scene (none: null); returns once it has loaded.</summary>
 		protected static void Launch(string scene = Scenes.MainMenu, Action beforeStart = null)
 		{
-			Host.Build(() => Kept.Build());
+			Host.Build(() => { Scenes.ConsentListeners(); Kept.Build(); });
 			RalroLix.Consent.Agree(true);
 			beforeStart?.Invoke();
 			Host.Step();

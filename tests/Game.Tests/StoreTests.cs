@@ -173,6 +173,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void YouTubeOpensItsPageBehindTheGateAfterTheFinishedAd()
+		{
+			Launch();
+			GameObject.Find("YouTube").GetComponent<YouTubeButton>().OnPointerClick(null);
+			var (gate, answer) = Gate();
+			gate.ProcessParental(answer);
+			Assert.Empty(Host.OpenedUrls);
+			Host.Step();
+			Assert.Contains((Appodeal.REWARDED_VIDEO, (string)null), Appodeal.Shown);
+			Assert.Equal(new[] { "https://video.example/en" }, Host.OpenedUrls);
+		}
+
+		[Fact]
 		public void OfflineTheRewardPopupGivesWayToNoAdsAndTheAnimalStaysLocked()
 		{
 			Launch();
