@@ -1,4 +1,5 @@
-// The start: does what Unity does when the game is launched and no more. It runs the
+// The start: does what Unity does when the game is launched, on a device that has granted the
+// storage permission (this host has no permission system), and no more. It runs the
 // [RuntimeInitializeOnLoadMethod] methods, starts the stand-in servers and points the code's
 // server addresses at them, loads the first scene (the consent scene, which goes on to the splash)
 // and runs the player loop until the scene list that AppLoader asked for has loaded; then it prints
@@ -17,6 +18,7 @@ namespace Player
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("STUB_URL_MAP")))
 				Environment.SetEnvironmentVariable("STUB_URL_MAP", servers.UrlMap);
 
+			UniAndroidPermission.Granted.Add(AndroidPermission.WRITE_EXTERNAL_STORAGE); // this host: a device on which storage is granted
 			var game = typeof(AppInitializer).Assembly;
 			Scenes.Register();
 			Host.RunInitializers(game, beforeSceneLoad: true);

@@ -94,9 +94,10 @@ namespace Player
 		private static Text Label(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
 		private static Button Press(GameObject parent, string name) => Child(parent, name).AddComponent<Button>();
 
-		/// <summary>The splash scene: the kept objects, AppInitializer, a disabled AppLoader that asks
-		/// for the menu, the progress bar, the background and the sound manager (inactive until loading).</summary>
-		public static AppInitializer BuildSplash(List<PermissionContainer> permissions = null)
+		/// <summary>The splash scene: the kept objects, AppInitializer with the one permission whose texts
+		/// the game holds (storage), a disabled AppLoader that asks for the menu, the progress bar, the
+		/// background and the sound manager (inactive until loading).</summary>
+		public static AppInitializer BuildSplash()
 		{
 			var loader = new GameObject("AppLoader").AddComponent<AppLoader>();
 			loader.enabled = false;
@@ -122,7 +123,8 @@ namespace Player
 			Host.SetField(app, "progressBar", progressBar);
 			Host.SetField(app, "soundManager", soundManager);
 			Host.SetField(app, "bg", bg);
-			Host.SetField(app, "_permissions", permissions ?? new List<PermissionContainer>());
+			Host.SetField(app, "_permissions", new List<PermissionContainer> { new PermissionContainer { Permission = AndroidPermission.WRITE_EXTERNAL_STORAGE,
+				Explanation = "PERMISSION_STORAGE_EXPLANATION", Instruction = "PERMISSION_STORAGE_INSTRUCTION" } });
 			return app;
 		}
 	}

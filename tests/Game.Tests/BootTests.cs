@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Player;
 using UnityEngine;
@@ -29,24 +28,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MissingPermissionShowsItsExplanationAndLoadingGoesOnOnceAnswered()
+		public void MissingPermissionIsExplainedAskedAgainOnRetryAndNeverAfterNeverAsk()
 		{
 			UniAndroidPermission.Granted.Clear();
-			MobileNativeMessage.Last = null;
+			UniAndroidPermission.NeverAsk.Clear();
 			UniAndroidPermission.Requested.Clear();
-			var storage = new PermissionContainer { Permission = AndroidPermission.WRITE_EXTERNAL_STORAGE, Explanation = "PERMISSION_STORAGE_EXPLANATION", Instruction = "PERMISSION_STORAGE_INSTRUCTION" };
-			Host.RegisterScene(Scenes.Splash, () => Scenes.BuildSplash(new List<PermissionContainer> { storage }));
 			SceneManager.LoadScene(Scenes.Splash);
 
 			Host.RunFor(5f);
 			Assert.False(MenuLoaded());
-			var popup = MobileNativeMessage.Last;
-			Assert.Equal("The game needs storage access to save your progress.", popup.Message);
-
-			popup.Close();
-			Assert.Contains(AndroidPermission.WRITE_EXTERNAL_STORAGE, UniAndroidPermission.Requested);
-			MobileNativeDialog.Last.Answer(MNDialogResult.NO);
+			Assert.Equal("The game needs storage access to save your progress.", MobileNativeMessage.Last.Message);
+			MobileNativeMessage.Last.Close();
+			Assert.Equal("Try again", MobileNativeDialog.Last.Yes);
+			UniAndroidPermission.NeverAsk.Add(AndroidPermission.WRITE_EXTERNAL_STORAGE); // denied for good this time
+			MobileNativeDialog.Last.Answer(MNDialogResult.YES);
+			Assert.Equal(2, UniAndroidPermission.Requested.Count);
+			Assert.Equal("You can allow storage access in the phone settings.", MobileNativeMessage.Last.Message);
+			Host.RunFor(2f);
+			Assert.False(MenuLoaded());
+			MobileNativeMessage.Last.Close();
 			Assert.True(Host.RunUntil(MenuLoaded, 30f));
+
+			Relaunch();
+			SceneManager.LoadScene(Scenes.Splash);
+			Assert.True(Host.RunUntil(MenuLoaded, 30f));
+			Assert.Null(MobileNativeMessage.Last);
+			Assert.Equal(2, UniAndroidPermission.Requested.Count);
 		}
 	}
 }

@@ -23,7 +23,12 @@ namespace Game.Tests
 	{
 		protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-		protected HostTest() => Relaunch();
+		/// <summary>The device as the Player starts it: storage granted.</summary>
+		protected HostTest()
+		{
+			UniAndroidPermission.Granted.Add(AndroidPermission.WRITE_EXTERNAL_STORAGE);
+			Relaunch();
+		}
 
 		/// <summary>A later launch: a fresh player on the same saved data.</summary>
 		protected void Relaunch()
