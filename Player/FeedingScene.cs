@@ -1,9 +1,9 @@
 // The host's part of the "Feeding" scene (porridge), as Unity's loader would build it from the
-// editor's data: camera, touch input, navigation, FX, the scenario (two products into the pan =
+// editor's data: camera, touch input, navigation, FX, the scenario (the products into the pan =
 // the "cooking" phase, then the spoon and the plate, both live in one phase as the spoon needs the
-// plate's trigger), the products, pan, steam, spoon, plate and animal with their colliders, the
-// bubble and the tutorial prefabs. Pan in the middle, products on the left, spoon and plate on the
-// right, the animal at the far right.
+// plate's trigger), the products (Milk, Oats, and Honey, hidden until its level opens it), pan,
+// steam, spoon, plate and animal with their colliders, the bubble and the tutorial prefabs. Pan in
+// the middle, products on the left, spoon and plate on the right, the animal at the far right.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -17,7 +17,7 @@ namespace Player
 		{
 			public PanController Pan;
 			public SteamController Steam;
-			public ProductController Milk, Oats;
+			public ProductController Milk, Oats, Honey;
 			public SpoonController Spoon;
 			public PlateController Plate;
 			public AnimalController Animal;
@@ -97,6 +97,7 @@ namespace Player
 			var productTutorial = Tutorial<ProductTutorial>("ProductTutorial");
 			o.Milk = Product(GameAsset.Milk, new Vector3(-6, 2, 0), productTutorial);
 			o.Oats = Product(GameAsset.Oats, new Vector3(-6, -2, 0), productTutorial);
+			o.Honey = Product(GameAsset.Honey, new Vector3(-6, 0, 0), productTutorial);
 
 			o.Plate = Make.Set(Make.Sprited("Plate", new Vector3(5, -3, 0), 1.5f, 1f, null, "Plate").AddComponent<PlateController>(),
 				("_id", "Plate"), ("_tutorial", Tutorial<PlateTutorial>("PlateTutorial")));
@@ -115,7 +116,7 @@ namespace Player
 			var bubbleController = Make.Set(bubble.AddComponent<BubbleController>(), ("productSpriteRenderer", o.Bubble));
 
 			Make.Set(gameplay, ("_panController", o.Pan), ("_bubbleController", bubbleController),
-				("_scenario", new List<ScenarioPhase> { Phase("cooking", o.Milk, o.Oats), Phase("serving", o.Spoon, o.Plate) }));
+				("_scenario", new List<ScenarioPhase> { Phase("cooking", o.Milk, o.Oats, o.Honey), Phase("serving", o.Spoon, o.Plate) }));
 			return o;
 		}
 	}

@@ -1,3 +1,4 @@
+using System.Linq;
 using AppodealAds.Unity.Api;
 using Core.Gameplay;
 using Player;
@@ -35,10 +36,10 @@ namespace Game.Tests
 
 		private static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 0.2f;
 
-		/// <summary>Both products into the pan; the pan's clips call their events (steam, porridge ready).</summary>
+		/// <summary>The shown products into the pan in turn; the pan's clips call their events (steam, porridge ready).</summary>
 		internal static void Cook()
 		{
-			foreach (var product in new[] { S.Milk, S.Oats })
+			foreach (var product in new[] { S.Milk, S.Oats, S.Honey }.Where(p => p.gameObject.activeSelf).ToArray())
 			{
 				Drag(product.transform.position, PanPos);
 				Assert.True(Host.RunUntil(() => !product.gameObject.activeSelf, 5));
@@ -90,6 +91,34 @@ namespace Game.Tests
 			Assert.True(progress.IsProductJustOpened(GameAsset.Honey));
 			var rest = Timer.TimeRemains(GameAsset.Cow).TotalSeconds;
 			Assert.InRange(rest, 300, 320); // 160 s for each of the two animals open when fed, less the seconds played since
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void HoneyHiddenUntilThePigsLevelOpensItThenShownOnceWithFireworksAndWantedInTheCooking()
+		{
+			Open();
+			Timer.AddTimerFromNow(GameAsset.Cat, 320);
+			Assert.False(S.Honey.gameObject.activeSelf);
+			Cook(); // Milk then Oats end the cooking
+			Scoop();
+			Drag(S.Plate.transform.position, S.Animal.transform.position); // opens the Pig's level, with Honey
+			Assert.True(Loaded(Scenes.Washing));
+
+			FeedGameplayContext.Initiazile(GameAsset.Pig);
+			Assert.True(Load(Scenes.Feeding));
+			Assert.True(S.Honey.gameObject.activeSelf);
+			Assert.Equal(10, S.Fireworks.EmittedCount);
+			Assert.True(Near(S.Fireworks.transform.position, S.Honey.transform.position));
+			Cook(); // Honey too before the pan boils
+			Scoop();
+			Drag(S.Plate.transform.position, S.Animal.transform.position);
+			Assert.True(PlayerPrefs.HasKey("Timer_" + GameAsset.Pig));
+			Assert.True(Loaded(Scenes.Washing));
+
+			Assert.True(Load(Scenes.Feeding));
+			Assert.True(S.Honey.gameObject.activeSelf);
+			Assert.Equal(0, S.Fireworks.EmittedCount);
 			Assert.Empty(Host.Exceptions);
 		}
 
