@@ -90,11 +90,15 @@ namespace Player
 					Make.Set(Make.UI("Countdown", go.transform).AddComponent<AllFedUpTimerController>(), ("_time", time));
 				})),
 				Data(PopupManager.TPopupType.FullVersion, FullVersionPopup()),
-				Data(PopupManager.TPopupType.PremiumAnimal, Make.Popup<RewardPopupController>("PremiumAnimalPopup")),
+				Data(PopupManager.TPopupType.PremiumAnimal, Make.Popup<RewardPopupController>("PremiumAnimalPopup", (go, c) => Host.Bind(Make.UI("WatchAd", go.transform).AddComponent<Button>().onClick, c, "ShowAds"))),
 				Data(PopupManager.TPopupType.ParentalGate, Make.Popup<ParentalDialogController>("ParentalGatePopup", (go, c) =>
 				{
 					Make.Set(c, ("_taskLabel", Make.Txt("Task", go.transform)));
-					for (var n = 1; n <= 9; n++) Make.Set(Make.UI("Answer" + n, go.transform).AddComponent<ParentalDialogButton>(), ("_taskResult", n));
+					for (var n = 1; n <= 9; n++)
+					{
+						var answer = Make.UI("Answer" + n, go.transform);
+						Host.Bind(answer.AddComponent<Button>().onClick, Make.Set(answer.AddComponent<ParentalDialogButton>(), ("_taskResult", n)), "OnClick");
+					}
 				})),
 				Data(PopupManager.TPopupType.Noads, Make.Popup<PopupController>("NoAdsPopup")),
 				Data(PopupManager.TPopupType.Vote, Make.Popup<VotingController>("VotePopup", (go, c) =>
@@ -102,6 +106,7 @@ namespace Player
 					c.EnabledStarSprite = Make.Blank(); c.DisabledStarSprite = Make.Blank();
 					c.LikeGameUrlAndroid = "https://store.example/app";
 					c.Stars = Enumerable.Range(0, 5).Select(i => Make.UI("Star" + i, go.transform).AddComponent<RawImage>()).ToArray();
+					for (var i = 0; i < 5; i++) Host.Bind(c.Stars[i].gameObject.AddComponent<Button>().onClick, c, "Voting", i);
 					c.VotePanel = Make.UI("Vote", go.transform); c.SendPanel = Make.UI("Send", go.transform, false);
 					c.OkEnabled = Make.UI("OkEnabled", go.transform, false); c.OkDisabled = Make.UI("OkDisabled", go.transform);
 				})),
@@ -127,15 +132,18 @@ namespace Player
 			Make.Set(c, ("_animalImage", Make.Img("Animal", go.transform)), ("_levelCountText", Make.Txt("Level", go.transform)), ("_productPlaces", places));
 		});
 
-		/// <summary>The shop: close, buy the full version with its price, restore.</summary>
+		/// <summary>The shop: close, buy the full version with its price, restore; each button bound as in the editor.</summary>
 		private static FullVersionPopupController FullVersionPopup() => Make.Popup<FullVersionPopupController>("FullVersionPopup", (go, c) =>
 		{
 			var fullVersion = IAPSettings.Instance.GetIAPByName("FullVersion");
-			Make.Set(c, ("_closeButton", Make.UI("Close", go.transform)));
+			var close = Make.UI("Close", go.transform);
+			Host.Bind(close.AddComponent<Button>().onClick, c, "Close");
+			Make.Set(c, ("_closeButton", close));
 			var buy = Make.UI("Buy", go.transform);
-			Make.Set(buy.AddComponent<IAPBuyItem>(), ("_product", fullVersion));
+			Host.Bind(buy.AddComponent<Button>().onClick, Make.Set(buy.AddComponent<IAPBuyItem>(), ("_product", fullVersion)), "BuyItem");
 			Make.Txt("Price", buy.transform).gameObject.AddComponent<LocalizedPrice>().Info = fullVersion;
-			Make.UI("Restore", go.transform).AddComponent<IAPRestoreButton>();
+			var restore = Make.UI("Restore", go.transform);
+			Host.Bind(restore.AddComponent<Button>().onClick, restore.AddComponent<IAPRestoreButton>(), "Restore");
 		});
 	}
 }

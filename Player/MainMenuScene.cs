@@ -56,8 +56,8 @@ namespace Player
 			tap.ActionName = "tap";
 			var sound = settings.AddComponent<MusicSoundSwitch>();
 			// The button's bindings made in the editor.
-			open.onClick.AddListener(() => Host.Call(tap, "OnClick"));
-			open.onClick.AddListener(sound.OpenSettings);
+			Host.Bind(open.onClick, tap, "OnClick");
+			Host.Bind(open.onClick, sound, "OpenSettings");
 			sound.SettingsPopup = Make.UI("SettingsPopup", settings.transform, false);
 			sound.SwapButtons = swap;
 			sound.MusicOn = sound.SoundOn = Make.Blank();
@@ -66,9 +66,12 @@ namespace Player
 			sound.MusicImage = sound.MusicButton.gameObject.AddComponent<Image>();
 			sound.SoundButton = Make.UI("Sound", sound.SettingsPopup.transform).AddComponent<Button>();
 			sound.SoundImage = sound.SoundButton.gameObject.AddComponent<Image>();
-			Make.UI("Rate", sound.SettingsPopup.transform).AddComponent<AppRateButton>().LikeGameUrlAndroid = "https://store.example/app";
+			var rate = Make.UI("Rate", sound.SettingsPopup.transform).AddComponent<AppRateButton>();
+			rate.LikeGameUrlAndroid = "https://store.example/app";
+			Host.Bind(rate.gameObject.AddComponent<Button>().onClick, rate, "OnClick");
 			var consent = Make.UI("ConsentStatus", sound.SettingsPopup.transform);
-			Make.Set(consent.AddComponent<RalroLix.ConsentStatus>(), ("_consentDefault", Make.UI("ConsentButton", consent.transform)));
+			var change = Make.UI("ConsentButton", consent.transform);
+			Host.Bind(change.AddComponent<Button>().onClick, Make.Set(consent.AddComponent<RalroLix.ConsentStatus>(), ("_consentDefault", change)), "Change");
 
 			foreach (var key in new[] { "LANGUAGE_NAME", "NEXT_LANGUAGE_NAME" }) Make.Txt(key, canvas.transform, key).gameObject.AddComponent<TextUiLocalization>();
 			var language = Make.UI("Language", canvas.transform).AddComponent<ChangeLanguage>();

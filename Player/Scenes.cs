@@ -32,7 +32,8 @@ namespace Player
 		/// manager with Firebase, the ads manager with Appodeal, the Unity Analytics switch, the screen log) and
 		/// RalroLix.ConsentInitializer with its panel as a child: texts, agree and decline, the final
 		/// text with its close button, the Unity Analytics stage and the year picker (a scroll list
-		/// whose content the year generator fills and a vertical layout stacks).</summary>
+		/// whose content the year generator fills and a vertical layout stacks, and its button). The
+		/// buttons that the panel leaves to the editor get its bindings.</summary>
 		public static RalroLix.ConsentInitializer BuildConsent()
 		{
 			ConsentListeners();
@@ -63,7 +64,9 @@ namespace Player
 			var stageUnity = Child(ui, "StageUnity");
 			Host.SetField(panel, "_stageUnity", stageUnity);
 			Host.SetField(panel, "_unityText", Label(stageUnity, "Text"));
-			Host.SetField(panel, "_unityPrivacyButton", Press(stageUnity, "UnityPrivacy"));
+			var unityPrivacy = Press(stageUnity, "UnityPrivacy");
+			Host.Bind(unityPrivacy.onClick, panel, "ClickOnUnityPrivacy");
+			Host.SetField(panel, "_unityPrivacyButton", unityPrivacy);
 			Host.SetField(panel, "_unityNextButton", Press(stageUnity, "Next"));
 			Host.SetField(panel, "_alreadyDisabledUnitySDKText", Label(stageUnity, "AlreadyDisabled"));
 			var stageAge = Child(ui, "StageAge");
@@ -75,6 +78,7 @@ namespace Player
 			Host.SetField(content.AddComponent<RalroLix.ConsentYearGenerator>(), "_textObject", Label(content, "Year"));
 			content.AddComponent<VerticalLayoutGroup>();
 			years.AddComponent<RalroLix.ConsentScrollSnap>();
+			Host.Bind(Press(stageAge, "SelectAge").onClick, panel, "SelectAge");
 			return consent;
 		}
 

@@ -27,8 +27,15 @@ namespace Game.Tests
 
 		public static void Click(ConsentPanel panel, string button) => Part<Button>(panel, button).OnPointerClick(null);
 
+		/// <summary>Waits until the button shows, then clicks it.</summary>
+		public static void ClickWhenShown(ConsentPanel panel, string button)
+		{
+			Assert.True(Host.RunUntil(() => Part<Button>(panel, button).gameObject.activeInHierarchy, 3f));
+			Click(panel, button);
+		}
+
 		/// <summary>Drags the year list until the year sits in the middle, lets go, and presses the age
-		/// stage's button (bound in the editor to ConsentPanel.SelectAge).</summary>
+		/// stage's button.</summary>
 		public static void PickYear(ConsentPanel panel, int year)
 		{
 			Host.Step();
@@ -38,7 +45,7 @@ namespace Game.Tests
 			content.anchoredPosition = new Vector2(0, -((RectTransform)content.Find("year " + year)).anchoredPosition.y);
 			snap.OnEndDrag(null);
 			Host.Step();
-			Host.Call(panel, "SelectAge");
+			HostTest.Press(panel, "StageAge/SelectAge");
 		}
 
 		/// <summary>An EU player, once the panel shows, picks the year, agrees and closes the thanks.</summary>

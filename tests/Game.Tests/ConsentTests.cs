@@ -93,9 +93,8 @@ namespace Game.Tests
 
 			PickYear(panel, 1990);
 			Click(panel, "_disagreeButton");
-			Host.Call(panel, "ClickOnUnityPrivacy");
-			Assert.True(Host.RunUntil(() => Part<Button>(panel, "_unityNextButton").gameObject.activeSelf, 3f));
-			Click(panel, "_unityNextButton");
+			ClickWhenShown(panel, "_unityPrivacyButton");
+			ClickWhenShown(panel, "_unityNextButton");
 			Click(panel, "_closeButton");
 			Host.Step();
 			FirebaseAnalytics.Logged.Clear();
@@ -169,23 +168,22 @@ namespace Game.Tests
 			_server.Geo.Country = "BR";
 			StartGame();
 			Assert.True(Host.RunUntil(() => Scene == Scenes.MainMenu, 10f));
-			UnityEngine.Object.FindObjectOfType<MusicSoundSwitch>().OpenSettings();
+			Press(GameObject.Find("Canvas").transform, "Settings");
 			PassGate();
 			Host.Step();
 			Assert.True(GameObject.Find("ConsentButton").activeSelf);
 			AnalyticsManager.Instance.LogScreen("main_menu");
 			Assert.Equal("screen_view", FirebaseAnalytics.Logged[^1].Name);
 
-			Host.Call(UnityEngine.Object.FindObjectOfType<ConsentStatus>(), "Change");
+			Press(UnityEngine.Object.FindObjectOfType<ConsentStatus>(), "ConsentButton");
 			Host.Step();
 			var panel = Panel();
 			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
 			Assert.True(Part<GameObject>(panel, "_stageUnity").activeSelf);
 			Assert.False(Part<GameObject>(panel, "_stage1").activeSelf);
 
-			Host.Call(panel, "ClickOnUnityPrivacy");
-			Assert.True(Host.RunUntil(() => Part<Button>(panel, "_unityNextButton").gameObject.activeSelf, 3f));
-			Click(panel, "_unityNextButton");
+			ClickWhenShown(panel, "_unityPrivacyButton");
+			ClickWhenShown(panel, "_unityNextButton");
 			Click(panel, "_closeButton");
 			Host.Step();
 

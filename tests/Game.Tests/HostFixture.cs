@@ -72,6 +72,9 @@ namespace Game.Tests
 		public static bool RunRealtime(Func<bool> condition, float maxSeconds) =>
 			Host.RunUntil(() => { if (condition()) return true; System.Threading.Thread.Sleep((int)(Host.FrameTime * 1000)); return false; }, maxSeconds);
 
+		/// <summary>A click on the button at path under root, as the user gives it.</summary>
+		public static void Press(Component root, string path) => root.transform.Find(path).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+
 		/// <summary>One frame with one finger at the screen point of a world position.</summary>
 		public static void Touch(Vector3 world, TouchPhase phase)
 		{

@@ -53,7 +53,7 @@ namespace Game.Tests
 		private static void Answer(ParentalDialogController gate, int add)
 		{
 			var sum = gate.GetComponentInChildren<UnityEngine.UI.Text>().text.TrimEnd('=', '?').Split('+').Sum(int.Parse);
-			Host.Call(gate.transform.Find("Answer" + (sum + add)).GetComponent<ParentalDialogButton>(), "OnClick");
+			Press(gate, "Answer" + (sum + add));
 		}
 
 		[Fact]
@@ -161,11 +161,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RateInSettingsOpensTheStorePageBehindTheGate()
+		{
+			Launch();
+			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
+			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+			Host.RunFor(0.5f);
+			Answer(Top<ParentalDialogController>(), 0);
+			Press(settings.SettingsPopup.transform, "Rate");
+			Assert.False(settings.SettingsPopup.activeSelf);
+			Host.RunFor(0.5f);
+			Assert.Empty(Host.OpenedUrls);
+			Answer(Top<ParentalDialogController>(), 0);
+			Assert.Equal(new[] { "https://store.example/app" }, Host.OpenedUrls);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void VoteWithTwoStarsClosesWithFourOpensTheStoreBehindTheGate()
+		{
+			Launch();
+			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.Vote, null, true);
+			Host.RunFor(0.5f);
+			var vote = Top<VotingController>();
+			Press(vote, "Star1");
+			Assert.False(vote);
+			Assert.Null(Top<ParentalDialogController>());
+
+			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.Vote, null, true);
+			Host.RunFor(0.5f);
+			vote = Top<VotingController>();
+			Press(vote, "Star3");
+			Host.RunFor(0.5f);
+			Assert.Empty(Host.OpenedUrls);
+			Answer(Top<ParentalDialogController>(), 0);
+			Assert.Equal(new[] { "https://store.example/app" }, Host.OpenedUrls);
+			Assert.True(vote.OkEnabled.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void SettingsOpenBehindTheGateAndEscapeClosesThem()
 		{
 			Launch();
 			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
-			settings.OpenSettings();
+			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 			Host.RunFor(0.5f);
 			Assert.False(settings.SettingsPopup.activeSelf);
 			Answer(Top<ParentalDialogController>(), 0);

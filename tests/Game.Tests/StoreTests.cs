@@ -75,7 +75,7 @@ namespace Game.Tests
 		{
 			Launch();
 			var shop = OpenShop();
-			shop.GetComponentInChildren<IAPBuyItem>().BuyItem();
+			Press(shop, "Buy");
 			var (gate, answer) = Gate();
 			gate.ProcessParental(answer + 1);
 			Host.RunFor(1);
@@ -93,10 +93,14 @@ namespace Game.Tests
 			Assert.True(shop);
 
 			// Restore: this platform (like Google Play) has no restore call; it answers "fail" as at start, and nothing is owned.
-			shop.GetComponentInChildren<IAPRestoreButton>().Restore();
+			Press(shop, "Restore");
 			Assert.Equal(new[] { "fail", "fail" }, _restored);
 			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
 			Assert.True(AdsManager.Instance.ShowAds(AdsType.Intersitial));
+
+			Assert.True(Host.RunUntil(() => shop.transform.Find("Close").gameObject.activeSelf, 5)); // shown after its delay
+			Press(shop, "Close");
+			Assert.False(shop);
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -107,7 +111,7 @@ namespace Game.Tests
 			Assert.Equal(MainMenuScene.PanelBannerY, PanelY);
 			var shop = OpenShop();
 			StoreBilling.PaidProductIds.Add("FullVersion");
-			shop.GetComponentInChildren<IAPBuyItem>().BuyItem();
+			Press(shop, "Buy");
 			var (gate, answer) = Gate();
 			gate.ProcessParental(answer);
 
@@ -145,7 +149,7 @@ namespace Game.Tests
 			Assert.False(IAPController.Instance.IsProductPurchased("FullVersion"));
 
 			StoreBilling.PaidProductIds.Add("FullVersion"); // bought on another device
-			OpenShop().GetComponentInChildren<IAPRestoreButton>().Restore();
+			Press(OpenShop(), "Restore");
 			Assert.Equal(new[] { "FullVersion" }, _passed);
 			Assert.Equal(new[] { "success", "success" }, _restored);
 			Assert.Equal(1, PlayerPrefs.GetInt("IAPFullVersion"));
@@ -156,8 +160,8 @@ namespace Game.Tests
 		public void RewardedAdOpensThePremiumAnimalUntilTheMenuRelocksIt()
 		{
 			Launch();
-			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = Premium }, true);
-			Popup<RewardPopupController>().ShowAds();
+			Object.FindObjectsOfType<AnimalButton>().First(t => t.AnimalId == Premium).OnPointerClick(null);
+			Press(Popup<RewardPopupController>(), "WatchAd");
 			var (gate, answer) = Gate();
 			gate.ProcessParental(answer);
 			Assert.Equal(new[] { (Appodeal.REWARDED_VIDEO, (string)null) }, Appodeal.Shown.Where(s => s.Type == Appodeal.REWARDED_VIDEO));
@@ -190,9 +194,9 @@ namespace Game.Tests
 		{
 			Launch();
 			Application.internetReachability = NetworkReachability.NotReachable;
-			PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.PremiumAnimal, new RewardPopupController.RewardShowInfo { AnimalId = Premium }, true);
+			Object.FindObjectsOfType<AnimalButton>().First(t => t.AnimalId == Premium).OnPointerClick(null);
 			var reward = Popup<RewardPopupController>();
-			reward.ShowAds();
+			Press(reward, "WatchAd");
 			var (gate, answer) = Gate();
 			gate.ProcessParental(answer);
 			Assert.False(reward);

@@ -172,7 +172,7 @@ namespace Game.Tests
 				Assert.Equal(1, _server.Surveys.SignIns);
 				Assert.NotEqual("t-unknown", PlayerPrefs.GetString(Token));
 
-				sample.InitSurvey();
+				Press(sample, "Show");
 				var page = Page();
 				page.ReceiveMessage("uniwebview://message?text=LOAD");
 				Assert.Contains("BEGIN DISPLAY", log);
