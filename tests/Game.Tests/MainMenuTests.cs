@@ -160,14 +160,23 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		/// <summary>The settings button pressed: the settings show once the gate is answered.</summary>
+		private static MusicSoundSwitch OpenSettings()
+		{
+			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
+			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+			Host.RunFor(0.5f);
+			Assert.False(settings.SettingsPopup.activeSelf);
+			Answer(Top<ParentalDialogController>(), 0);
+			Assert.True(settings.SettingsPopup.activeSelf);
+			return settings;
+		}
+
 		[Fact]
 		public void RateInSettingsOpensTheStorePageBehindTheGate()
 		{
 			Launch();
-			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
-			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
-			Host.RunFor(0.5f);
-			Answer(Top<ParentalDialogController>(), 0);
+			var settings = OpenSettings();
 			Press(settings.SettingsPopup.transform, "Rate");
 			Assert.False(settings.SettingsPopup.activeSelf);
 			Host.RunFor(0.5f);
@@ -204,12 +213,7 @@ namespace Game.Tests
 		public void SettingsOpenBehindTheGateAndEscapeClosesThem()
 		{
 			Launch();
-			var settings = Object.FindObjectOfType<MusicSoundSwitch>();
-			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
-			Host.RunFor(0.5f);
-			Assert.False(settings.SettingsPopup.activeSelf);
-			Answer(Top<ParentalDialogController>(), 0);
-			Assert.True(settings.SettingsPopup.activeSelf);
+			var settings = OpenSettings();
 			Assert.False(settings.SwapButtons.activeSelf);
 
 			settings.MusicButton.onClick.Invoke();
