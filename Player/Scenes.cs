@@ -33,7 +33,7 @@ namespace Player
 		/// RalroLix.ConsentInitializer with its panel as a child: texts, agree and decline, the final
 		/// text with its close button, the Unity Analytics stage and the year picker (a scroll list
 		/// whose content the year generator fills and a vertical layout stacks, and its button). The
-		/// buttons that the panel leaves to the editor get its bindings.</summary>
+		/// buttons that the panel leaves to the editor get the editor's bindings.</summary>
 		public static RalroLix.ConsentInitializer BuildConsent()
 		{
 			ConsentListeners();
