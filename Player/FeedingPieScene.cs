@@ -178,7 +178,7 @@ namespace Player
 			o.NextStep = new GameObject("NextStep").AddComponent<Button>();
 
 			o.Gameplay = new GameObject("Gameplay").AddComponent<FeedPieGameplay>();
-			o.NextStep.onClick.AddListener(o.Gameplay.NextStep);
+			Host.Bind(o.NextStep.onClick, o.Gameplay, "NextStep");
 			Set(o.Gameplay, ("_bubbleController", bubble), ("_decoPanel", decoPanel), ("_capsPanel", capsPanel), ("_spotsParent", spots), ("_bigTableSpotsParent", new GameObject("BigTableSpots")),
 				("_stove", o.Stove), ("_tableBig", new GameObject("TableBig")), ("_tableSmall", tableSmall), ("_tableDeco", new GameObject("TableDeco")),
 				("_commonBackground", new GameObject("Background")), ("_bakingPotObject", o.Tray), ("_preparePlates", o.Plates.ToList()), ("_prepareController", prepare),

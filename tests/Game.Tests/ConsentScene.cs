@@ -1,6 +1,4 @@
-using System.Linq;
 using Player;
-using Project.Dialogs;
 using RalroLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -60,9 +58,8 @@ namespace Game.Tests
 		/// <summary>A grown-up answers the parental gate's sum.</summary>
 		public static void PassGate()
 		{
-			Text task = null;
-			Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty((task = PopupContainer.Instance.GetComponentInChildren<ParentalDialogController>()?.GetComponentInChildren<Text>())?.text), 2f));
-			task.GetComponentInParent<ParentalDialogController>().ProcessParental(task.text.TrimEnd('=', '?').Split('+').Sum(int.Parse));
+			var (gate, answer) = HostTest.Gate();
+			HostTest.Press(gate, "Answer" + answer);
 		}
 	}
 }

@@ -72,6 +72,14 @@ namespace Game.Tests
 		public static bool RunRealtime(Func<bool> condition, float maxSeconds) =>
 			Host.RunUntil(() => { if (condition()) return true; System.Threading.Thread.Sleep((int)(Host.FrameTime * 1000)); return false; }, maxSeconds);
 
+		/// <summary>The parental gate once it shows its sum, and the answer a grown-up reads off it.</summary>
+		public static (ParentalDialogController gate, int answer) Gate()
+		{
+			UnityEngine.UI.Text task = null;
+			Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty((task = PopupContainer.Instance?.GetComponentInChildren<ParentalDialogController>()?.GetComponentInChildren<UnityEngine.UI.Text>())?.text), 2f));
+			return (task.GetComponentInParent<ParentalDialogController>(), task.text.TrimEnd('=', '?').Split('+').Sum(int.Parse));
+		}
+
 		/// <summary>A click on the button at path under root, as the user gives it.</summary>
 		public static void Press(Component root, string path) => root.transform.Find(path).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 

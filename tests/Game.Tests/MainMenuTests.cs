@@ -49,10 +49,10 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		/// <summary>Answers the gate's sum as a grown-up would: taps the button with that number.</summary>
-		private static void Answer(ParentalDialogController gate, int add)
+		/// <summary>Taps the gate's answer button that is add off its sum (0: as a grown-up answers).</summary>
+		private static void Answer(int add)
 		{
-			var sum = gate.GetComponentInChildren<UnityEngine.UI.Text>().text.TrimEnd('=', '?').Split('+').Sum(int.Parse);
+			var (gate, sum) = Gate();
 			Press(gate, "Answer" + (sum + add));
 		}
 
@@ -65,12 +65,12 @@ namespace Game.Tests
 			var gate = Top<ParentalDialogController>();
 			Assert.NotNull(gate);
 
-			Answer(gate, gate.GetComponentInChildren<UnityEngine.UI.Text>().text == "1+1=?" ? 1 : -1);
+			Answer(gate.GetComponentInChildren<UnityEngine.UI.Text>().text == "1+1=?" ? 1 : -1);
 			Host.RunFor(0.5f);
 			Assert.True(gate);
 			Assert.Null(Top<FullVersionPopupController>());
 
-			Answer(gate, 0);
+			Answer(0);
 			Host.RunFor(0.5f);
 			Assert.False(gate);
 			Assert.NotNull(Top<FullVersionPopupController>());
@@ -167,7 +167,7 @@ namespace Game.Tests
 			settings.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 			Host.RunFor(0.5f);
 			Assert.False(settings.SettingsPopup.activeSelf);
-			Answer(Top<ParentalDialogController>(), 0);
+			Answer(0);
 			Assert.True(settings.SettingsPopup.activeSelf);
 			return settings;
 		}
@@ -181,7 +181,7 @@ namespace Game.Tests
 			Assert.False(settings.SettingsPopup.activeSelf);
 			Host.RunFor(0.5f);
 			Assert.Empty(Host.OpenedUrls);
-			Answer(Top<ParentalDialogController>(), 0);
+			Answer(0);
 			Assert.Equal(new[] { "https://store.example/app" }, Host.OpenedUrls);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -203,7 +203,7 @@ namespace Game.Tests
 			Press(vote, "Star3");
 			Host.RunFor(0.5f);
 			Assert.Empty(Host.OpenedUrls);
-			Answer(Top<ParentalDialogController>(), 0);
+			Answer(0);
 			Assert.Equal(new[] { "https://store.example/app" }, Host.OpenedUrls);
 			Assert.True(vote.OkEnabled.activeSelf);
 			Assert.Empty(Host.Exceptions);

@@ -58,16 +58,6 @@ namespace Game.Tests
 			return Popup<FullVersionPopupController>();
 		}
 
-		/// <summary>The parental gate that a purchase or an ad opens: the sum it asks for, as the parent reads it.</summary>
-		private static (ParentalDialogController gate, int answer) Gate()
-		{
-			var gate = Popup<ParentalDialogController>();
-			var task = gate.GetComponentInChildren<Text>();
-			Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(task.text), 1));
-			var terms = task.text.TrimEnd('?', '=').Split('+');
-			return (gate, int.Parse(terms[0]) + int.Parse(terms[1]));
-		}
-
 		private static bool Opened(string animal) => FeedPlayerProgress.Instance.IsAnimalOpened(animal);
 
 		[Fact]
