@@ -1,9 +1,8 @@
 // The start: does what Unity does when the game is launched, on a device that has granted the
-// storage permission (this host has no permission system), and no more. It runs the
-// [RuntimeInitializeOnLoadMethod] methods, starts the stand-in servers and points the code's
-// server addresses at them, loads the first scene (the consent scene, which goes on to the splash)
-// and runs the player loop until the scene list that AppLoader asked for has loaded; then it prints
-// what the menu shows, a line for each animal's tile.
+// storage permission, and no more. It runs the [RuntimeInitializeOnLoadMethod] methods, starts the
+// stand-in servers and points the code's server addresses at them, loads the first scene (the
+// consent scene, which goes on to the splash) and runs the player loop until the scene list that
+// AppLoader asked for has loaded; then it prints what the menu shows, a line for each animal's tile.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,10 @@
 // Stand-in for the UniAndroidPermission plug-in (UniAndroidPermission, AndroidPermission): there is no
 // Android permission system; the host or a test fills Granted (and NeverAsk for permissions the user
-// denied for good), and a request answers from those sets at once. Requested records every request.
-// These are the device's state: they outlive Host.Reset() (a relaunch); a test clears them itself.
+// denied for good), and a request for one of those is answered from the sets at once, as a phone does.
+// Any other request shows the phone's prompt: it is kept as Prompt until whoever plays the user answers
+// it with Allow() or Deny(neverAsk). Requested records every request.
+// The sets are the device's state: they outlive Host.Reset() (a relaunch), which forgets the prompt;
+// a test clears the sets itself.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +16,13 @@ public static class UniAndroidPermission
 	public static readonly HashSet<AndroidPermission> NeverAsk = new HashSet<AndroidPermission>();
 	public static readonly List<AndroidPermission> Requested = new List<AndroidPermission>();
 
+	/// <summary>The permission whose prompt waits for the user's answer; null when none shows.</summary>
+	public static AndroidPermission? Prompt { get; private set; }
+	private static Action _onAllow;
+	private static Action<bool> _onDeny;
+
+	static UniAndroidPermission() { UnityEngine.Host.ResetHooks += () => { Prompt = null; _onAllow = null; _onDeny = null; }; }
+
 	public static bool IsPermitted(AndroidPermission permission)
 	{
 		return Granted.Contains(permission);
@@ -23,7 +33,40 @@ public static class UniAndroidPermission
 		Requested.Add(permission);
 		if (Granted.Contains(permission))
 			onAllow?.Invoke();
+		else if (NeverAsk.Contains(permission))
+			onDeny?.Invoke(true);
 		else
-			onDeny?.Invoke(NeverAsk.Contains(permission));
+		{
+			Prompt = permission;
+			_onAllow = onAllow;
+			_onDeny = onDeny;
+			UnityEngine.Debug.Log("Permission prompt: " + permission);
+		}
+	}
+
+	/// <summary>The user allows the prompt's permission.</summary>
+	public static void Allow()
+	{
+		var onAllow = _onAllow;
+		Granted.Add(Take());
+		onAllow?.Invoke();
+	}
+
+	/// <summary>The user denies the prompt's permission, for good when neverAsk.</summary>
+	public static void Deny(bool neverAsk)
+	{
+		var onDeny = _onDeny;
+		var permission = Take();
+		if (neverAsk) NeverAsk.Add(permission);
+		onDeny?.Invoke(neverAsk);
+	}
+
+	private static AndroidPermission Take()
+	{
+		var permission = Prompt.Value;
+		Prompt = null;
+		_onAllow = null;
+		_onDeny = null;
+		return permission;
 	}
 }

@@ -8,12 +8,28 @@ namespace Game.Tests
 {
 	public class BootTests : HostTest
 	{
+		private readonly Servers.StubServer _server = Servers.StubServer.Start();
+
+		public BootTests()
+		{
+			System.Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			_server.Dispose();
+		}
+
+		/// <summary>A launch as the Player's: the consent scene, which goes on to the splash.</summary>
+		private static void Start() => SceneManager.LoadScene(Scenes.Consent);
+
 		private static bool MenuLoaded() => SceneManager.GetActiveScene().name == Scenes.MainMenu && Project.SceneLoader.CurrentRequest.IsDone;
 
 		[Fact]
 		public void SplashLoadsTheMenuWithATileForEachAnimalTheOpenOnesHungry()
 		{
-			SceneManager.LoadScene(Scenes.Splash);
+			Start();
 
 			Assert.True(Host.RunUntil(MenuLoaded, 30f));
 			Assert.Equal(Scenes.SplashRequest, Project.SceneLoader.CurrentRequest.Title);
@@ -27,22 +43,54 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		[Fact]
-		public void MissingPermissionIsExplainedAskedAgainOnRetryAndNeverAfterNeverAsk()
+		/// <summary>A phone that has not granted storage, on the splash: the explanation shows, the menu waits; it is closed and the phone prompts.</summary>
+		private static void SplashOnAPhoneWithoutStorage()
 		{
 			UniAndroidPermission.Granted.Clear();
 			UniAndroidPermission.NeverAsk.Clear();
 			UniAndroidPermission.Requested.Clear();
-			SceneManager.LoadScene(Scenes.Splash);
+			Start();
 
 			Host.RunFor(5f);
 			Assert.False(MenuLoaded());
 			Assert.Equal("The game needs storage access to save your progress.", MobileNativeMessage.Last.Message);
 			MobileNativeMessage.Last.Close();
+			Assert.Equal(AndroidPermission.WRITE_EXTERNAL_STORAGE, UniAndroidPermission.Prompt);
+		}
+
+		[Fact]
+		public void PermissionAllowedAtThePromptPlaysTheVideoAndLoadsTheMenuAndIsNotAskedAgain()
+		{
+			var video = false;
+			Application.LogCallback listen = (text, _, _) => video |= text.StartsWith("Handheld.PlayFullScreenMovie");
+			Application.logMessageReceived += listen;
+			try
+			{
+				SplashOnAPhoneWithoutStorage();
+				Host.RunFor(2f);
+				Assert.False(video || MenuLoaded());
+				UniAndroidPermission.Allow();
+				Assert.True(Host.RunUntil(MenuLoaded, 30f));
+				Assert.True(video);
+			}
+			finally { Application.logMessageReceived -= listen; }
+
+			Relaunch();
+			Start();
+			Assert.True(Host.RunUntil(MenuLoaded, 30f));
+			Assert.Null(MobileNativeMessage.Last);
+			Assert.Single(UniAndroidPermission.Requested);
+		}
+
+		[Fact]
+		public void MissingPermissionIsExplainedAskedAgainOnRetryAndNeverAfterNeverAsk()
+		{
+			SplashOnAPhoneWithoutStorage();
+			UniAndroidPermission.Deny(false);
 			Assert.Equal("Try again", MobileNativeDialog.Last.Yes);
-			UniAndroidPermission.NeverAsk.Add(AndroidPermission.WRITE_EXTERNAL_STORAGE); // denied for good this time
 			MobileNativeDialog.Last.Answer(MNDialogResult.YES);
 			Assert.Equal(2, UniAndroidPermission.Requested.Count);
+			UniAndroidPermission.Deny(true);
 			Assert.Equal("You can allow storage access in the phone settings.", MobileNativeMessage.Last.Message);
 			Host.RunFor(2f);
 			Assert.False(MenuLoaded());
@@ -50,7 +98,7 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(MenuLoaded, 30f));
 
 			Relaunch();
-			SceneManager.LoadScene(Scenes.Splash);
+			Start();
 			Assert.True(Host.RunUntil(MenuLoaded, 30f));
 			Assert.Null(MobileNativeMessage.Last);
 			Assert.Equal(2, UniAndroidPermission.Requested.Count);
