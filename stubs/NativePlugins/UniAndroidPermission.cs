@@ -17,11 +17,10 @@ public static class UniAndroidPermission
 	public static readonly List<AndroidPermission> Requested = new List<AndroidPermission>();
 
 	/// <summary>The permission whose prompt waits for the user's answer; null when none shows.</summary>
-	public static AndroidPermission? Prompt { get; private set; }
-	private static Action _onAllow;
-	private static Action<bool> _onDeny;
+	public static AndroidPermission? Prompt => _prompt?.permission;
+	private static (AndroidPermission permission, Action onAllow, Action<bool> onDeny)? _prompt;
 
-	static UniAndroidPermission() { UnityEngine.Host.ResetHooks += () => { Prompt = null; _onAllow = null; _onDeny = null; }; }
+	static UniAndroidPermission() { UnityEngine.Host.ResetHooks += () => _prompt = null; }
 
 	public static bool IsPermitted(AndroidPermission permission)
 	{
@@ -37,9 +36,7 @@ public static class UniAndroidPermission
 			onDeny?.Invoke(true);
 		else
 		{
-			Prompt = permission;
-			_onAllow = onAllow;
-			_onDeny = onDeny;
+			_prompt = (permission, onAllow, onDeny);
 			UnityEngine.Debug.Log("Permission prompt: " + permission);
 		}
 	}
@@ -47,26 +44,18 @@ public static class UniAndroidPermission
 	/// <summary>The user allows the prompt's permission.</summary>
 	public static void Allow()
 	{
-		var onAllow = _onAllow;
-		Granted.Add(Take());
+		var (permission, onAllow, _) = _prompt.Value;
+		_prompt = null;
+		Granted.Add(permission);
 		onAllow?.Invoke();
 	}
 
 	/// <summary>The user denies the prompt's permission, for good when neverAsk.</summary>
 	public static void Deny(bool neverAsk)
 	{
-		var onDeny = _onDeny;
-		var permission = Take();
+		var (permission, _, onDeny) = _prompt.Value;
+		_prompt = null;
 		if (neverAsk) NeverAsk.Add(permission);
 		onDeny?.Invoke(neverAsk);
-	}
-
-	private static AndroidPermission Take()
-	{
-		var permission = Prompt.Value;
-		Prompt = null;
-		_onAllow = null;
-		_onDeny = null;
-		return permission;
 	}
 }
