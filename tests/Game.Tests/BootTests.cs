@@ -6,21 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class BootTests : HostTest
+	public class BootTests : ServedTest
 	{
-		private readonly Servers.StubServer _server = Servers.StubServer.Start();
-
-		public BootTests()
-		{
-			System.Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			_server.Dispose();
-		}
-
 		/// <summary>A launch as the Player's: the consent scene, which goes on to the splash.</summary>
 		private static void Start() => SceneManager.LoadScene(Scenes.Consent);
 

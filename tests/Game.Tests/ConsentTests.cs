@@ -12,21 +12,9 @@ using static Game.Tests.ConsentScene;
 
 namespace Game.Tests
 {
-	public class ConsentTests : HostTest
+	public class ConsentTests : ServedTest
 	{
 		private const string Open = "/consent/open?project=animal-feeding", Yes = "/consent/consent?project=animal-feeding&answer=YES";
-		private readonly Servers.StubServer _server = Servers.StubServer.Start();
-
-		public ConsentTests()
-		{
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			_server.Dispose();
-		}
 
 		private static string Scene => SceneManager.GetActiveScene().name;
 		private bool Reported(int count) => Host.RunUntil(() => _server.Geo.ConsentReports.Count >= count, 5f);

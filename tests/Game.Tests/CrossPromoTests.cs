@@ -10,16 +10,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class CrossPromoTests : HostTest
+	public class CrossPromoTests : ServedTest
 	{
-		readonly Servers.StubServer _server = Servers.StubServer.Start();
 		Servers.AdServer Ads => _server.Ads;
 		readonly List<string> _errors = new List<string>();
 		AdsResult? _result;
 
 		public CrossPromoTests()
 		{
-			Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
 			Application.logMessageReceived += OnLog;
 		}
 
@@ -29,7 +27,6 @@ namespace Game.Tests
 		{
 			Application.logMessageReceived -= OnLog;
 			base.Dispose();
-			_server.Dispose();
 		}
 
 		/// <summary>The web view of the ad on screen, or null.</summary>

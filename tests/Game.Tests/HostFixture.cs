@@ -17,6 +17,20 @@ using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>A HostTest with the stand-in servers started for it and the code's server addresses pointed at them.</summary>
+	public abstract class ServedTest : HostTest
+	{
+		protected readonly Servers.StubServer _server = Servers.StubServer.Start();
+
+		protected ServedTest() => Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			_server.Dispose();
+		}
+	}
+
 	/// <summary>Each test starts on a fresh player with its own saved data folder, the game's statics
 	/// as a new process has them and the Player's scenes registered.</summary>
 	public abstract class HostTest : IDisposable

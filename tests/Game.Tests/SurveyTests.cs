@@ -6,18 +6,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class SurveyTests : HostTest
+	public class SurveyTests : ServedTest
 	{
 		private const string Token = "EXP_AUTH_TOKEN";
-		private readonly Servers.StubServer _server = Servers.StubServer.Start();
 		private AdsResult? _result;
-
-		public SurveyTests() => Environment.SetEnvironmentVariable("STUB_URL_MAP", _server.UrlMap);
-		public override void Dispose()
-		{
-			base.Dispose();
-			_server.Dispose();
-		}
 
 		/// <summary>The loading overlays on screen.</summary>
 		private static ExperimentSDK.RotatePreloader[] Spinners() => UnityEngine.Object.FindObjectsOfType<ExperimentSDK.RotatePreloader>();
