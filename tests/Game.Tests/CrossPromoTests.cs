@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CrossPromoSDK;
+using CrossPromoSDK.API.Advertisement;
 using CrossPromoSDK.Auth;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -185,6 +187,30 @@ namespace Game.Tests
 			ShownAd().ReceiveMessage("uniwebview://close");
 			Assert.True(EventSystem.current);
 			Assert.True(RunRealtime(() => Ads.Views.Count == 1, 5f));
+			Assert.Empty(_errors);
+		}
+
+		[Fact]
+		public void WithTheServerDownALoadPressedBeforeSignInReportsItsErrorOnce()
+		{
+			var reported = new List<string>();
+			Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("OnPromotionError")) reported.Add(message); };
+			using (var closed = Servers.StubServer.Start()) Environment.SetEnvironmentVariable("STUB_URL_MAP", closed.UrlMap);
+			var demo = Host.Build(Player.SampleScenes.BuildCrossPromoDemo);
+			Host.GetField<Button>(demo, "_loadButton").OnPointerClick(null);
+
+			RunRealtime(() => false, 3f);
+			Assert.Equal(2, reported.Count);
+		}
+
+		[Fact]
+		public void AShowThenALoadCalledBeforeSignInShowTheLoadedAd()
+		{
+			Host.Build(Player.SampleScenes.BuildCrossPromoDemo);
+			var show = CrossPromotion.Show(AdvertisementType.All);
+			CrossPromotion.Load(AdvertisementType.All);
+
+			Assert.True(RunRealtime(() => ShownAd() != null && show.IsCompletedSuccessfully, 10f));
 			Assert.Empty(_errors);
 		}
 	}

@@ -103,7 +103,7 @@ namespace CrossPromoSDK.Manager {
 				return op;
 			}, 16 * 1000, () => {
 				_eventListener?.OnPromotionError("timeout");
-				_preloader.Hide();
+				_preloader?.Hide();
 			});
 		}
 
@@ -214,7 +214,7 @@ namespace CrossPromoSDK.Manager {
 				return op;
 			}, 16 * 1000, () => {
 				_eventListener?.OnPromotionError("timeout");
-				_preloader.Hide();
+				_preloader?.Hide();
 			});
 		}
 
@@ -222,7 +222,7 @@ namespace CrossPromoSDK.Manager {
 			if (!IsInitialized) {
 				var asyncOp = new AsyncCompletionSource();
 				_onInitialized += () => {
-					Load(adType)
+					InternalLoad(adType)
 						.Then(() => asyncOp.TrySetCompleted())
 						.Catch(err => asyncOp.TrySetException(err));
 				};

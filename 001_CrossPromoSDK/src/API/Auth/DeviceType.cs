@@ -2,6 +2,6 @@ namespace CrossPromoSDK.API.Auth {
     public enum DeviceType {
         Phone = 0,
         Tablet = 1,
-        Both = 0
+        Both = 2
     }
 }
