@@ -2,7 +2,7 @@
  * Turns the parent's RawImage into a flat grey silhouette while this object is enabled and
  * restores the original texture when it is disabled. Awake stores the original texture and the
  * Outline. OnEnable builds a new texture pixel by pixel and turns the outline on, and OnDisable
- * switches both back.
+ * destroys that texture and switches both back.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,6 +62,7 @@ public class CreateShadow : MonoBehaviour
     public void OnDisable()
     {
         _outline.enabled = false;
+        Destroy(_animalImage.texture);
         _animalImage.texture = _animalTexture2D;
     }
 }

@@ -236,6 +236,7 @@ public class FeedGameplay : GameplayBase
                         {
                             steps.RemoveAt(0);
                             ProcessNextStep();
+                            return;
                         }
                         break;
                     case StepType.Random:
@@ -261,6 +262,7 @@ public class FeedGameplay : GameplayBase
                         {
                            steps.RemoveAt(0);
                            ProcessNextStep();
+                           return;
                         }
 
                         break;
@@ -286,6 +288,7 @@ public class FeedGameplay : GameplayBase
                         {
                             steps.RemoveAt(0);
                             ProcessNextStep();
+                            return;
                         }
 
                         break;

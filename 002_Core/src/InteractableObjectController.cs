@@ -331,6 +331,7 @@ public abstract class InteractableObjectController : MonoBehaviour, IInputHandle
             if(tutorialCount == 0)
             {
                 PlayerPrefs.SetInt(Id + "Tutorial" + _stepId, 1);
+                ShowTutorial();
             }
         }
     }

@@ -30,6 +30,8 @@ public class PhaseStep
         randomCount = step.randomCount;
         activateAllObjects = step.activateAllObjects;
         partMultiplier = step.partMultiplier;
+        partCount = step.partCount;
+        products = new List<InteractableObjectController>(step.products);
     }
 
 	public int currentStep

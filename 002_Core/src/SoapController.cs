@@ -74,6 +74,8 @@ public class SoapController : InteractableObjectController
 
         if (IsLocked)
         {
+            _isTouched = false;
+            ContinueTutorial();
             return;
         }
 

@@ -42,7 +42,7 @@ public abstract class TutorialController : MonoBehaviour
 
     protected void ResetScale()
     {
-        float newScale = 1 / Hand.transform.lossyScale.x;
+        float newScale = Hand.transform.localScale.x / Hand.transform.lossyScale.x;
         Hand.transform.localScale = new Vector3(newScale, newScale, newScale);
     }
 }

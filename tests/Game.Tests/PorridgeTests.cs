@@ -157,6 +157,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FirstTimeHintShowsTheWantedProductASecondAfterItIsWantedOnTheFirstPlayOnly()
+		{
+			Open();
+			Host.SetField(S.Milk, "_showTutorialFistTime", true); // the editor's tick for a first-time hint
+			Assert.True(Host.RunUntil(() => TutorialController.CurrentTutorial != null, 3));
+			Assert.InRange(Time.timeSinceLevelLoad, 1f, 1.2f);
+			Assert.Same(S.Milk.spriteRenderer.sprite, Assert.IsType<ProductTutorial>(TutorialController.CurrentTutorial).GetComponent<SpriteRenderer>().sprite);
+
+			Assert.True(Load(Scenes.Feeding));
+			Host.SetField(S.Milk, "_showTutorialFistTime", true);
+			Host.RunFor(2.5f);
+			Assert.True(TutorialController.CurrentTutorial == null);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void PlateReleasedAwayFromTheAnimalGoesBackAndFeedsNothing()
 		{
 			Open();

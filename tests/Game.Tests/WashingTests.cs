@@ -236,6 +236,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SoapLetGoWhileItShakesLetsTheHintsComeAgain()
+		{
+			Open(pigToo: false);
+			var plate = Assert.Single(Plates);
+			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.Washer) && S.Faucet.enabled, 10));
+			Rinse(plate, 1.5f, 0, -0.45f, 0.45f);
+			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.SoapPlace) && S.Soap.gameObject.activeSelf, 5));
+			var gameplay = Object.FindObjectOfType<WashGameplay>();
+			Assert.True(Host.RunUntil(() => Host.GetField<bool>(gameplay, "shaked"), 10)); // left idle, the soap starts to shake
+			Touch(S.Soap.transform.position, TouchPhase.Began);
+			Assert.True(S.Soap.IsLocked);
+			Touch(S.Soap.transform.position, TouchPhase.Ended); // let go while it still shakes
+
+			Assert.True(Host.RunUntil(() => TutorialController.CurrentTutorial != null, 10));
+			Assert.IsType<SpongeTutorial>(TutorialController.CurrentTutorial);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void IdleFaucetShakesThenItsHintSwingsAndATouchEndsIt()
 		{
 			Open(pigToo: false);

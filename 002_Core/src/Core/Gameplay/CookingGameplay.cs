@@ -8,6 +8,11 @@ namespace Core.Gameplay
 
         public CookingGameplay Instance { get { return _instance; } }
 
+        private void Awake()
+        {
+            _instance = this;
+        }
+
         protected override void ProcessTutorial()
         {
             

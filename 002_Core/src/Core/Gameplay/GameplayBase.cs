@@ -62,7 +62,7 @@ namespace Core.Gameplay
         {
             if (OnGameplayFinished != null)
             {
-                OnGameplayFinished(true);
+                OnGameplayFinished(succeed);
             }
         }
 
