@@ -54,6 +54,10 @@ public class CapsObjectsPanelController : MonoBehaviour
             _sizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
             panelRect.sizeDelta = new Vector2(_scrollRect.sizeDelta.x, panelRect.sizeDelta.y);
         }
+        else
+        {
+            _sizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+        }
     }
 
     public void Show()

@@ -35,6 +35,13 @@ public class PieReceipt : RecipeBase
                     products.Add(product);
                 }
             }
+            foreach (var product in FillingProducts)
+            {
+                if (!products.Contains(product))
+                {
+                    products.Add(product);
+                }
+            }
             foreach (var product in DecorationProducts)
             {
                 if (!products.Contains(product))

@@ -26,7 +26,7 @@ public class PieceSpriteSelector : MonoBehaviour
     {
         get
         {
-            if (_sprites != null)
+            if (_sprites != null && _sprites.Length > 0)
             {
                 return _sprites[PieceIndex];
             }
@@ -40,7 +40,7 @@ public class PieceSpriteSelector : MonoBehaviour
 
 	private void OnEnable()
 	{
-        if (_sprites != null && _renderer != null)
+        if (_sprites != null && _sprites.Length > 0 && _renderer != null)
         {
             _renderer.sprite = _sprites[PieceIndex];
         }

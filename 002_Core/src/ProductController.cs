@@ -492,7 +492,10 @@ public class ProductController : InteractableObjectController
                     yield return null;
                 }
 
-                PanController.Instance.EmitSplash();
+                if (PanController.Instance != null)
+                {
+                    PanController.Instance.EmitSplash();
+                }
 
                 FinishObject();
 
@@ -514,7 +517,10 @@ public class ProductController : InteractableObjectController
 
                 }
 
-                PanController.Instance.EmitSplash();
+                if (PanController.Instance != null)
+                {
+                    PanController.Instance.EmitSplash();
+                }
 
                 FinishObject();
             }

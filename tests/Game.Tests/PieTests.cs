@@ -19,12 +19,12 @@ namespace Game.Tests
 		private static PieCookingStage Stage => Host.GetField<PieCookingStage>(Pie.Gameplay, "_currentStage");
 		private static ProductController Product(string id) => Host.GetField<List<ProductController>>(Pie.Gameplay, "_productInstances").Find(p => p.Id == id);
 
-		/// <summary>The kept objects, then the pie scene with one recipe for the Cat, as the menu's play button loads it.</summary>
-		private void Play(string recipe)
+		/// <summary>The kept objects, beforeStart, then the pie scene with one recipe for the Cat, as the menu's play button loads it.</summary>
+		private void Play(string recipe, System.Action beforeStart = null)
 		{
 			Host.RegisterScene(Scenes.FeedingPie, () => Build(recipe));
 			FeedGameplayContext.Initiazile(GameAsset.Cat);
-			Launch(Scenes.FeedingPie);
+			Launch(Scenes.FeedingPie, beforeStart);
 			Host.AddFrameHook(() =>
 			{
 				var s = Stage.ToString();
@@ -161,6 +161,64 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.CapSelect, 5));
 			Assert.Equal(new[] { "JamLayer(Clone)", "BananaLayer(Clone)" }, Names(Pie.Tray.transform.Find("Inner")));
 			Assert.Empty(Host.Exceptions);
+		}
+
+		/// <summary>The flour as a product that is dragged as a piece: its piece (a child, hidden until touched) has a
+		/// sprite selector with no sprites given, which Unity serializes as an empty list, and there is no bubble sprite.</summary>
+		private static void FlourAsPiece()
+		{
+			const string path = "Prefabs/Products/Custom/Pie/" + GameAsset.Flour;
+			var info = Resources.Load<GameObject>(path).GetComponent<ProductController>().ProductInfo;
+			Host.RegisterResource(path, Host.Prefab(GameAsset.Flour, g =>
+			{
+				Make.Sprite(g);
+				Make.Box(g, 1, 1);
+				var piece = Make.Go("Piece", g.transform, default, false);
+				Make.Set(piece.AddComponent<PieceSpriteSelector>(), ("_sprites", new Sprite[0]), ("_renderer", Make.Sprite(piece)));
+				Make.Set(g.AddComponent<ProductController>(), ("_productInfo", info), ("_usePiece", true), ("_piece", piece), ("_productSoundId", ""), ("_animationAnchor", TrayPlace + Vector3.up));
+			}));
+		}
+
+		[Fact]
+		public void PieceProductIsShownInTheBubbleAndDroppedIntoTheTray()
+		{
+			Play("ApplePie", FlourAsPiece);
+			Drag(Product(GameAsset.Apple).transform.position, Pie.Plates[0].transform.position);
+			Drag(Product(GameAsset.Cheese).transform.position, Pie.Plates[1].transform.position);
+			var flour = Product(GameAsset.Flour);
+			Assert.True(Host.RunUntil(() => flour.gameObject.activeInHierarchy, 2));
+			var piece = Host.GetField<GameObject>(flour, "_piece");
+			Assert.Same(piece.GetComponent<SpriteRenderer>().sprite, Host.GetField<SpriteRenderer>(Object.FindObjectOfType<BubbleController>(), "productSpriteRenderer").sprite);
+
+			// The piece is dragged onto the tray; its box, which Unity counts to the product's body, enters the tray's.
+			Touch(flour.transform.position, TouchPhase.Began);
+			for (var i = 1; i <= 8; i++) Touch(Vector3.Lerp(flour.transform.position, TrayPlace, i / 8f), TouchPhase.Moved);
+			Host.Call(flour, "OnTriggerEnter2D", Pie.Tray.GetComponent<Collider2D>());
+			Touch(TrayPlace, TouchPhase.Ended);
+			Assert.True(Host.RunUntil(() => Stage == PieCookingStage.Prepare, 10));
+			Assert.False(piece.activeSelf || flour.IsLocked);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RecipeListsItsFillingAmongAllItsProducts()
+		{
+			Play("ApplePie");
+			var recipe = Host.GetField<PieReceipt>(Pie.Gameplay, "_currentReceipt");
+			Assert.Equal(new[] { GameAsset.Flour, GameAsset.Apple, GameAsset.Cheese, GameAsset.Jam }, recipe.AllProducts.Select(p => p.ItemId));
+		}
+
+		[Fact]
+		public void DecorationPanelFitsItsButtonsAgainWhenMoreComeThanTheViewportHolds()
+		{
+			Play("ApplePie");
+			var panel = Host.GetField<ProductObjectsPanelController>(Pie.Gameplay, "_decoPanel");
+			var fitter = Pie.DecoButtons.GetComponent<UnityEngine.UI.ContentSizeFitter>();
+			panel.GetComponent<RectTransform>().sizeDelta = new Vector2(250, 100); // a 100-wide button fits, three do not
+			panel.SetItems(new List<ProductController> { Product(GameAsset.Cheese) });
+			Assert.Equal(new object[] { UnityEngine.UI.ContentSizeFitter.FitMode.Unconstrained, 250f }, new object[] { fitter.horizontalFit, Pie.DecoButtons.GetComponent<RectTransform>().sizeDelta.x });
+			panel.SetItems(new[] { GameAsset.Cheese, GameAsset.Apple, GameAsset.Flour }.Select(Product).ToList());
+			Assert.Equal(UnityEngine.UI.ContentSizeFitter.FitMode.PreferredSize, fitter.horizontalFit);
 		}
 	}
 }
