@@ -16,7 +16,7 @@ public class AllFedUpTimerController : MonoBehaviour,ITimerListener
         {
             if(Timer.TimeRemains(animals.AnimalId).TotalSeconds>0)
             {
-                if(Timer.TimeRemains(animals.AnimalId).TotalSeconds<= Timer.TimeRemains(_smallestTimerId).TotalSeconds)
+                if(Timer.TimeRemains(_smallestTimerId).TotalSeconds <= 0 || Timer.TimeRemains(animals.AnimalId).TotalSeconds<= Timer.TimeRemains(_smallestTimerId).TotalSeconds)
                 {
                     _smallestTimerId = animals.AnimalId;
                 }

@@ -44,7 +44,7 @@ public class BonusAnimalPopupController : PopupController
             showInfo = info as BonusPopupInfo;
         }
 
-        SoundManager.Instance.PlaySound("lvlup_appear)");
+        SoundManager.Instance.PlaySound("lvlup_appear");
         transform.parent.gameObject.SetActive(true);
 
         // The text's current content serves as the format string, and DeviceName fills its

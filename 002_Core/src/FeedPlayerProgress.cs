@@ -153,7 +153,7 @@ public class FeedPlayerProgress : IPlayerProgress
             animals[index].unlockType = AnimalProgress.UnlockType.OpenedForAds;
             animals[index].isJustOpened = false;
         }
-        else
+        else if (index < 0)
         {
             Debug.LogFormat(">>>>>>>> Unlock new {0}", animalId);
             animals.Add(new AnimalProgress(animalId, false, AnimalProgress.UnlockType.OpenedForAds));
@@ -304,6 +304,7 @@ public class FeedPlayerProgress : IPlayerProgress
     {
         if (!openedAnimals.Contains(animalId))
         {
+            animals.RemoveAll(x => x.animalId == animalId);
             animals.Add(new AnimalProgress(animalId, makeJustOpened, AnimalProgress.UnlockType.Unlocked));
             AnalyticsManager.Instance.LogEvent("main_screen", "open_animal", animalId);
         }

@@ -42,7 +42,7 @@ public class LevelPopupController : PopupController {
         var productPlaces = _productPlaces[productCount - 1];
         productPlaces.PlaceTransform.gameObject.SetActive(true);
         
-        SoundManager.Instance.PlaySound("lvlup_appear)", false, false, false, 1f);
+        SoundManager.Instance.PlaySound("lvlup_appear", false, false, false, 1f);
         transform.parent.gameObject.SetActive(true);
         gameObject.SetActive(true);
 

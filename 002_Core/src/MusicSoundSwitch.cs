@@ -16,7 +16,7 @@ public class MusicSoundSwitch : MonoBehaviour, INavigationMenuItem
     public Button SoundButton;
     public Button MusicButton;
     public GameObject SwapButtons;
-    private bool _firstEnter = true;
+    private static bool _firstEnter = true;
 
     void Start()
     {
@@ -24,6 +24,7 @@ public class MusicSoundSwitch : MonoBehaviour, INavigationMenuItem
         SoundButton.onClick.AddListener(SwitchSound);
         
         SoundManager.Instance.PlaySound(_firstEnter ? "on_enter_first" : "on_enter_later", false, false, false, 1f);
+        _firstEnter = false;
 
         MusicImage.overrideSprite = SoundManager.Instance.MusicMute ? MusicOff : MusicOn;
         SoundImage.overrideSprite = SoundManager.Instance.SoundMute ? SoundOff : SoundOn;

@@ -116,7 +116,7 @@ public class PlayButton : MonoBehaviour, IPointerClickHandler {
 	{
 
 		// Deactivating ends any flash, and reactivating runs OnEnable again.
-		if (_selectedAnimalButton.IsReady) {
+		if (_selectedAnimalButton != null && _selectedAnimalButton.IsReady) {
 			gameObject.SetActive(true);
 		} else {
 			gameObject.SetActive(false);

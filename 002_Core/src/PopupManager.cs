@@ -104,6 +104,7 @@ public class PopupManager : MonoBehaviour {
         popupController.Show(_popupOpenSequence.First().Info);
 
         PopupContainer.Instance.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(popupController.CloseFromContainer); 
+        popupController.OnClosed += item => PopupContainer.Instance.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(popupController.CloseFromContainer);
         
         _popupOpenSequence.Remove(_popupOpenSequence.First());
     }

@@ -60,5 +60,6 @@ public class PopupNavigationButton : MonoBehaviour
         popupController.Show(null);
         
         _popupContainer.GetComponent<Button>().onClick.AddListener(popupController.CloseFromContainer);
+        popupController.OnClosed += item => _popupContainer.GetComponent<Button>().onClick.RemoveListener(popupController.CloseFromContainer);
     }
 }

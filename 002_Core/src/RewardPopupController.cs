@@ -21,7 +21,7 @@ public class RewardPopupController : PopupController, IAdsListener
         {
             showInfo = info as RewardShowInfo;
         }
-        SoundManager.Instance.PlaySound("lvlup_appear)");
+        SoundManager.Instance.PlaySound("lvlup_appear");
         transform.parent.gameObject.SetActive(true);
         _animalId = showInfo.AnimalId;
     }

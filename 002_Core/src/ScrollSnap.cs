@@ -187,7 +187,7 @@ public class ScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 			// frame and to about 174 after ten.
 			_scroll.content.anchoredPosition = Vector2.Lerp( _scroll.content.anchoredPosition, targetPosition, 0.1f);
 
-			_isFocused = Mathf.Abs(_scroll.content.anchoredPosition.x - targetPosition.x) <= 1e-06f;
+			_isFocused = Mathf.Abs(_scroll.content.anchoredPosition.x - targetPosition.x) <= 0.1f;
 			
 			if (_isFocused) {
 				_scroll.content.anchoredPosition = targetPosition;

@@ -169,12 +169,12 @@ public class SoundManager : SoundLoader
             CurrentMusicLength = 0;
         }
 		
-		// If there is music record for scene but localized music doesn't exist
+		// If there is music record for scene but no clip yet or localized music doesn't exist
 		else if (_currentSceneSoundInfo.HasMusic)
 		{
 			// Zeroing the counter makes PlayMusic see it below zero on the next frame and pick a
 			// fresh clip.
-			if (!_currentSceneSoundInfo.MusicExist (GetIdLang (MusicSource.clip.name)))
+			if (MusicSource.clip == null || !_currentSceneSoundInfo.MusicExist (GetIdLang (MusicSource.clip.name)))
 			{
 				CurrentMusicLength = 0;
 			}
@@ -212,6 +212,7 @@ public class SoundManager : SoundLoader
         SoundMute = mute;
 		SfxSource.mute = mute;
 		VoiceSource.mute = mute;
+		IdleSource.mute = mute;
 		if (save) 
 		{
 			PlayerPrefs.SetInt("sound_mute", (mute ? 1 : 0));
@@ -360,6 +361,7 @@ public class SoundManager : SoundLoader
 				playedText = " voice_sfx ";
 				playedSoundName = VoiceSource.name;
 				VoiceSource.clip = GetClip(voiceMale, true);
+				VoiceSource.Play ();
 			}
 		}
 

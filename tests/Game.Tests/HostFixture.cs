@@ -111,6 +111,7 @@ namespace Game.Tests
 			foreach (var (type, field, value) in new (Type, string, object)[] {
 				(typeof(FeedPlayerProgress), "_instance", null), (typeof(AdsManager), "_instance", null), (typeof(FeedGameplayContext), "_instance", null), (typeof(IAPSettings), "_instance", null),
 				(typeof(TutorialController), "_currentTutorial", null), (typeof(TutorialController), "_tutorialHandler", null),
+				(typeof(MusicSoundSwitch), "_firstEnter", true),
 				(typeof(IAPController), "m_StoreController", null), (typeof(IAPController), "m_StoreExtensionProvider", null),
 				(typeof(RemoteConfig), "_activated", false), (typeof(RemoteConfig), "_fetched", false), (typeof(RemoteConfig), "defaults", null),
 				(typeof(ExperimentSDK.ExperimentManager), "_isInitialized", false), (typeof(ExperimentSDK.ExperimentManager), "_preloader", null),

@@ -96,18 +96,59 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		[Fact]
-		public void WithEveryAnimalRestingTheFedUpPopupShowsTheSoonestCountdown()
+		[Theory]
+		[InlineData(600)]
+		[InlineData(-1)] // the Cow, first in the list, ends its rest before the popup opens
+		public void WithEveryAnimalRestingTheFedUpPopupShowsTheSoonestCountdown(int cowSecondsAtOpen)
 		{
 			Timer.AddTimerFromNow(Cow, 600);
 			Timer.AddTimerFromNow(Cat, 300);
 			Launch();
+			Timer.AddTimerFromNow(Cow, cowSecondsAtOpen);
 			Host.RunFor(0.5f);
 
 			var popup = Top<PopupController>();
 			Assert.NotNull(popup.GetComponentInChildren<AllFedUpTimerController>());
 			Assert.StartsWith("04:", popup.GetComponentInChildren<UnityEngine.UI.Text>().text);
 			Assert.True(PopupContainer.Instance.Shadow.gameObject.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void WithNoTileInFocusThePlayButtonHides()
+		{
+			Launch();
+			ScrollSnap.Instance.focusedButton = null;
+			Assert.False(Object.FindObjectOfType<PlayButton>());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		/// <summary>A tap on the popups' background, and the popups that logged a close, in order.</summary>
+		private static void TapBackground() => PopupContainer.Instance.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+		private static string[] Closed() => Firebase.Analytics.FirebaseAnalytics.Logged.Where(e => e.Name == "close").Select(e => e.Parameters[1].ToString()).ToArray();
+
+		[Fact]
+		public void ABackgroundTapClosesOnlyThePopupsStillOpen()
+		{
+			Timer.AddTimerFromNow(Cow, 600);
+			Timer.AddTimerFromNow(Cat, 300);
+			Launch();
+			Host.RunFor(0.5f);
+			var fedUp = Top<PopupController>();
+			TapBackground();
+			Assert.False(fedUp);
+
+			for (var i = 0; i < 2; i++) // the shop button, behind the gate, twice
+			{
+				GameObject.Find("FullVersion").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+				Answer(0);
+				var shop = Top<FullVersionPopupController>();
+				Assert.NotNull(shop);
+				TapBackground();
+				Assert.False(shop);
+			}
+			Assert.Equal(new[] { "content=FedUpPopup", "content=FullVersionPopup", "content=FullVersionPopup" }, Closed());
+			Assert.False(PopupContainer.Instance.Shadow.gameObject.activeSelf);
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -138,15 +179,27 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		[Fact]
-		public void AfterAFeedingTheNewLevelPopupShowsTheAnimalItOpened()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)] // the Pig was fed once for an ad, and the menu locked it again
+		public void AfterAFeedingTheNewLevelPopupShowsTheAnimalItOpened(bool pigOpenedForAnAdBefore)
 		{
 			Timer.AddTimerFromNow(Cat, 300);
 			Launch();
+			if (pigOpenedForAnAdBefore)
+			{
+				FeedPlayerProgress.Instance.OpenAnimalForAds(Pig); // as a finished rewarded ad does, and it loads the Pig's feeding
+				FeedGameplayContext.Initiazile(Pig);
+				Assert.True(Load(Player.Scenes.Feeding));
+				Assert.True(Load(Player.Scenes.MainMenu));
+				Assert.False(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));
+			}
 			Object.FindObjectOfType<PlayButton>().OnPointerClick(null);
 			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name.StartsWith("Feeding"), 10f));
 
 			FeedGameplayContext.Instance.CompleteFeeding(120); // as the feeding scene does at its end
+			Assert.True(FeedPlayerProgress.Instance.IsAnimalJustOpened(Pig));
+			Assert.Equal(AnimalProgress.UnlockType.Unlocked, FeedPlayerProgress.Instance.GetAnimal(Pig).unlockType);
 			Project.SceneLoader.LoadScene(Player.Scenes.MainMenu, Player.Scenes.LevelLoader, "ScreenLoader");
 			Assert.True(Host.RunUntil(() => Top<LevelPopupController>() != null, 10f));
 
@@ -222,6 +275,47 @@ namespace Game.Tests
 			Host.Step(2);
 			Assert.False(settings.SettingsPopup.activeSelf);
 			Assert.True(settings.SwapButtons.activeSelf);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MutingSoundInTheSettingsSilencesTheIdleVoiceThatPlays()
+		{
+			Launch();
+			var settings = OpenSettings();
+			var idle = SoundManager.Instance.IdleSource;
+			Assert.True(Host.RunUntil(() => idle.isPlaying, 5f)); // the menu's idle voice, after its delay
+			settings.SoundButton.onClick.Invoke();
+			Assert.Equal(1, PlayerPrefs.GetInt("sound_mute"));
+			Assert.True(idle.mute);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		/// <summary>The launch with the sound manager's editor data changed by edit before its Start.</summary>
+		private static SoundManager LaunchWithSounds(System.Action<SoundManager> edit)
+		{
+			Launch(Player.Scenes.MainMenu, () => edit(Object.FindObjectOfType<SoundManager>()));
+			return SoundManager.Instance;
+		}
+
+		[Fact]
+		public void AnActionWithOnlyAnSfxVoicePlaysThatVoice()
+		{
+			var sound = LaunchWithSounds(s => s.DefaultSoundsInfo.Actions = s.DefaultSoundsInfo.Actions
+				.Append(new SceneActionSounds { ActionName = "moo", Sfx = new int[0], VoiceIds = new int[0], SfxVoice = new[] { 2 } }).ToArray());
+			sound.PlaySound("moo");
+			Assert.Equal("00002_en", sound.VoiceSource.clip.name);
+			Assert.True(sound.VoiceSource.isPlaying);
+		}
+
+		[Fact]
+		public void MenuMusicStartsWhenTheFirstSceneSoundEntryHasNoMusic()
+		{
+			var sound = LaunchWithSounds(s => s.ScenesSoundInfo = s.ScenesSoundInfo.Prepend(Player.Make.Asset<SceneSoundInfo>("Splash",
+				("MusicInScene", new int[0]), ("voiceIdle", new int[0]), ("sfxIdle", new int[0]), ("Actions", new SceneActionSounds[0]), ("Timer", 10f))).ToArray());
+			Host.Step();
+			Assert.True(sound.MusicSource.isPlaying);
+			Assert.Equal("00001", sound.MusicSource.clip.name);
 			Assert.Empty(Host.Exceptions);
 		}
 	}
