@@ -94,6 +94,19 @@ namespace Game.Tests
 			Assert.True(AdsManager.Instance.ShowAds(Core.Services.AdsType.Intersitial)); // the decline starts the ads too
 		}
 
+		[Theory]
+		[InlineData("GR"), InlineData("GB")]
+		public void PlayerInGreeceOrTheUkIsAskedOnThePanel(string country)
+		{
+			_server.Geo.Country = country;
+			var panel = StartGame();
+
+			Assert.True(Host.RunUntil(() => panel.gameObject.activeInHierarchy, 5f));
+			Assert.True(ConsentInitializer.PlayerInEU);
+			Assert.Equal(ConsentState.UNKNOWN, Consent.GetConsentState());
+			Assert.Equal(Scenes.Consent, Scene);
+		}
+
 		[Fact]
 		public void PlayerOutsideEuAgreesWithoutThePanelAndTheMenuReadsRemoteConfig()
 		{

@@ -67,8 +67,8 @@ namespace RalroLix
         // Коды EU зоны по ISO3166.ALPHA - 2 в хешсетах для более быстрой работы
         private static readonly HashSet<string> EU_CODES = new HashSet<string>
         {
-            "BE", "BG", "CZ", "DK", "DE", "EE", "IE", "EL", "ES", "FR", "HR", "IT", "CY", "LV", "LT", "LU",
-            "HU", "MT", "NL", "AT", "PL", "PT", "RO", "SI", "SK", "FI", "SE", "UK", "IS", "NO", "LI", "CH"
+            "BE", "BG", "CZ", "DK", "DE", "EE", "IE", "GR", "ES", "FR", "HR", "IT", "CY", "LV", "LT", "LU",
+            "HU", "MT", "NL", "AT", "PL", "PT", "RO", "SI", "SK", "FI", "SE", "GB", "IS", "NO", "LI", "CH"
         };
 
         // Страны полчинившиеся COPPA
