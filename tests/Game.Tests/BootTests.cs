@@ -30,6 +30,18 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		[Fact]
+		public void AListOfScenesLoadsThemAllInPlaceOfTheOldOne()
+		{
+			Launch(scene: null);
+			var request = Project.SceneLoader.LoadScenes(new[] { Scenes.MainMenu, Scenes.LevelLoader });
+
+			Assert.True(Host.RunUntil(() => request.IsDone, 10f));
+			Assert.Equal(new[] { Scenes.MainMenu, Scenes.LevelLoader }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+			Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+			Assert.Empty(Host.Exceptions);
+		}
+
 		/// <summary>A phone that has not granted storage, on the splash: the explanation shows, the menu waits; it is closed and the phone prompts.</summary>
 		private static void SplashOnAPhoneWithoutStorage()
 		{

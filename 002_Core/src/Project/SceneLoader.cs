@@ -260,7 +260,7 @@ namespace Project
 				string sceneName = _currentRequest.Scenes[i];
 
                 _currentRequest.LoadingSceneIndex = i;
-                AsyncOperation additiveOp = Application.LoadLevelAdditiveAsync(sceneName);
+                AsyncOperation additiveOp = i == 0 ? Application.LoadLevelAsync(sceneName) : Application.LoadLevelAdditiveAsync(sceneName);
 				while (!additiveOp.isDone)
 				{
                     _currentRequest.UpdateProgress(additiveOp.progress);
@@ -335,7 +335,7 @@ namespace Project
 			}
 
             _currentRequest.LoadingSceneIndex = scenes.Length - 1;
-            AsyncOperation op = Application.LoadLevelAsync(scenes[scenes.Length - 1]);
+            AsyncOperation op = scenes.Length > 1 ? Application.LoadLevelAdditiveAsync(scenes[scenes.Length - 1]) : Application.LoadLevelAsync(scenes[scenes.Length - 1]);
             op.allowSceneActivation = false;
             while (op.progress < 0.9f)
 			{
@@ -446,6 +446,7 @@ namespace Project
                 if (bundles != null)
                 {
                     bundles.Add(download.assetBundle);
+                    download.Dispose();
                 }
                 else
                 {
