@@ -1,7 +1,7 @@
 /*
- * A static clipboard wrapper that creates its backend on first use. The board getter always
+ * A static clipboard wrapper that creates its backend on first use. On Android the board getter
  * creates an AndroidBoard, which calls static setText and getText methods on a Java class through
- * JNI. EditorBoard implements the same interface using Unity's GUIUtility.systemCopyBuffer.
+ * JNI; elsewhere an EditorBoard, which uses Unity's GUIUtility.systemCopyBuffer.
  */
 using UnityEngine;
 
@@ -22,7 +22,7 @@ public class UniClipboard
             // initializer.
             if (_board == null)
             {
-                _board = new AndroidBoard();
+                _board = Application.platform == RuntimePlatform.Android ? (IBoard)new AndroidBoard() : new EditorBoard();
             }
             return _board;
         }

@@ -15,6 +15,12 @@ namespace Game.Tests
 		private static T Named<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
 		private static T[] Shown<T>() where T : PopupController => PopupContainer.Instance.GetComponentsInChildren<T>();
 
+		public override void Dispose()
+		{
+			Application.platform = RuntimePlatform.LinuxPlayer;
+			base.Dispose();
+		}
+
 		// ---------- language ----------
 		private static void AssertLanguage(string code, string name, string next)
 		{
@@ -172,6 +178,7 @@ namespace Game.Tests
 		[Fact]
 		public void FourFingersCopyTheLogAtMostOnceInFourSeconds()
 		{
+			Application.platform = RuntimePlatform.Android;
 			Host.RunInitializers(typeof(Galsavel.LogCapture.LogCapture).Assembly, true);
 			Host.Step();
 			Debug.Log("feeding started");
@@ -192,6 +199,18 @@ namespace Game.Tests
 			Input.SetTouches();
 			Host.RunFor(5);
 			Assert.Equal(2, Copies().Length);
+		}
+
+		[Fact]
+		public void OffAndroidFourFingersCopyTheLogToTheSystemClipboard()
+		{
+			GUIUtility.systemCopyBuffer = "";
+			Host.RunInitializers(typeof(Galsavel.LogCapture.LogCapture).Assembly, true);
+			Host.Step();
+			Debug.Log("feeding started");
+			Fingers(4);
+			Assert.Contains("]: feeding started\n", GUIUtility.systemCopyBuffer);
+			Assert.Empty(Copies());
 		}
 
 		// ---------- saved progress ----------

@@ -114,6 +114,7 @@ namespace Game.Tests
 				(typeof(IAPController), "m_StoreController", null), (typeof(IAPController), "m_StoreExtensionProvider", null),
 				(typeof(RemoteConfig), "_activated", false), (typeof(RemoteConfig), "_fetched", false), (typeof(RemoteConfig), "defaults", null),
 				(typeof(ExperimentSDK.ExperimentManager), "_isInitialized", false), (typeof(ExperimentSDK.ExperimentManager), "_preloader", null),
+				(typeof(UniClipboard), "_board", null),
 				(typeof(RalroLix.ConsentInitializer), "_launchCounter", (byte)0), (typeof(RalroLix.ConsentInitializer), "_playerInEU", false),
 				(typeof(RalroLix.ConsentInitializer), "_playerInUSA", false), (typeof(RalroLix.ConsentInitializer), "_internetAvaliable", false) })
 				type.GetField(field, S).SetValue(null, value);
