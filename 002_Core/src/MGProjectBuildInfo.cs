@@ -99,7 +99,7 @@ public class MGProjectBuildInfo : ScriptableObject {
 	}
 
 	public void UpdateBuildVersionCode(){
-		buildVersionCode = int.Parse (DateTime.UtcNow.ToString ("yyMMddHHmm"));
+		buildVersionCode = int.Parse (DateTime.UtcNow.ToString ("yyMMddHH"));
 	}
 
 
@@ -115,7 +115,7 @@ public class MGProjectBuildInfo : ScriptableObject {
 	public void IncMajorVersion(){
 		majorVersion++;
 		minorVersion = 0;
-		UpdateBuildVersion ();
+		buildVersion = 0;
 	}
 
 	void OnEnable(){

@@ -42,6 +42,17 @@ namespace Game.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		[Fact]
+		public void BuildVersionUpdateStepsTheBuildAndDatesItsCode()
+		{
+			var today = System.DateTime.UtcNow.ToString("yyMMdd");
+			var info = ScriptableObject.CreateInstance<MGProjectBuildInfo>();
+			info.UpdateBuildVersion();
+
+			Assert.Equal("1.0.1", info.GetVersionString());
+			Assert.StartsWith(today, info.BuildVersionCode.ToString());
+		}
+
 		/// <summary>A phone that has not granted storage, on the splash: the explanation shows, the menu waits; it is closed and the phone prompts.</summary>
 		private static void SplashOnAPhoneWithoutStorage()
 		{
