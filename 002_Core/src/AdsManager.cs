@@ -68,7 +68,9 @@ public class AdsManager : MonoBehaviour
 	                || adsType == AdsType.BannerBottom
 	                || adsType == AdsType.BannerTop)
 	            {
+		            adsService.OnBannerShow -= BannerShow;
 		            adsService.OnBannerShow += BannerShow;
+		            adsService.OnBannerHide -= BannerHide;
 		            adsService.OnBannerHide += BannerHide;
 	            }
 	            adsService.ShowAds(adsType, listener, placement);

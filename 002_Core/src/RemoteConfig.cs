@@ -35,7 +35,7 @@ public class RemoteConfig : MonoBehaviour
                 Debug.LogError(
                   "Could not resolve all Firebase dependencies: " + dependencyStatus);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     void Fetch()
