@@ -65,7 +65,7 @@ public class PanController : InteractableObjectController
     void Start ()
     {
         var animal = FeedPlayerProgress.Instance.GetAnimal(FeedGameplayContext.Instance.AnimalId);
-        if(animal != null)
+        if(animal != null && _porridge != null)
         {
             _porridge.GetComponent<SpriteRenderer>().color = animal.GetPorridgeColor();
         }
