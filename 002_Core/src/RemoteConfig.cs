@@ -23,6 +23,7 @@ public class RemoteConfig : MonoBehaviour
     void Start()
     {
         DontDestroyOnLoad(this);
+        // On the main thread's scheduler, which the fetch's continuation inherits, so FetchComplete may Destroy.
         FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
         {
             dependencyStatus = task.Result;

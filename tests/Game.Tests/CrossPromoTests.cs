@@ -16,6 +16,7 @@ namespace Game.Tests
 	{
 		Servers.AdServer Ads => _server.Ads;
 		readonly List<string> _errors = new List<string>();
+		readonly List<string> _warnings = new List<string>();
 		AdsResult? _result;
 
 		public CrossPromoTests()
@@ -23,7 +24,11 @@ namespace Game.Tests
 			Application.logMessageReceived += OnLog;
 		}
 
-		void OnLog(string message, string stack, LogType type) { if (type == LogType.Error || type == LogType.Exception) _errors.Add(message); }
+		void OnLog(string message, string stack, LogType type)
+		{
+			if (type == LogType.Error || type == LogType.Exception) _errors.Add(message);
+			else if (type == LogType.Warning) _warnings.Add(message);
+		}
 
 		public override void Dispose()
 		{
@@ -193,14 +198,12 @@ namespace Game.Tests
 		[Fact]
 		public void WithTheServerDownALoadPressedBeforeSignInReportsItsErrorOnce()
 		{
-			var reported = new List<string>();
-			Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("OnPromotionError")) reported.Add(message); };
 			using (var closed = Servers.StubServer.Start()) Environment.SetEnvironmentVariable("STUB_URL_MAP", closed.UrlMap);
 			var demo = Host.Build(Player.SampleScenes.BuildCrossPromoDemo);
 			Host.GetField<Button>(demo, "_loadButton").OnPointerClick(null);
 
 			RunRealtime(() => false, 3f);
-			Assert.Equal(2, reported.Count);
+			Assert.Equal(2, _warnings.Count(m => m.StartsWith("OnPromotionError")));
 		}
 
 		[Fact]
