@@ -17,39 +17,27 @@ namespace CrossPromoSDK.Reflection {
 		}
 
 		public void OnAdvertisementBeginsToLoadCb() {
-			var handler = OnAdvertisementBeginsToLoad;
-
-			handler?.Invoke();
+			OnAdvertisementBeginsToLoad?.Invoke();
 		}
 
 		public void OnAdvertisementLoadedCb() {
-			var handler = OnAdvertisementLoaded;
-
-			handler?.Invoke();
+			OnAdvertisementLoaded?.Invoke();
 		}
 
 		public void OnAdvertisementFailedToLoadCb(Exception error) {
-			var handler = OnAdvertisementFailedToLoad;
-
-			handler?.Invoke(error);
+			OnAdvertisementFailedToLoad?.Invoke(error);
 		}
 
 		public void OnAdvertisementClickedCb() {
-			var handler = OnAdvertisementClick;
-
-			handler?.Invoke();
+			OnAdvertisementClick?.Invoke();
 		}
 
 		public void OnAdvertisementClosedCb() {
-			var handler = OnAdvertisementClose;
-
-			handler?.Invoke();
+			OnAdvertisementClose?.Invoke();
 		}
 
 		public void OnAdvertisementFinishedCb() {
-			var handler = OnAdvertisementFinish;
-
-			handler?.Invoke();
+			OnAdvertisementFinish?.Invoke();
 		}
 
 		public string Id => (string)ReflectionGetProp("Id");
