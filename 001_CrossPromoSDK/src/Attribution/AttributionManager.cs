@@ -57,9 +57,9 @@ namespace CrossPromoSDK.Attribution
 				adType = advertisement.Type,
 				creativeId = advertisement.Creative._id,
 				viewId = advertisement.ViewID
-			})).Then( (fillRes) =>
+			})).Then( (viewRes) =>
 			{
-				advertisement.ClickID = fillRes.clickId;
+				advertisement.ClickID = viewRes.clickId;
 			});
 		}
 
