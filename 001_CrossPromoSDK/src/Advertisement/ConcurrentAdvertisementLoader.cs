@@ -109,10 +109,10 @@ namespace CrossPromoSDK.Advertisement
 			HandleOperationFinished();
 		}
 
-		private void HandleAdvertisementBeginToLoad(IAdvertisement obj)
+		private void HandleAdvertisementBeginToLoad(IAdvertisement advertisement)
 		{
-			Log.Trace(string.Format("OnAdvertisementBeginToLoad {0}", obj));
-			OnAdvertisementBeginToLoad?.Invoke(obj);
+			Log.Trace(string.Format("OnAdvertisementBeginToLoad {0}", advertisement));
+			OnAdvertisementBeginToLoad?.Invoke(advertisement);
 		}
 
 		private void HandleOperationFinished()
