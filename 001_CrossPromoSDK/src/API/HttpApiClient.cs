@@ -31,7 +31,7 @@ namespace CrossPromoSDK.API
 	internal class HttpApiClient : MonoBehaviour
 	{
 		public static readonly string BaseUrl =
-			$"{Constants.APIProtocol}://adserver.example:443";
+			$"{Constants.APIProtocol}://adserver.example:{Constants.APIPort}";
 
 
 		private static HttpApiClient _instance;
@@ -84,9 +84,8 @@ namespace CrossPromoSDK.API
 			if (!string.IsNullOrEmpty(jsonBody))
 			{
 				var bodyBuffer = Encoding.UTF8.GetBytes(jsonBody);
-				var uh = new UploadHandlerRaw(bodyBuffer);
 
-				www.uploadHandler = uh;
+				www.uploadHandler = new UploadHandlerRaw(bodyBuffer);
 				www.SetRequestHeader("Content-Type", "application/json");
 			}
 
