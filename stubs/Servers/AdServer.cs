@@ -1,5 +1,5 @@
 // Stand-in for the cross-promo ad server (https://adserver.example:443, reached here as /ads).
-// JSON POST endpoints, as the SDK's request/reply classes (001_CrossPromoSDK/src/API) shape them:
+// JSON POST endpoints, as the SDK's request/reply classes (src/CrossPromoSDK/API) shape them:
 //   /auth/create    AuthParams -> { sessionId, consumerToken, expiresAt }   (no session needed)
 //   /remote-config  { apiVersion } -> RemoteConfig (the eight RemoteConfigResult fields)
 //   /advertisement  { adType } -> { creatives: [...], timestamp }   (creatives.json, matching adType)
