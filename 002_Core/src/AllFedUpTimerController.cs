@@ -12,13 +12,13 @@ public class AllFedUpTimerController : MonoBehaviour,ITimerListener
     {
         _smallestTimerId = GameplaySettings.Instance.feedGameplaySettings.animals[0].AnimalId;
 
-        foreach (AnimalSettings animals in GameplaySettings.Instance.feedGameplaySettings.animals)
+        foreach (AnimalSettings animal in GameplaySettings.Instance.feedGameplaySettings.animals)
         {
-            if(Timer.TimeRemains(animals.AnimalId).TotalSeconds>0)
+            if(Timer.TimeRemains(animal.AnimalId).TotalSeconds>0)
             {
-                if(Timer.TimeRemains(_smallestTimerId).TotalSeconds <= 0 || Timer.TimeRemains(animals.AnimalId).TotalSeconds<= Timer.TimeRemains(_smallestTimerId).TotalSeconds)
+                if(Timer.TimeRemains(_smallestTimerId).TotalSeconds <= 0 || Timer.TimeRemains(animal.AnimalId).TotalSeconds<= Timer.TimeRemains(_smallestTimerId).TotalSeconds)
                 {
-                    _smallestTimerId = animals.AnimalId;
+                    _smallestTimerId = animal.AnimalId;
                 }
             }
         }

@@ -21,7 +21,7 @@ public class AppInitializer : MonoBehaviour
     private float _totalDelay;
     private bool _isFinished;
     private bool _arePermissionsProcessed;
-    private List<PermissionContainer> _permissionsQuery = new List<PermissionContainer>();
+    private List<PermissionContainer> _permissionsQueue = new List<PermissionContainer>();
 
     private void Start ()
 	{
@@ -51,7 +51,7 @@ public class AppInitializer : MonoBehaviour
 					var doNotAskAgain = PlayerPrefs.GetInt("permission_never_ask_" + permission.Permission.ToString(), 0);
 					if (doNotAskAgain == 0)
 					{
-						_permissionsQuery.Add(permission);	
+						_permissionsQueue.Add(permission);	
 					}
 					
 				}
@@ -61,15 +61,15 @@ public class AppInitializer : MonoBehaviour
 				}	
 			}		
 		}
-		ProcessQuery();
+		ProcessQueue();
 	}
 
-	private void ProcessQuery()
+	private void ProcessQueue()
 	{
-		if (_permissionsQuery != null && _permissionsQuery.Count > 0)
+		if (_permissionsQueue != null && _permissionsQueue.Count > 0)
 		{
 
-			PermissionContainer permission = _permissionsQuery[0];
+			PermissionContainer permission = _permissionsQueue[0];
 			ShowExplanationPopup(permission);
 		}
 		else
@@ -82,21 +82,21 @@ public class AppInitializer : MonoBehaviour
 
 	private void ShowExplanationPopup(PermissionContainer permission)
 	{
-		var score = SmartLocalization.LanguageManager.Instance;
-		MobileNativeMessage message = new MobileNativeMessage(score.GetTextValue("POPUP_ATTENTION"), score.GetTextValue(permission.Explanation));
+		var languageManager = SmartLocalization.LanguageManager.Instance;
+		MobileNativeMessage message = new MobileNativeMessage(languageManager.GetTextValue("POPUP_ATTENTION"), languageManager.GetTextValue(permission.Explanation));
 		message.OnComplete += ExplanationClosed;
 	}
 
 	private void ExplanationClosed()
 	{
-		PermissionContainer permission = _permissionsQuery[0];
+		PermissionContainer permission = _permissionsQueue[0];
 		if (!UniAndroidPermission.IsPermitted(permission.Permission))
 		{
 			UniAndroidPermission.RequestPremission(permission.Permission,
 				() =>
 				{
-					_permissionsQuery.RemoveAt(0);
-					ProcessQuery();
+					_permissionsQueue.RemoveAt(0);
+					ProcessQueue();
 				}
 				, (isNeverAsk) =>
 				{
@@ -117,22 +117,22 @@ public class AppInitializer : MonoBehaviour
 
 	private void ShowExplanationPopupSecondTime(PermissionContainer permission)
 	{
-		var score = SmartLocalization.LanguageManager.Instance;
-		MobileNativeDialog dialog = new MobileNativeDialog(score.GetTextValue("POPUP_ATTENTION"), score.GetTextValue(permission.Explanation)+" "+ score.GetTextValue("POPUP_DISABLE"), score.GetTextValue("POPUP_RETRY"), score.GetTextValue("POPUP_SURE"));
+		var languageManager = SmartLocalization.LanguageManager.Instance;
+		MobileNativeDialog dialog = new MobileNativeDialog(languageManager.GetTextValue("POPUP_ATTENTION"), languageManager.GetTextValue(permission.Explanation)+" "+ languageManager.GetTextValue("POPUP_DISABLE"), languageManager.GetTextValue("POPUP_RETRY"), languageManager.GetTextValue("POPUP_SURE"));
 		dialog.OnComplete += ExplanationClosedSecondTime;
 	}
 
 	private void ShowInstructionPopup(PermissionContainer permission)
 	{
-		var score = SmartLocalization.LanguageManager.Instance;
-		MobileNativeMessage message = new MobileNativeMessage(score.GetTextValue("POPUP_ATTENTION"), score.GetTextValue(permission.Instruction));
+		var languageManager = SmartLocalization.LanguageManager.Instance;
+		MobileNativeMessage message = new MobileNativeMessage(languageManager.GetTextValue("POPUP_ATTENTION"), languageManager.GetTextValue(permission.Instruction));
 		message.OnComplete += InstructionClosed;
 	}
 
 	private void InstructionClosed()
 	{
-		_permissionsQuery.RemoveAt(0);
-		ProcessQuery();
+		_permissionsQueue.RemoveAt(0);
+		ProcessQueue();
 	}
 
 	private void ExplanationClosedSecondTime(MNDialogResult result)
@@ -143,8 +143,8 @@ public class AppInitializer : MonoBehaviour
 		}
 		else
 		{
-			_permissionsQuery.RemoveAt(0);
-			ProcessQuery();
+			_permissionsQueue.RemoveAt(0);
+			ProcessQueue();
 		}
 	}
 	

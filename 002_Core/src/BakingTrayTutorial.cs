@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class BakingTrayTutorial : TutorialController
 {
-    private BakingTrayController _product;
+    private BakingTrayController _bakingTray;
     private GameObject _target;
 
     [SerializeField] private float _moveSpeed = 10;
@@ -18,14 +18,14 @@ public class BakingTrayTutorial : TutorialController
 
         base.Init(interactableObject);
 
-        _product = (BakingTrayController)interactableObject;
+        _bakingTray = (BakingTrayController)interactableObject;
         _target = AnimalController.Instance.gameObject;
 
         spriteRenederer = GetComponent<SpriteRenderer>();
-        spriteRenederer.sprite = _product.GetTutorialSprite();
+        spriteRenederer.sprite = _bakingTray.GetTutorialSprite();
 
-        transform.position = _product.transform.position;
-        transform.localScale = _product.transform.localScale;
+        transform.position = _bakingTray.transform.position;
+        transform.localScale = _bakingTray.transform.localScale;
         ResetScale();
 
         if(_target == null)

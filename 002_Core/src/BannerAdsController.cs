@@ -69,11 +69,11 @@ public class BannerAdsController : MonoBehaviour
 
     private string GetPlacementFromBottom(string sceneName)
     {
-        foreach (var scenes in _bottomBannersScenes)
+        foreach (var sceneInfo in _bottomBannersScenes)
         {
-            if(scenes.SceneName.Equals(sceneName))
+            if(sceneInfo.SceneName.Equals(sceneName))
             {
-                return scenes.Placement;
+                return sceneInfo.Placement;
             }
         }
 
@@ -82,11 +82,11 @@ public class BannerAdsController : MonoBehaviour
 
     private string GetPlacementFromTop(string sceneName)
     {
-        foreach (var scenes in _topBannersScenes)
+        foreach (var sceneInfo in _topBannersScenes)
         {
-            if (scenes.SceneName.Equals(sceneName))
+            if (sceneInfo.SceneName.Equals(sceneName))
             {
-                return scenes.Placement;
+                return sceneInfo.Placement;
             }
         }
 
@@ -95,9 +95,9 @@ public class BannerAdsController : MonoBehaviour
 
     private bool IsInTopBanners(string sceneName)
     {
-        foreach (var scenes in _topBannersScenes)
+        foreach (var sceneInfo in _topBannersScenes)
         {
-            if (scenes.SceneName.Equals(sceneName))
+            if (sceneInfo.SceneName.Equals(sceneName))
             {
                 return true;
             }
@@ -108,9 +108,9 @@ public class BannerAdsController : MonoBehaviour
 
     private bool IsInBottomBanners(string sceneName)
     {
-        foreach (var scenes in _bottomBannersScenes)
+        foreach (var sceneInfo in _bottomBannersScenes)
         {
-            if(scenes.SceneName.Equals(sceneName))
+            if(sceneInfo.SceneName.Equals(sceneName))
             {
                 return true;
             }

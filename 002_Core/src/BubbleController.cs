@@ -13,9 +13,9 @@ public class BubbleController : MonoBehaviour
         productSpriteRenderer.sprite = sprite;
         float spriteWidth = productSpriteRenderer.bounds.size.x;
         float spriteHeight = productSpriteRenderer.bounds.size.y;
-        float radius = 1.6f / spriteWidth;
-        float height = 1.4f / spriteHeight;
-        var scale = Mathf.Min(radius, height);
+        float widthScale = 1.6f / spriteWidth;
+        float heightScale = 1.4f / spriteHeight;
+        var scale = Mathf.Min(widthScale, heightScale);
         productSpriteRenderer.gameObject.transform.localScale = new Vector3(scale, scale, scale);
         gameObject.SetActive(true);
     }

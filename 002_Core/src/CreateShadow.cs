@@ -31,32 +31,32 @@ public class CreateShadow : MonoBehaviour
 
         // The source texture must be readable for GetPixel to work, and a new texture is built on
         // every enable.
-        Texture2D mt = _animalImage.texture as Texture2D;
+        Texture2D sourceTexture = _animalImage.texture as Texture2D;
         
-        Texture2D newText = new Texture2D(width, height);
+        Texture2D newTexture = new Texture2D(width, height);
 
-        for (int h = 0; h < width; h++)
+        for (int x = 0; x < width; x++)
         {
-            for (int w = 0; w < height; w++)
+            for (int y = 0; y < height; y++)
             {
                 // Only fully opaque pixels become grey; any partly transparent pixel, such as an
                 // anti-aliased edge, becomes fully transparent.
-                if (mt.GetPixel(h, w).a == 1)
+                if (sourceTexture.GetPixel(x, y).a == 1)
                 {
-                    newText.SetPixel(h, w, Color.gray);
+                    newTexture.SetPixel(x, y, Color.gray);
                 }
                 else
                 {
-                    newText.SetPixel(h, w, new Color(1.0f, 1.0f, 1.0f, 0.0f));
+                    newTexture.SetPixel(x, y, new Color(1.0f, 1.0f, 1.0f, 0.0f));
                 }
             }
         }
 
         // Apply uploads the pixels; until it is called, the new texture would not show the
         // changes.
-        newText.Apply();
+        newTexture.Apply();
 
-        _animalImage.texture = newText;
+        _animalImage.texture = newTexture;
     }
 
     public void OnDisable()

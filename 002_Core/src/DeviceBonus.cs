@@ -27,7 +27,7 @@ public class DeviceBonus : MonoBehaviour
         bool bonusOpened = (PlayerPrefs.GetInt(_bonusId, 0) == 1);
         if (bonusOpened) return;
 
-        bool equals = false;
+        bool deviceMatched = false;
         string deviceName = string.Empty;
         // Every entry is checked, so when several entries match, the name of the last matching
         // entry is the one shown.
@@ -35,12 +35,12 @@ public class DeviceBonus : MonoBehaviour
         {
             if (SystemInfo.deviceModel.Contains(info.DeviceId))
             {
-                equals = true;
+                deviceMatched = true;
                 deviceName = info.DeviceName;
             }
         }
 
-        if (equals)
+        if (deviceMatched)
         {
             // The flag is set before anything is unlocked, so the bonus is only granted on this
             // run and never again.

@@ -22,7 +22,7 @@ namespace CrossPromoSDK.Example.Scripts {
     [SerializeField] private Button _loadButton;
     [SerializeField] private Button _showButton;
 
-    private EventSystem _es;
+    private EventSystem _eventSystem;
     private AdvertisementType _autoLoadAdType = AdvertisementType.All;
 
     private void Awake() {
@@ -31,7 +31,7 @@ namespace CrossPromoSDK.Example.Scripts {
 
         Debug.Log("CPS AutoLoad: " + _autoLoad);
             
-        _es = EventSystem.current;
+        _eventSystem = EventSystem.current;
 
         CrossPromotion.SetEventListener(this);
         CrossPromotion.SetDebugMode(_debugMode);
@@ -79,9 +79,9 @@ namespace CrossPromoSDK.Example.Scripts {
             Debug.LogWarning("OnPromotionError: " +err);
         }
         public void OnPromotionShown() {
-            // _es is the EventSystem captured in Awake. Disabling it stops scene UI input while
+            // _eventSystem is the EventSystem captured in Awake. Disabling it stops scene UI input while
             // the promotion is up, and OnPromotionClosed turns it back on.
-            _es.enabled = false;
+            _eventSystem.enabled = false;
             Debug.LogWarning("OnPromotionShown");
 
             if (_activateShowButtonOnLoad)
@@ -92,7 +92,7 @@ namespace CrossPromoSDK.Example.Scripts {
         }
 
         public void OnPromotionClosed(bool isFinished) {
-            _es.enabled = true;
+            _eventSystem.enabled = true;
             Debug.LogWarning("OnPromotionClosed, isFinished: "+isFinished);
         }
         public void OnPromotionFinished() {
