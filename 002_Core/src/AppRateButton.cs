@@ -10,8 +10,6 @@ public class AppRateButton : MonoBehaviour {
     }
 
     private void Success() {
-        string url = string.Empty;
-        url = LikeGameUrlAndroid;
-        Application.OpenURL(url);
+        Application.OpenURL(LikeGameUrlAndroid);
     }
 }

@@ -27,10 +27,6 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 
     private void InternalInit(bool useCOPPA)
     {
-        var key = string.Empty;
-
-        key = _androidKey;
-
         Appodeal.setSmartBanners(false);
         //Для COPPA compliance.
         Appodeal.disableNetwork("amazon_ads");
@@ -44,7 +40,7 @@ public class AppodealAdsService : AdsService, IBannerAdListener, IRewardedVideoA
 
         Appodeal.disableWriteExternalStoragePermissionCheck();
 
-        Appodeal.initialize(key,
+        Appodeal.initialize(_androidKey,
             Appodeal.INTERSTITIAL | Appodeal.REWARDED_VIDEO | Appodeal.BANNER, RalroLix.Consent.IsPlayerAgree());
 
         Appodeal.setRewardedVideoCallbacks(this);

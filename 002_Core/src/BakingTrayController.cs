@@ -162,7 +162,6 @@ public class BakingTrayController : InteractableObjectController, IInputHandler,
     {
         LeanTween.delayedCall(delay, () =>
         {
-            var spriteRenderer = stage.GetComponent<SpriteRenderer>();
             // The stage is deactivated only after its fade-out completes.
             LeanTween.alpha(stage.gameObject, 0, _doughAnimationTime).setOnComplete(() => {
                 stage.SetActive(false);

@@ -68,10 +68,9 @@ namespace Core.Gameplay
 
         protected void InvokeGameplayPhaseFinished(string phaseId, bool succeed)
         {
-            var handler = OnGameplayPhaseFinished;
-            if (handler != null)
+            if (OnGameplayPhaseFinished != null)
             {
-                handler(phaseId, succeed);
+                OnGameplayPhaseFinished(phaseId, succeed);
             }
         }
 

@@ -43,13 +43,13 @@ namespace Core.Gameplay
             }
         }
 
-        public static void RemoveTimer(string _animalId)
+        public static void RemoveTimer(string timerName)
         {
-            if (_cachedTimers.ContainsKey("Timer_" + _animalId))
+            if (_cachedTimers.ContainsKey("Timer_" + timerName))
             {
-                _cachedTimers.Remove("Timer_" + _animalId);
+                _cachedTimers.Remove("Timer_" + timerName);
             }
-            PlayerPrefs.DeleteKey("Timer_" + _animalId);  
+            PlayerPrefs.DeleteKey("Timer_" + timerName);  
         }
 
         /// <summary>
@@ -59,8 +59,7 @@ namespace Core.Gameplay
         public static TimeSpan TimeRemains(string timerName)
         {
             DateTime endDate = GetTimer("Timer_" + timerName);
-            TimeSpan timeResult = endDate - DateTime.Now;
-            return timeResult;
+            return endDate - DateTime.Now;
         }
     }
 }
