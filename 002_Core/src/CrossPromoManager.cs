@@ -24,15 +24,11 @@ public class CrossPromoManager : MonoBehaviour, ICrossPromotionEvents
         DontDestroyOnLoad(this);
         _instance = this;
 
-        var key = string.Empty;
-
-        key = KeyAndroid;
-
         Debug.Log("ADM: Crosspromo: init");
 		
 		CrossPromotion.SetEventListener(this);
 		CrossPromotion.SetAutoLoad(AdvertisementType.DEFAULT, true);
-		CrossPromotion.Init(key);
+		CrossPromotion.Init(KeyAndroid);
     }
 	
 	public void Show(Action<AdsResult> onComplete)
