@@ -118,11 +118,11 @@ public class FaucetController : InteractableObjectController
         Vector2 limit = currentPosition;
         limit.y = startPosition.y;
         Vector2 start2D = new Vector2(startPosition.x, startPosition.y);
-        Vector2 substract = limit - start2D;
-        float len = substract.magnitude;
+        Vector2 offset = limit - start2D;
+        float len = offset.magnitude;
         if (len > 4f)
         {
-            limit = start2D + substract.normalized * 4f;
+            limit = start2D + offset.normalized * 4f;
         }
         transformCached.position = Vector3.MoveTowards(transformCached.position, limit, _dragSpeed * Time.deltaTime);
     }
@@ -135,11 +135,11 @@ public class FaucetController : InteractableObjectController
         Vector2 limit = position;
         limit.y = startPosition.y;
         Vector2 start2D = new Vector2(startPosition.x, startPosition.y);
-        Vector2 substract = limit - start2D;
-        float len = substract.magnitude;
+        Vector2 offset = limit - start2D;
+        float len = offset.magnitude;
         if (len > 4f)
         {
-            limit = start2D + substract.normalized * 4f;
+            limit = start2D + offset.normalized * 4f;
         }
         transformCached.position = Vector3.MoveTowards(transformCached.position, limit, _dragSpeed * Time.deltaTime);
     }

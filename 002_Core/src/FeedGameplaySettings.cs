@@ -52,13 +52,13 @@ public class FeedGameplaySettings : ScriptableObject
         }
     }
 
-    public AnimalSettings GetAnimal(string _animalId)
+    public AnimalSettings GetAnimal(string animalId)
     {
-        foreach (var _animalSettings in animals)
+        foreach (var animalSettings in animals)
         {
-            if (_animalSettings.AnimalId.Equals(_animalId))
+            if (animalSettings.AnimalId.Equals(animalId))
             {
-                return _animalSettings;
+                return animalSettings;
             }
         }
 
@@ -134,7 +134,7 @@ public class FeedGameplaySettings : ScriptableObject
         }
     }
     
-    public OpenStep GetOpenStepsForCompletedAnimal()
+    public OpenStep GetOpenStepForCompletedAnimal()
     {
         OpenStep animalOpenStep = null;
         
@@ -169,13 +169,13 @@ public class FeedGameplaySettings : ScriptableObject
         get
         {
             var r = new List<AnimalSettings>();
-            foreach (AnimalSettings _animal in animals)
+            foreach (AnimalSettings animal in animals)
             {
-                if (FeedPlayerProgress.Instance.IsAnimalOpened(_animal.AnimalId))
+                if (FeedPlayerProgress.Instance.IsAnimalOpened(animal.AnimalId))
                 {
-                    if (Timer.TimeRemains(_animal.AnimalId).TotalSeconds > 0)
+                    if (Timer.TimeRemains(animal.AnimalId).TotalSeconds > 0)
                     {
-                        r.Add(_animal);
+                        r.Add(animal);
                     }
                     else
                     {
@@ -200,13 +200,13 @@ public class FeedGameplaySettings : ScriptableObject
         {
             List<AnimalSettings> r = new List<AnimalSettings>();
             
-            foreach (AnimalSettings _animal in animals)
+            foreach (AnimalSettings animal in animals)
             {
-                Debug.LogFormat(">>>>>> {0} {1} {2}", _animal.AnimalId, FeedPlayerProgress.Instance.IsAnimalOpened(_animal.AnimalId), !FeedPlayerProgress.Instance.IsAnimalJustOpened(_animal.AnimalId));
+                Debug.LogFormat(">>>>>> {0} {1} {2}", animal.AnimalId, FeedPlayerProgress.Instance.IsAnimalOpened(animal.AnimalId), !FeedPlayerProgress.Instance.IsAnimalJustOpened(animal.AnimalId));
                 
-                if (FeedPlayerProgress.Instance.IsAnimalOpened(_animal.AnimalId) && !FeedPlayerProgress.Instance.IsAnimalJustOpened(_animal.AnimalId))
+                if (FeedPlayerProgress.Instance.IsAnimalOpened(animal.AnimalId) && !FeedPlayerProgress.Instance.IsAnimalJustOpened(animal.AnimalId))
                 {
-                    r.Add(_animal);
+                    r.Add(animal);
                 }
             }
 

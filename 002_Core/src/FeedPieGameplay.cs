@@ -229,8 +229,7 @@ public class FeedPieGameplay : GameplayBase
         _caps = new List<GameObject>();
         foreach (var cap in _capProducts)
         {
-            var capGO = ResourcesManager.Instance.GetLoadedResource(cap);
-            _caps.Add(capGO);
+            _caps.Add(ResourcesManager.Instance.GetLoadedResource(cap));
         }
     }
 
@@ -462,10 +461,10 @@ public class FeedPieGameplay : GameplayBase
                     {
                         var spot = spots[Random.Range(0, spots.Count)];
                         spot.gameObject.SetActive(false);
-                        var fillingPrefab = Instantiate(prefab, spot.position, Quaternion.identity).GetComponent<FillingItemController>();
-                        fillingPrefab.Init(item, _bakingPotObject.gameObject);
-                        fillingPrefab.OnProductAdded += OnPrepareProductAdded;
-                        _fillingItems.Add(fillingPrefab);
+                        var fillingItemInstance = Instantiate(prefab, spot.position, Quaternion.identity).GetComponent<FillingItemController>();
+                        fillingItemInstance.Init(item, _bakingPotObject.gameObject);
+                        fillingItemInstance.OnProductAdded += OnPrepareProductAdded;
+                        _fillingItems.Add(fillingItemInstance);
                     }
                 }
             }
@@ -617,15 +616,15 @@ public class FeedPieGameplay : GameplayBase
                     _prepareProductsTmp.RemoveAt(0);
                     if (_prepareProductsTmp.Count <= 0)
                     {
-                        List<GameObject> gos = new List<GameObject>();
+                        List<GameObject> plates = new List<GameObject>();
                         foreach (PreparePlateController item in _preparePlates)
                         {
-                            gos.Add(item.gameObject);
+                            plates.Add(item.gameObject);
                         }
                         foreach (var item in _decorationProducts)
                         {
                             var productObject = GetProductInstance(item.ItemId);
-                            productObject.SetTargets(gos);
+                            productObject.SetTargets(plates);
                         }
                     }
                 }
@@ -774,7 +773,7 @@ public class FeedPieGameplay : GameplayBase
         List<InteractableObjectController> productControllers = new List<InteractableObjectController>();
         foreach (var item in objects)
         {
-            productControllers.Add(item as InteractableObjectController);
+            productControllers.Add(item);
         }
         _currentObjects.AddRange(productControllers);
         TutorialController.SetTutorialObject(_currentObjects[Random.Range(0, _currentObjects.Count)]);
@@ -823,14 +822,14 @@ public class FeedPieGameplay : GameplayBase
     private int GetTimerValue()
     {
         const int timePerOpenedAnimal = 160;
-        int randomWar = 0;   // Random period.
+        int randomPeriod = 0;   // Random period.
         int openedAnimalsCount = Mathf.Min(FeedPlayerProgress.Instance.OpenedAnimalsCount, 10);    // How many different Animals opened.
         if (FeedPlayerProgress.Instance.OpenedAnimalsCount >= 10)
         {
-            randomWar = Random.Range(180, 600);
+            randomPeriod = Random.Range(180, 600);
         }
 
-        int gamePeriod = timePerOpenedAnimal * openedAnimalsCount + randomWar;
+        int gamePeriod = timePerOpenedAnimal * openedAnimalsCount + randomPeriod;
         return gamePeriod;
     }
 

@@ -104,9 +104,9 @@ public class FeedPlayerProgress : IPlayerProgress
                 {
                     if (!IsProductOpened(product.ItemId))
                     {
-                        var products = new List<ItemSettings>();
-                        products.Add(product);
-                        OpenProducts(products, false);
+                        var productsToOpen = new List<ItemSettings>();
+                        productsToOpen.Add(product);
+                        OpenProducts(productsToOpen, false);
                     }
                 }
             }
@@ -239,12 +239,12 @@ public class FeedPlayerProgress : IPlayerProgress
         Sync();
     }
 
-    public void AddAnimalToWash(string _animalId)
+    public void AddAnimalToWash(string animalId)
     {
-        Debug.LogFormat(">>>>> Add animal to wash {0}", _animalId);
-        if (!animalsToFeed.Contains(_animalId))
+        Debug.LogFormat(">>>>> Add animal to wash {0}", animalId);
+        if (!animalsToFeed.Contains(animalId))
         {
-            animalsToFeed.Add(_animalId);
+            animalsToFeed.Add(animalId);
         }
     }
 
@@ -286,18 +286,18 @@ public class FeedPlayerProgress : IPlayerProgress
     public OpenStep ProcessCompletedAnimal()
     {
         var result = false;
-        var openSteps = GameplaySettings.Instance.feedGameplaySettings.GetOpenStepsForCompletedAnimal();
+        var openStep = GameplaySettings.Instance.feedGameplaySettings.GetOpenStepForCompletedAnimal();
         var fedAnimalsToProcess = GameplaySettings.Instance.feedGameplaySettings.AllFedup;
-        if (openSteps != null && !openedAnimals.Contains(openSteps.animal.AnimalId) && fedAnimalsToProcess != null && fedAnimalsToProcess.Count > 0)
+        if (openStep != null && !openedAnimals.Contains(openStep.animal.AnimalId) && fedAnimalsToProcess != null && fedAnimalsToProcess.Count > 0)
         {
-            OpenAnimal(openSteps.animal.AnimalId);
-            OpenProducts(openSteps.products);
+            OpenAnimal(openStep.animal.AnimalId);
+            OpenProducts(openStep.products);
             result = true;
-            Instance.GenerateAnimalDish(openSteps.animal.AnimalId);
+            Instance.GenerateAnimalDish(openStep.animal.AnimalId);
         }
 
         SyncAndWrite();
-        return result ? openSteps : null;
+        return result ? openStep : null;
     }
 
     public void OpenAnimal(string animalId, bool makeJustOpened = true)

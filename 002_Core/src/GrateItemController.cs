@@ -52,9 +52,9 @@ public class GrateItemController : PrepareItemController
 		}
 		else
 		{
-			foreach (var g in _grateStages)
+			foreach (var stage in _grateStages)
 			{
-				g.gameObject.SetActive(false);
+				stage.gameObject.SetActive(false);
 			}
 			_grateStages[_stageIndex].gameObject.SetActive(true);
 		}
