@@ -19,13 +19,9 @@ public class ExperimentSDKManager : MonoBehaviour
         
         _instance = this;
 
-        var key = string.Empty;
-
-        key = KeyAndroid;
-
         Debug.Log("Experiment: init");
         
-        ExperimentManager.Initialize(key, OnInitError, OnInitialized);
+        ExperimentManager.Initialize(KeyAndroid, OnInitError, OnInitialized);
     }
 	
 	public void Show(Action<AdsResult> onComplete)

@@ -44,9 +44,7 @@ namespace Galsavel.LogCapture
         {
             lock (_lock)
             {
-                LogEntry entry;
-
-                entry = new LogEntry();
+                LogEntry entry = new LogEntry();
                 entry.Type = type;
                 entry.FrameNumber = Time.frameCount;
                 entry.Timestamp = Time.realtimeSinceStartup;
