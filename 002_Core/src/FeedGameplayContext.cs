@@ -1,6 +1,6 @@
 /*
  * Holds which animal is being fed, across scenes, in a static instance created when first needed.
- * Initiazile sets the animal before feeding. CompleteFeeding starts that animal's rest timer,
+ * Initialize sets the animal before feeding. CompleteFeeding starts that animal's rest timer,
  * queues it for washing, keeps the progress step it unlocks and sets it idle. Reset removes the
  * timer and returns to an empty context.
  */
@@ -38,7 +38,7 @@ public class FeedGameplayContext : GameContext
     {
         get
         {
-            // Created on first access with an empty animal id, so reading it before Initiazile
+            // Created on first access with an empty animal id, so reading it before Initialize
             // gives an empty context rather than null.
             if (_instance == null)
             {
@@ -68,7 +68,7 @@ public class FeedGameplayContext : GameContext
         _animalId = animalId;
     }
 
-    public static void Initiazile(string animalId)
+    public static void Initialize(string animalId)
     {
         _instance = new FeedGameplayContext(animalId);
     }

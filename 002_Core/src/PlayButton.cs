@@ -132,7 +132,7 @@ public class PlayButton : MonoBehaviour, IPointerClickHandler {
 
 		_isRunning = true;
 
-		FeedGameplayContext.Initiazile(_selectedAnimalButton.AnimalId);
+		FeedGameplayContext.Initialize(_selectedAnimalButton.AnimalId);
 
 		string sceneName = "Feeding";
 

@@ -50,7 +50,7 @@ public class RewardPopupController : PopupController, IAdsListener
         if (adsType.Equals(AdsType.Reward) && adsState.Equals("finished"))
         {
             FeedPlayerProgress.Instance.OpenAnimalForAds(_animalId);
-            FeedGameplayContext.Initiazile(_animalId);
+            FeedGameplayContext.Initialize(_animalId);
             AnalyticsManager.Instance.LogEvent("main_menu", "start_premium_animal", _animalId);
             Project.SceneLoader.LoadScene("Feeding", "LevelLoader", "Feeding");
         }

@@ -221,7 +221,7 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("RunCount"));
 			// The Cat rests; a feeding of the Cow ends (it opens the Pig), then its plate is washed.
 			Timer.AddTimerFromNow(Cat, 300);
-			FeedGameplayContext.Initiazile(Cow);
+			FeedGameplayContext.Initialize(Cow);
 			FeedGameplayContext.Instance.CompleteFeeding(600);
 			Assert.True(FeedPlayerProgress.Instance.IsAnimalNeedWashing(Cow));
 			FeedPlayerProgress.Instance.ResetAnimalsToWash();

@@ -189,7 +189,7 @@ namespace Game.Tests
 			if (pigOpenedForAnAdBefore)
 			{
 				FeedPlayerProgress.Instance.OpenAnimalForAds(Pig); // as a finished rewarded ad does, and it loads the Pig's feeding
-				FeedGameplayContext.Initiazile(Pig);
+				FeedGameplayContext.Initialize(Pig);
 				Assert.True(Load(Player.Scenes.Feeding));
 				Assert.True(Load(Player.Scenes.MainMenu));
 				Assert.False(FeedPlayerProgress.Instance.IsAnimalOpened(Pig));

@@ -23,7 +23,7 @@ namespace Game.Tests
 		private void Play(string recipe, System.Action beforeStart = null)
 		{
 			Host.RegisterScene(Scenes.FeedingPie, () => Build(recipe));
-			FeedGameplayContext.Initiazile(GameAsset.Cat);
+			FeedGameplayContext.Initialize(GameAsset.Cat);
 			Launch(Scenes.FeedingPie, beforeStart);
 			Host.AddFrameHook(() =>
 			{

@@ -18,7 +18,7 @@ namespace Game.Tests
 		private void Open()
 		{
 			Launch();
-			FeedGameplayContext.Initiazile(GameAsset.Cow);
+			FeedGameplayContext.Initialize(GameAsset.Cow);
 			Assert.True(Load(Scenes.Feeding));
 		}
 
@@ -105,7 +105,7 @@ namespace Game.Tests
 			Drag(S.Plate.transform.position, S.Animal.transform.position); // opens the Pig's level, with Honey
 			Assert.True(Loaded(Scenes.Washing));
 
-			FeedGameplayContext.Initiazile(GameAsset.Pig);
+			FeedGameplayContext.Initialize(GameAsset.Pig);
 			Assert.True(Load(Scenes.Feeding));
 			Assert.True(S.Honey.gameObject.activeSelf);
 			Assert.Equal(10, S.Fireworks.EmittedCount);

@@ -34,12 +34,12 @@ namespace Game.Tests
 		{
 			Launch(Scenes.LevelLoader);
 			Timer.AddTimerFromNow(GameAsset.Cat, 320);
-			FeedGameplayContext.Initiazile(GameAsset.Cow);
+			FeedGameplayContext.Initialize(GameAsset.Cow);
 			FeedGameplayContext.Instance.CompleteFeeding(160);
 			FeedPlayerProgress.Instance.RemoveJustOpenedAnimal(GameAsset.Pig);
 			if (pigToo)
 			{
-				FeedGameplayContext.Initiazile(GameAsset.Pig);
+				FeedGameplayContext.Initialize(GameAsset.Pig);
 				FeedGameplayContext.Instance.CompleteFeeding(160);
 			}
 			Assert.True(Load(Scenes.Washing));
@@ -170,7 +170,7 @@ namespace Game.Tests
 		public void EscapeInFeedingResetsTheContextAndGoesToTheMenuThroughPromoAndSurvey()
 		{
 			Launch();
-			FeedGameplayContext.Initiazile(GameAsset.Cow);
+			FeedGameplayContext.Initialize(GameAsset.Cow);
 			Assert.True(Load(Scenes.Feeding));
 			Host.RunFor(1f);
 			Input.PressKey(KeyCode.Escape);
