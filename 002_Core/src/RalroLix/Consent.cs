@@ -67,8 +67,7 @@ namespace RalroLix
         /// <returns>true, если игрок дал согласие</returns>
         public static bool IsPlayerAgree()
         {
-            int consentState = PlayerPrefs.GetInt(CONSENT_KEY, 0);
-            return consentState == 1;
+            return PlayerPrefs.GetInt(CONSENT_KEY, 0) == (int)ConsentState.APPROVED;
         }
 
         /// <summary>
@@ -77,7 +76,7 @@ namespace RalroLix
         /// <param name="useCOPPA">Действует ли для игрока COPPA</param>
         public static void Agree(bool useCOPPA)
         {
-            PlayerPrefs.SetInt(Consent.CONSENT_KEY, 1);
+            PlayerPrefs.SetInt(Consent.CONSENT_KEY, (int)ConsentState.APPROVED);
 
             if (_onAgree != null)
                 _onAgree(useCOPPA);
@@ -89,7 +88,7 @@ namespace RalroLix
         /// <param name="useCOPPA">Действует ли для игрока COPPA</param>
         public static void Decline(bool useCOPPA)
         {
-            PlayerPrefs.SetInt(Consent.CONSENT_KEY, 2);
+            PlayerPrefs.SetInt(Consent.CONSENT_KEY, (int)ConsentState.REJECTED);
 
             if (_onDecline != null)
                 _onDecline(useCOPPA);
@@ -138,8 +137,7 @@ namespace RalroLix
         /// <returns></returns>
         public static ConsentState GetConsentState()
         {
-            int consentState = PlayerPrefs.GetInt(CONSENT_KEY, 0);
-            return (ConsentState)consentState;
+            return (ConsentState)PlayerPrefs.GetInt(CONSENT_KEY, 0);
         }
         #endregion
 

@@ -120,7 +120,7 @@ namespace RalroLix
         public void InternetAvaliableNow(string[] data)
         {
             //Проверили - интернета не было, приняли решение без него
-            var _consentState = Consent.GetConsentState();
+            var consentState = Consent.GetConsentState();
 
             if (COPPA_CODES.Contains(data[0]))
                 _playerInUSA = true;
@@ -129,20 +129,20 @@ namespace RalroLix
 
             if (CheckInEu(data[0]))
             {
-                if (_consentState == ConsentState.APPROVED)
+                if (consentState == ConsentState.APPROVED)
                     Consent.Agree(_playerInUSA);
-                else if (_consentState == ConsentState.REJECTED)
+                else if (consentState == ConsentState.REJECTED)
                     Consent.Decline(_playerInUSA);
             }
             else
             {
                 _ipapiStatus = IpapiStatus.NOT_EU;
                 
-                if (_consentState == ConsentState.APPROVED)
+                if (consentState == ConsentState.APPROVED)
                     Consent.Agree(_playerInUSA);
-                else if (_consentState == ConsentState.REJECTED)
+                else if (consentState == ConsentState.REJECTED)
                     Consent.Decline(_playerInUSA);
-                else if (_consentState == ConsentState.UNKNOWN)
+                else if (consentState == ConsentState.UNKNOWN)
                     Consent.Agree(_playerInUSA);
             }
             Destroy(this.gameObject);
@@ -226,25 +226,25 @@ namespace RalroLix
                 yield return StartCoroutine(CheckIpapiStatus());
 
             // Игрок в ЕУ когда он запросил галочку предложения согласия по правилам GDPR
-            _playerInEU = _ipapiStatus == IpapiStatus.EU ? true : false;
+            _playerInEU = _ipapiStatus == IpapiStatus.EU;
             
             // Если всё-таки сцена содержит панельку для согласия.
             if (_consentPanel != null)
             {
                 // Теоретически мы это уже проверили перед переходом на ConsentScene.
-                ConsentState _consentState = Consent.GetConsentState();
+                ConsentState consentState = Consent.GetConsentState();
 
                 // Если это первый запуск ConsentScene
                 if (_launchCounter == 1)
                 {
                     // Если состояние согласия UNKNOW - значит игрок не отвечал на согласие
-                    if (_consentState == ConsentState.UNKNOWN)
+                    if (consentState == ConsentState.UNKNOWN)
                     {
                         //Интернет отсутствует
                         if (_internetAvaliable == false)
                         {
-                            GameObject _test = new GameObject("InternetChecker");
-                            _test.AddComponent<InternetChecker>();
+                            GameObject internetChecker = new GameObject("InternetChecker");
+                            internetChecker.AddComponent<InternetChecker>();
 
                             DontDestroyOnLoad(this.gameObject);
 
@@ -267,12 +267,12 @@ namespace RalroLix
                             ConsetForNotEU();
                         }
                     }
-                    else if (_consentState == ConsentState.APPROVED)
+                    else if (consentState == ConsentState.APPROVED)
                     {
                         // Если игрок ранее согласился - автоматически вызывается Consent.Agree()
                         Consent.Agree(_playerInUSA);
                     }
-                    else if (_consentState == ConsentState.REJECTED)
+                    else if (consentState == ConsentState.REJECTED)
                     {
                         // Если игрок ранее отказал - автоматически вызывается Consent.Decline()
                         Consent.Decline(_playerInUSA);
@@ -293,7 +293,7 @@ namespace RalroLix
                         //Подгружаем дизайн панельки согласия и активируем ее
                         _consentPanel.gameObject.SetActive(true);
 
-                        if (_consentState == ConsentState.UNKNOWN)
+                        if (consentState == ConsentState.UNKNOWN)
                         {
                             // При открытии уже открытой панели она обновит контент и, дополнительно, сделает кнопки переключения согласия недоступными.
                             _consentPanel.Init(_consentConfig, false, _playerInEU, _playerInUSA);
@@ -408,17 +408,17 @@ namespace RalroLix
         /// </summary>
         private void LoadConsentConfig()
         {
-            ConsentConfig[] _configs = Resources.LoadAll<ConsentConfig>(CONSENT_CONFIGS_PATH);
+            ConsentConfig[] configs = Resources.LoadAll<ConsentConfig>(CONSENT_CONFIGS_PATH);
 
             // Если конфиг не найден
-            if (_configs == null || _configs.Length == 0)
+            if (configs == null || configs.Length == 0)
             {
                 Debug.LogWarning("Can't find any consent config. Assume that we got it.");
                 LoadNextScene();
             }
             else
             {
-                _consentConfig = _configs[0];
+                _consentConfig = configs[0];
 
                 Debug.Log("Consent state is " + Consent.GetConsentState().ToString());
             }
@@ -431,25 +431,25 @@ namespace RalroLix
         {
             _ipapiStatus = IpapiStatus.EU;
 
-            UnityWebRequest _request = UnityWebRequest.Get(IPAPI_URI);
-            _request.timeout = 3;
+            UnityWebRequest request = UnityWebRequest.Get(IPAPI_URI);
+            request.timeout = 3;
             
             Debug.Log("Checking EU status");
 
-            yield return _request.Send();
+            yield return request.Send();
             
             Debug.Log("IPAPI info recieved");
             
-            if (!_request.isHttpError && !_request.isNetworkError)
+            if (!request.isHttpError && !request.isNetworkError)
             {
                 _internetAvaliable = true;
                 
-                string _result = _request.downloadHandler.text;
-                string[] _parsing = _result.Split(new char[] { ',' });
+                string geodata = request.downloadHandler.text;
+                string[] parts = geodata.Split(new char[] { ',' });
 
-                Debug.LogFormat("Geodata: {0}", _result);
+                Debug.LogFormat("Geodata: {0}", geodata);
 
-                if (_parsing.Length < 1)
+                if (parts.Length < 1)
                 {
                     //Не спарсилось
                     _ipapiStatus = IpapiStatus.EU;
@@ -458,7 +458,7 @@ namespace RalroLix
                 }
 
                 // Если ЕУ - разрешить и показать окно
-                if (CheckInEu(_parsing[0]))
+                if (CheckInEu(parts[0]))
                 {
                     Debug.Log("We're in EU");
                     _ipapiStatus = IpapiStatus.EU;
@@ -468,14 +468,14 @@ namespace RalroLix
                     Debug.Log("We're NOT in EU");
                     _ipapiStatus = IpapiStatus.NOT_EU;
 
-                    if (COPPA_CODES.Contains(_parsing[0]))
+                    if (COPPA_CODES.Contains(parts[0]))
                         _playerInUSA = true;
                 }
             }
             else
             {
                 // Если IPAPI не ответил - разрешить и показать
-                Debug.Log("IPAPI Service not responding. Error: " + _request.error);
+                Debug.Log("IPAPI Service not responding. Error: " + request.error);
                 _internetAvaliable = false;
                 _ipapiStatus = IpapiStatus.EU;
             }
@@ -522,31 +522,31 @@ namespace RalroLix
         private IEnumerator Analytics_Open()
         {
             //Дополняем URL запроса
-            UnityWebRequest _request = UnityWebRequest.Get(ANALYTICS_URI + "open?project=" + _consentConfig.ProjectName);
+            UnityWebRequest request = UnityWebRequest.Get(ANALYTICS_URI + "open?project=" + _consentConfig.ProjectName);
 
             Debug.Log("Sending open consent event to analytics");
 
-            yield return _request.SendWebRequest();
-            if (_request.isNetworkError || _request.isHttpError)
-                Debug.LogErrorFormat(" Failed to send consent analytics: {0}", _request.error);
+            yield return request.SendWebRequest();
+            if (request.isNetworkError || request.isHttpError)
+                Debug.LogErrorFormat(" Failed to send consent analytics: {0}", request.error);
 
             Debug.Log("  DONE: Sending open consent event to analytics");
-            _request.Dispose();
+            request.Dispose();
         }
 
         private IEnumerator Analytics_Result(bool agree)
         {
             //Дополняем URL запроса
-            UnityWebRequest _request = UnityWebRequest.Get(ANALYTICS_URI + "consent?project=" + _consentConfig.ProjectName + "&answer=" + ((agree)? "YES":"NO"));
+            UnityWebRequest request = UnityWebRequest.Get(ANALYTICS_URI + "consent?project=" + _consentConfig.ProjectName + "&answer=" + ((agree)? "YES":"NO"));
 
-            yield return _request.SendWebRequest();
+            yield return request.SendWebRequest();
 
             Debug.Log("Sending yes/no consent event to analytics");
-            if (_request.isNetworkError || _request.isHttpError)
-                Debug.LogErrorFormat(" Failed to send consent analytics: {0}", _request.error);
+            if (request.isNetworkError || request.isHttpError)
+                Debug.LogErrorFormat(" Failed to send consent analytics: {0}", request.error);
 
             Debug.Log("  DONE: Sending yes/no consent event to analytics");
-            _request.Dispose();
+            request.Dispose();
         }
         #endregion
 
