@@ -15,9 +15,9 @@ public class NotificationManagerImpl : INotificationManager
         
         LocalNotification.ClearNotifications();
 
-        foreach (var i in _notificationIds)
+        foreach (var id in _notificationIds)
         {
-            LocalNotification.CancelNotification(i);    
+            LocalNotification.CancelNotification(id);    
         }
         
         _notificationIds.Clear();
@@ -41,9 +41,9 @@ public class NotificationManagerImpl : INotificationManager
     {
         var builder = new StringBuilder();
 
-        foreach (var i in _notificationIds)
+        foreach (var id in _notificationIds)
         {
-            builder.Append(i);
+            builder.Append(id);
             builder.Append(';');
         }
 
@@ -58,12 +58,12 @@ public class NotificationManagerImpl : INotificationManager
         var notifications = str.Split(';');
         _notificationIds.Clear();
 
-        foreach (var sp in notifications)
+        foreach (var idText in notifications)
         {
-            int val;
-            if (int.TryParse(sp, out val))
+            int id;
+            if (int.TryParse(idText, out id))
             {
-                _notificationIds.Add(val);
+                _notificationIds.Add(id);
             }
         }
     }
@@ -72,11 +72,10 @@ public class NotificationManagerImpl : INotificationManager
     {
         DateTime now = DateTime.Now.ToLocalTime();
         
-        int morihgHour = Mathf.Clamp(now.Hour, 10, 19);
+        int daytimeHour = Mathf.Clamp(now.Hour, 10, 19);
         
-        var nextDay = new DateTime(now.Year, now.Month, now.Day, morihgHour, now.Minute, 0);
+        var todayAtHour = new DateTime(now.Year, now.Month, now.Day, daytimeHour, now.Minute, 0);
 
-        var next = nextDay + TimeSpan.FromDays(days) - now - TimeSpan.FromMinutes(10);
-        return next;
+        return todayAtHour + TimeSpan.FromDays(days) - now - TimeSpan.FromMinutes(10);
     }
 }
