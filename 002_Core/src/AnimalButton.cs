@@ -173,17 +173,17 @@ public class AnimalButton : MonoBehaviour, ITimerListener, IPointerClickHandler
     	if(!_isWaiting)
     	{
     		FeedPlayerProgress.Instance.GenerateAnimalDish(_animalInfo.AnimalId);
-    		AnimalProgress anim = FeedPlayerProgress.Instance.GetAnimal(_animalInfo.AnimalId);
+    		AnimalProgress animal = FeedPlayerProgress.Instance.GetAnimal(_animalInfo.AnimalId);
 
-    		if(anim != null)
+    		if(animal != null)
     		{
-    			if(anim.dishType == DishType.Porridge)
+    			if(animal.dishType == DishType.Porridge)
     			{
     				_porridgeBubble.gameObject.SetActive(true);
     				_pieBubble.gameObject.SetActive(false);
-    				_porridgeSprite.color = anim.GetPorridgeColor();
+    				_porridgeSprite.color = animal.GetPorridgeColor();
     			}
-    			else if (anim.dishType == DishType.Pie)
+    			else if (animal.dishType == DishType.Pie)
     			{
     				_porridgeBubble.gameObject.SetActive(false);
     				_pieBubble.gameObject.SetActive(true);

@@ -39,8 +39,8 @@ public class LevelPopupController : PopupController {
         _levelCountText.text = levelShowInfo.Level.name;
 
         var productCount = levelShowInfo.Level.products.Count;
-        var productPlaces = _productPlaces[productCount - 1];
-        productPlaces.PlaceTransform.gameObject.SetActive(true);
+        var productPlace = _productPlaces[productCount - 1];
+        productPlace.PlaceTransform.gameObject.SetActive(true);
         
         SoundManager.Instance.PlaySound("lvlup_appear", false, false, false, 1f);
         transform.parent.gameObject.SetActive(true);
@@ -50,11 +50,11 @@ public class LevelPopupController : PopupController {
         _animalImage.GetComponent<RectTransform>().anchoredPosition = new Vector2(_animalImage.GetComponent<RectTransform>().anchoredPosition.x, levelShowInfo.Level.animal.LevelPopupYpos);
         _animalImage.SetNativeSize();
 
-        for (int i = 0; i < productPlaces.ProductImages.Count; i++)
+        for (int i = 0; i < productPlace.ProductImages.Count; i++)
         {
-            productPlaces.ProductNames[i].text = LocalizationController.GetText(levelShowInfo.Level.products[i].ItemId);
+            productPlace.ProductNames[i].text = LocalizationController.GetText(levelShowInfo.Level.products[i].ItemId);
             
-            var image = productPlaces.ProductImages[i];
+            var image = productPlace.ProductImages[i];
             image.sprite = levelShowInfo.Level.products[i].Image;
         }
     }

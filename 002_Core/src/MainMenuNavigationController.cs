@@ -57,9 +57,9 @@ public class MainMenuNavigationController : NavigationController
 
         if (FeedGameplayContext.Instance != null && FeedGameplayContext.Instance.NewLevel != null)
         {
-            var levelObj = new LevelPopupController.LevelShowInfo();
-            levelObj.Level = FeedGameplayContext.Instance.NewLevel;
-            PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.Level, levelObj, false);
+            var levelShowInfo = new LevelPopupController.LevelShowInfo();
+            levelShowInfo.Level = FeedGameplayContext.Instance.NewLevel;
+            PopupManager.Instance.AddPopupToQueue(PopupManager.TPopupType.Level, levelShowInfo, false);
             FeedPlayerProgress.Instance.RemoveJustOpenedAnimal(FeedGameplayContext.Instance.NewLevel.animal.AnimalId);
         }
         if(FeedGameplayContext.Instance.AreAllAnimalsFedUp())

@@ -136,14 +136,14 @@ public class PlayButton : MonoBehaviour, IPointerClickHandler {
 
 		string sceneName = "Feeding";
 
-		var anim = FeedPlayerProgress.Instance.GetAnimal(_selectedAnimalButton.AnimalId);
+		var animal = FeedPlayerProgress.Instance.GetAnimal(_selectedAnimalButton.AnimalId);
 		
 		// Porridge and any unmatched dish type load Feeding; pie loads FeedingPie.
-		if(anim.dishType == DishType.Porridge)
+		if(animal.dishType == DishType.Porridge)
 		{
 			sceneName = "Feeding";
 		}
-		else if (anim.dishType == DishType.Pie)
+		else if (animal.dishType == DishType.Pie)
 		{
 			sceneName = "FeedingPie";
 		}

@@ -30,7 +30,7 @@ public class PopupManager : MonoBehaviour {
 
     private List<PopupQueueInfo> _popupOpenSequence;
 
-    int _voterConter = 0;
+    int _voteCounter = 0;
 
     string _animalId;
 
@@ -49,11 +49,11 @@ public class PopupManager : MonoBehaviour {
             OpenNextPopup();
 
             if (FeedPlayerProgress.Instance.HasJustOpenedAnimal()) {
-                _voterConter++;
+                _voteCounter++;
             }
-            if (_voterConter > 2) {
+            if (_voteCounter > 2) {
                 AddPopupToQueue(TPopupType.Vote, new PopupController.ShowInfo(), false);
-                _voterConter = 0;
+                _voteCounter = 0;
             }
         }
     }

@@ -116,10 +116,10 @@ public class PreparePlateController : InteractableObjectController, IInputHandle
         }
         else if (_mode == PieCookingStage.Filling)
         {
-            var prepabreFilling = _productController.GetPrepareDragPrefab();
-            if (prepabreFilling != null)
+            var fillingPrefab = _productController.GetPrepareDragPrefab();
+            if (fillingPrefab != null)
             {
-                _productPiece = Instantiate(prepabreFilling, transform.position, Quaternion.identity).GetComponent<ProductPieceController>();
+                _productPiece = Instantiate(fillingPrefab, transform.position, Quaternion.identity).GetComponent<ProductPieceController>();
 
                 if (_completedObject != null)
                 {

@@ -502,16 +502,16 @@ public class ProductController : InteractableObjectController
             }
             else
             {                
-                SpriteRenderer sp = _piece.GetComponent<SpriteRenderer>();
+                SpriteRenderer pieceRenderer = _piece.GetComponent<SpriteRenderer>();
 
                 _piece.GetComponent<ParticleSystem>().Emit(5);
 
-                while (sp.color.a != 0)
+                while (pieceRenderer.color.a != 0)
                 {
 
-                    Color newColor = sp.color;
+                    Color newColor = pieceRenderer.color;
                     newColor.a = Mathf.MoveTowards(newColor.a, 0f, Time.deltaTime * 1f);
-                    sp.color = newColor;
+                    pieceRenderer.color = newColor;
 
                     yield return null;
 
