@@ -114,14 +114,13 @@ public class ResourcesManager : MonoBehaviour
             return false;
         }
 
-        GameObject gameObject = null;
-        gameObject = Resources.Load<GameObject>(directory + item.ItemId);
-        if (gameObject != null)
+        GameObject prefab = Resources.Load<GameObject>(directory + item.ItemId);
+        if (prefab != null)
         {
-            _items.Add(item.ItemId, gameObject);
+            _items.Add(item.ItemId, prefab);
         }
 
-        return gameObject != null;
+        return prefab != null;
     }
 
     private void OnDestroy()

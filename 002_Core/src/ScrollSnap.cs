@@ -161,11 +161,11 @@ public class ScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 	           // Measures world distance from this object's position. Each assignment to
 	           // focusedButton fires OnScrollChanged, so listeners can see intermediate tiles
 	           // before the nearest one.
-	           var magniute = (button.GetComponent<RectTransform>().position - transform.GetComponent<RectTransform>().position).magnitude;
+	           var distance = (button.GetComponent<RectTransform>().position - transform.GetComponent<RectTransform>().position).magnitude;
 
-	           var prevMainitute = (focusedButton.GetComponent<RectTransform>().position - transform.GetComponent<RectTransform>().position).magnitude;
+	           var focusedDistance = (focusedButton.GetComponent<RectTransform>().position - transform.GetComponent<RectTransform>().position).magnitude;
 
-	           if( magniute < prevMainitute )
+	           if( distance < focusedDistance )
 	           {
 	               focusedButton = button;
 	           }

@@ -48,15 +48,15 @@ public class SpotController : MonoBehaviour
     {
         _targetObject = targetObject;
         SpriteRenderer spriteRenderer = targetObject.GetComponent<SpriteRenderer>();
-        float spriteHeidth = 0f;
+        float spriteHalfHeight = 0f;
 
         if (spriteRenderer != null)
         {
-            spriteHeidth = spriteRenderer.sprite.bounds.extents.y * targetObject.transform.localScale.y;
+            spriteHalfHeight = spriteRenderer.sprite.bounds.extents.y * targetObject.transform.localScale.y;
         }
 
         Vector3 startPosition = transform.position;
-        startPosition.y = startPosition.y + spriteHeidth; 
+        startPosition.y = startPosition.y + spriteHalfHeight; 
         targetObject.transform.position = startPosition;
 
         ProductController pc = targetObject.GetComponent<ProductController>();

@@ -16,7 +16,7 @@ public class StoveController : MonoBehaviour
 	private Action _bakeCompleteCallback;
 
 	private BakingTrayController _bakingTrayController;
-	private Vector3 _potStartPosition;
+	private Vector3 _trayStartPosition;
 
 	public void OpenDoor(float timeOut)
 	{
@@ -45,12 +45,12 @@ public class StoveController : MonoBehaviour
 	{
 		_bakeCompleteCallback = completeCallback;
 		_bakingTrayController = bakingTrayController;
-		_potStartPosition = _bakingTrayController.transform.position;
+		_trayStartPosition = _bakingTrayController.transform.position;
 		OpenDoor(0f);
 
-		var sp = _closedDoor.GetComponent<SpriteRenderer>();
-		sp.sortingOrder = 8;
-		sp.sortingLayerName = "InteractableObjects";
+		var doorRenderer = _closedDoor.GetComponent<SpriteRenderer>();
+		doorRenderer.sortingOrder = 8;
+		doorRenderer.sortingLayerName = "InteractableObjects";
 
 		yield return StartCoroutine(_bakingTrayController.MoveToPosition(_bakePoint.transform.position, 2f));
 
@@ -72,11 +72,11 @@ public class StoveController : MonoBehaviour
 		OpenDoor(0f);
 		_bakingTrayController.ShowReady();
 
-		yield return StartCoroutine(_bakingTrayController.MoveToPosition(_potStartPosition, 2f));
+		yield return StartCoroutine(_bakingTrayController.MoveToPosition(_trayStartPosition, 2f));
 
-		var sp = _closedDoor.GetComponent<SpriteRenderer>();
-		sp.sortingOrder = 2;
-		sp.sortingLayerName = "Background";
+		var doorRenderer = _closedDoor.GetComponent<SpriteRenderer>();
+		doorRenderer.sortingOrder = 2;
+		doorRenderer.sortingLayerName = "Background";
 
 		CloseDoor(0f);
 

@@ -49,8 +49,8 @@ public class SwapAnimal : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
 		}
 	}
 
-	void Move(float dirrection)
+	void Move(float direction)
 	{
-		ScrollSnap.Instance.Move(dirrection * speed);
+		ScrollSnap.Instance.Move(direction * speed);
 	}
 }

@@ -74,10 +74,10 @@ public class TextGradient : BaseMeshEffect
     /// </summary>
     protected void ApplyOutline(List<UIVertex> verts, Color32 color, int num, float x, float y)
     {
-        var neededCpacity = verts.Count;
+        var originalCount = verts.Count;
 
         int start = (num - 1) * 4; //输出的起点
-        for (int i = 0; i < neededCpacity; i++)
+        for (int i = 0; i < originalCount; i++)
         {
             if (start >= verts.Count)
                 break;

@@ -152,17 +152,17 @@ public class WashableController : MonoBehaviour
         MoveToWasher();
     }
 
-    private IEnumerator MoveTo(Vector3 _position)
+    private IEnumerator MoveTo(Vector3 position)
     {
         // A move requested while another is running is dropped, not queued; calling MoveToSoap
         // during a move has no effect.
         if (_isMoving) yield break;
         _isMoving = true;
 
-        while (transform.position != _position)
+        while (transform.position != position)
         {
             // Moves at a fixed 10 units per second, whatever the distance.
-            transform.position = Vector3.MoveTowards(transform.position, _position, Time.deltaTime * 10f);
+            transform.position = Vector3.MoveTowards(transform.position, position, Time.deltaTime * 10f);
             yield return null;
         }
 
@@ -193,7 +193,6 @@ public class WashableController : MonoBehaviour
         // it is.
         if (_dirtPieces != null)
         {
-            var dirtSprite = _dirtRenderer;
             var piecesSprite = _dirtPieces.GetComponentsInChildren<SpriteRenderer>();
 
             float alpha = 1;
@@ -203,7 +202,7 @@ public class WashableController : MonoBehaviour
                 // Alpha falls by 0.5 per second, so the fade from 1 to 0 takes about two seconds.
                 alpha = Mathf.MoveTowards(alpha, 0, Time.deltaTime * 0.5f);
                 var color = new Color(1, 1, 1, alpha);
-                dirtSprite.color = color;
+                _dirtRenderer.color = color;
 
                 foreach(SpriteRenderer piece in piecesSprite)
                 {
