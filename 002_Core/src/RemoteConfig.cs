@@ -49,10 +49,7 @@ public class RemoteConfig : MonoBehaviour
         InitDefaults();
         FirebaseRemoteConfig.SetDefaults(defaults);        
         
-        Task fetchTask =
-            FirebaseRemoteConfig.FetchAsync();
-
-        fetchTask.ContinueWith(FetchComplete);
+        FirebaseRemoteConfig.FetchAsync().ContinueWith(FetchComplete);
         
         _fetched = true;
     }
@@ -120,8 +117,7 @@ public class RemoteConfig : MonoBehaviour
         {
             if (_activated)
             {
-                ConfigValue val = FirebaseRemoteConfig.GetValue(paramName);
-                return val.BooleanValue; 
+                return FirebaseRemoteConfig.GetValue(paramName).BooleanValue;
             }
             else
             {

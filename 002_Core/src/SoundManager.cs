@@ -98,8 +98,8 @@ public class SoundManager : SoundLoader
     {
 		// PlayerPrefs.GetInt returns 0 for a missing key, so a first launch starts unmuted. The
 		// default save=true writes the same value back.
-		MuteSound (PlayerPrefs.GetInt ("sound_mute") == 1 ? true : false);
-		MuteMusic (PlayerPrefs.GetInt ("music_mute") == 1 ? true : false);
+		MuteSound (PlayerPrefs.GetInt ("sound_mute") == 1);
+		MuteMusic (PlayerPrefs.GetInt ("music_mute") == 1);
 		_defaultActionSounds = DefaultSoundsInfo.GetActions.ToList ();
 		// ScenesSoundInfo needs at least one entry here, because index 0 is read before any scene
 		// has loaded.
@@ -248,8 +248,7 @@ public class SoundManager : SoundLoader
 		var sfxId = action.GetRandomActionId (SceneActionSounds.TActionSoundType.Sfx);
 		if (sfxId != 0) 
 		{
-			var sound = GetClip (action.getSfx[0]);
-			IdleSource.clip = sound;
+			IdleSource.clip = GetClip (action.getSfx[0]);
 			IdleSource.Play ();
 		}
 	}
@@ -299,7 +298,7 @@ public class SoundManager : SoundLoader
 
 		_voiceLength = 0;
 
-		var voiceMale = curAction.GetRandomActionId(SceneActionSounds.TActionSoundType.SfxVoice);
+		var sfxVoice = curAction.GetRandomActionId(SceneActionSounds.TActionSoundType.SfxVoice);
 		var voice = curAction.GetRandomActionId(SceneActionSounds.TActionSoundType.Voice);
 		var sfx = curAction.GetRandomActionId (SceneActionSounds.TActionSoundType.Sfx);
 		
@@ -338,7 +337,7 @@ public class SoundManager : SoundLoader
         {
 			// When both Voice and SfxVoice ids exist, Voice is taken about 70% of the time
 			// (Random.value above 0.3). When there is no SfxVoice id, it is always taken.
-			if ((Random.value > 0.3 || voiceMale == 0) && voice != 0)
+			if ((Random.value > 0.3 || sfxVoice == 0) && voice != 0)
             {
 				if (curAction.IsVoiceSequence) 
 				{
@@ -356,11 +355,11 @@ public class SoundManager : SoundLoader
 					}
 				}
 			} 
-			else if (voiceMale != 0) 
+			else if (sfxVoice != 0) 
 			{
 				playedText = " voice_sfx ";
 				playedSoundName = VoiceSource.name;
-				VoiceSource.clip = GetClip(voiceMale, true);
+				VoiceSource.clip = GetClip(sfxVoice, true);
 				VoiceSource.Play ();
 			}
 		}

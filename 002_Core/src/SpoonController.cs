@@ -79,7 +79,7 @@ public class SpoonController : InteractableObjectController
 
         // The porridge object is switched on only while its colour is taken from the current
         // animal's progress. It is off again when Init ends, so the spoon starts empty.
-        _porridge.gameObject.SetActive(true);
+        _porridge.SetActive(true);
 
         AnimalProgress currentAnimal = FeedPlayerProgress.Instance.GetAnimal(FeedGameplayContext.Instance.AnimalId);
 
@@ -88,7 +88,7 @@ public class SpoonController : InteractableObjectController
             _porridge.GetComponent<SpriteRenderer>().color = currentAnimal.GetPorridgeColor();
         }
 
-        _porridge.gameObject.SetActive(false);
+        _porridge.SetActive(false);
     }
 
     public void SetUnderPot(bool state)

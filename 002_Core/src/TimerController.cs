@@ -28,7 +28,7 @@ public class TimerController : MonoBehaviour
         // away, without showing any text.
         if (remaining.TotalSeconds <= 0)
         {
-            gameObject.gameObject.SetActive(false);
+            gameObject.SetActive(false);
             if (_listener != null) _listener.OnTimerFinished();
             yield break;
         }
@@ -37,12 +37,11 @@ public class TimerController : MonoBehaviour
             remaining = Timer.TimeRemains(timerName);
             // Seconds are shown rounded up and capped at 59, so 4.3 s remaining reads 00:05. Only
             // the Minutes component is shown, so any hours are dropped from the display.
-            string text = string.Format("{0:D2}:{1:D2}", remaining.Minutes, Mathf.Min(remaining.Seconds+1, 59));
-            _timerText.text = text;
+            _timerText.text = string.Format("{0:D2}:{1:D2}", remaining.Minutes, Mathf.Min(remaining.Seconds+1, 59));
             yield return null;
         }
 
-        gameObject.gameObject.SetActive(false);
+        gameObject.SetActive(false);
         if (_listener != null) _listener.OnTimerFinished();
     }
 }

@@ -81,8 +81,6 @@ public class VotingController : PopupController
     private void OpenStore()
     {
         EnableOk();
-        string url = string.Empty;        
-        url = LikeGameUrlAndroid;
-        Application.OpenURL(url);
+        Application.OpenURL(LikeGameUrlAndroid);
     }
 }
