@@ -143,13 +143,11 @@ namespace RalroLix
 		{
 			int year = DateTime.Now.Year;
 			int playerYear;
-			var component = _scroll.FocusedChild.GetComponent<Text>();
-			var s = component.text;
-			int.TryParse(s, out playerYear);
+			int.TryParse(_scroll.FocusedChild.GetComponent<Text>().text, out playerYear);
 
 			Consent.SetPlayerYear ( playerYear );
 
-			if (year - playerYear <= 13) 
+			if (year - playerYear <= Consent.AGE_FOR_AUTO_REJECT) 
 			{
 				SendConsent(false);
 				return;
