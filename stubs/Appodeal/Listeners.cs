@@ -1,5 +1,5 @@
 // Stand-in for the Appodeal plug-in's listener interfaces (AppodealAds.Unity.Common): only the callbacks
-// the stand-in Appodeal raises. IPermissionGrantedListener is the project's own (002_Core/src/AppodealAds).
+// the stand-in Appodeal raises. IPermissionGrantedListener is the project's own (src/AppodealAds).
 namespace AppodealAds.Unity.Common
 {
 	public interface IInterstitialAdListener

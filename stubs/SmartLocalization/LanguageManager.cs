@@ -1,5 +1,5 @@
 // Stand-in for the SmartLocalization plug-in (LanguageManager, SmartCultureInfo): languages are the game's
-// own files in 002_Core/Resources/Localization: Languages.json lists the codes (the first is the default),
+// own files in Resources/Localization: Languages.json lists the codes (the first is the default),
 // Language.<code>.json holds key -> text; both are read with Resources.Load<TextAsset>. The system
 // language is Application.systemLanguage, which the host sets as a device would. Host.Reset()
 // (a new launch) drops the manager, so the next one starts on the default language.

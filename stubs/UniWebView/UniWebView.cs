@@ -1,7 +1,7 @@
 // Stand-in for UniWebView (a plug-in, not rebuilt): a web view that loads a page over HTTP and keeps
 // its body; nothing is drawn or run. Page messages (uniwebview://path?key=value) and the close
-// button are passed in by whoever plays the user (ReceiveMessage, Close). Its enums live in the
-// game's own files (002_Core/src/UniWebViewTransitionEdge.cs), so this file builds with the game.
+// button are passed in by whoever plays the user (ReceiveMessage, Close). Its enums are in the two
+// files beside it (UniWebViewTransitionEdge.cs, UniWebViewToolbarPosition.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
