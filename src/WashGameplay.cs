@@ -69,7 +69,7 @@ public class WashGameplay : GameplayBase
             else
             {
                 Debug.LogFormat(">>>> Skip washing for {0}", animal.AnimalId);
-                continue;;
+                continue;
             }
         }
 

@@ -79,7 +79,7 @@ namespace Game.Tests
 		{
 			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.Washer) && S.Faucet.enabled, 10));
 			Assert.Same(plate, WashableController.Current);
-			// Held still over the middle first, where only an unshown soap bubble lies: it must stay for the soap (issue 16).
+			// Held still over the middle first, where only an unshown soap bubble lies: it must stay for the soap.
 			Rinse(plate, 1.5f, 0, -0.45f, 0.45f);
 			Assert.True(S.Water.isStopped);
 			Assert.True(Host.RunUntil(() => Near(plate.transform.position, WashingScene.SoapPlace), 5));
