@@ -273,7 +273,7 @@ public class FeedPieGameplay : GameplayBase
             }
             else
             {
-                freeSpots = targetSpots.FindAll(x => x.IsFree && (int)x.Size >= (int)product.Size && x.Location == product.Location);
+                freeSpots = targetSpots.FindAll(x => x.IsFree && x.Size >= product.Size && x.Location == product.Location);
             }
             if (freeSpots.Count <= 0)
             {
